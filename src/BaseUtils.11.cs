@@ -28,18 +28,18 @@ using Microsoft.Win32;
 using System.Windows;
 using acApp = Autodesk.AutoCAD.ApplicationServices.Application;
 using Application = System.Windows.Forms.Application;
-using MigraDoc.DocumentObjectModel;
+using MigraDocCore.DocumentObjectModel;
 using DocumentFormat.OpenXml;
 using Document = Autodesk.AutoCAD.ApplicationServices.Document;
 using DocumentFormat.OpenXml.Spreadsheet;
-using MigraDoc.Rendering;
+using MigraDocCore.Rendering;
 using DocumentFormat.OpenXml.Office2010.Drawing;
 using DocumentFormat.OpenXml.Office2013.Drawing.ChartStyle;
 using DocumentFormat.OpenXml.Wordprocessing;
-using MigraDoc.DocumentObjectModel.Tables;
+using MigraDocCore.DocumentObjectModel.Tables;
 using DocumentFormat.OpenXml.Office2013.Word;
 using DocumentFormat.OpenXml.Math;
-using Style = MigraDoc.DocumentObjectModel.Style;
+using Style = MigraDocCore.DocumentObjectModel.Style;
 using A = DocumentFormat.OpenXml.Drawing;
 using System.Net.Http;
 using Microsoft.VisualBasic;
@@ -793,7 +793,7 @@ namespace TelroVex
                                                 // A number equal to another device's fixed number
                                                 // needs confirmation. If the user accepts, that
                                                 // device loses its fixed flag.
-                                                FixedNumberRecord FoundNumber = FixedNumbers.Find(delegate (FixedNumberRecord Item) { return Item.FixedNumber == acPromptInteger.Value; });
+                                                FixedNumberRecord FoundNumber = FixedNumbers.Find(delegate (FixedNumberRecord Item) { return Item.Number == acPromptInteger.Value; });
                                                 if (FoundNumber != null)
                                                 {
                                                     isOK = false;

@@ -612,7 +612,7 @@ System.Convert.FromBase64String(""))
                 {
                     try
                     {
-                        var IsChanged = HelperLeader.RefreshAllLeadersOnDwg(adoc, tr);
+                        HelperLeader.RefreshAllLeadersOnDwg(adoc, tr);
                         tr.Commit();
                     }
                     catch { tr.Abort(); }

@@ -6,7 +6,7 @@ using System.Windows.Forms;
 using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
-using XmlUtils = TelroVex.Utils.XmlUtils;
+using XmlUtils = TelroVex.XmlUtils;
 using Autodesk.AutoCAD.ApplicationServices.Core;
 
 namespace TelroVex

@@ -26,6 +26,7 @@ namespace TelroVex
         /// Must be set before the dialog is shown; it is copied to the label on Shown.
         /// </summary>
         public string MessageText = "";
+        public string CheckBoxText { get => cbDeleteFiles.Text; set => cbDeleteFiles.Text = value; }
 
         public FrmProjectDelete()
         {

@@ -286,7 +286,7 @@ namespace TelroVex
             var row_index = dgvDwg.CurrentCell.RowIndex;
             if (row_index >= 0)
             {
-                var frmDel = new FrmDelete();
+                var frmDel = new FrmProjectDelete();
                 frmDel.Text = @"TelroVex - Удаление проекта";
                 frmDel.CheckBoxText = @"Удалить проект с диска";
                 frmDel.MessageText =

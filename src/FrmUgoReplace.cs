@@ -327,7 +327,7 @@ namespace TelroVex
 									if (xmlnode3 != null)
 									{
 										string id_new = XmlUtils.GetAttributValue(xmlnode3, "id_new", "");
-										CustomProperty prop = propertyGrid1.Item.GetPropertyByID("id_new");
+										PropertyGridExEspace.CustomProperty prop = propertyGrid1.Item.GetPropertyByID("id_new");
 										if (prop == null)
 										{
 											// The choice list starts with an empty entry, so "no
@@ -524,7 +524,7 @@ namespace TelroVex
 										{
 											string id_new = XmlUtils.GetAttributValue(xmlnode3, "id_new", "");
 
-											CustomProperty prop = propertyGrid1.Item.GetPropertyByID("id_new");
+											PropertyGridExEspace.CustomProperty prop = propertyGrid1.Item.GetPropertyByID("id_new");
 											if (prop == null)
 											{
 												List<CItemWithValue> Source = new List<CItemWithValue>();
@@ -711,7 +711,7 @@ namespace TelroVex
 		/// </summary>
 		object CustomEventItem_OnClick(object sender, EventArgs e)
 		{
-			CustomProperty prop = propertyGrid1.Item.GetPropertyByID("handle");
+			PropertyGridExEspace.CustomProperty prop = propertyGrid1.Item.GetPropertyByID("handle");
 			if (prop != null)
 			{
 				InsertBLocks Frm = new InsertBLocks("UGO_Replace", prop.Value.ToString());
@@ -734,7 +734,7 @@ namespace TelroVex
 			{
 				if (Frm.new_equipment_id != "")
 				{
-					CustomProperty prop = propertyGrid1.Item.GetPropertyByID("id_new");
+					PropertyGridExEspace.CustomProperty prop = propertyGrid1.Item.GetPropertyByID("id_new");
 					if (prop != null)
 					{
 						CItemWithValue itemvalue = new CItemWithValue();
@@ -808,7 +808,7 @@ namespace TelroVex
 					string id_new = XmlUtils.GetAttributValue(xmlnode, "id_new", "");
 					bool IsFake = false;
 					bool IsChangedImage = false;
-					CustomProperty prop = propertyGrid1.Item.GetPropertyByID("fake");
+					PropertyGridExEspace.CustomProperty prop = propertyGrid1.Item.GetPropertyByID("fake");
 					if (prop != null)
 					{
 						// prop.Value is typed object, so == compares references, not text. The
@@ -888,7 +888,7 @@ namespace TelroVex
 						XmlNode xmlnode = xmldoc.DocumentElement;
 						for (int i = 0; i < propertyGrid1.Item.Count; i++)
 						{
-							CustomProperty prop = propertyGrid1.Item[i];
+							PropertyGridExEspace.CustomProperty prop = propertyGrid1.Item[i];
 							if ((prop.IsReadOnly == false) && (prop.Visible == true) && (prop.ID == PropertyID))
 							{
 								Data.IsChanged = true;
@@ -1556,7 +1556,7 @@ namespace TelroVex
 										{
 											IsOldIsFake = true;
 										}
-										CustomProperty prop = propertyGrid1.Item.GetPropertyByID("fake");
+										PropertyGridExEspace.CustomProperty prop = propertyGrid1.Item.GetPropertyByID("fake");
 										if (prop != null)
 										{
 											if (prop.Value == "Да")

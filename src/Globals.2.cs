@@ -1,5 +1,5 @@
 using Autodesk.AutoCAD.ApplicationServices;
-using PdfSharp.Pdf.Content.Objects;
+using PdfSharpCore.Pdf.Content.Objects;
 using System;
 using System.Collections.Generic;
 using System.Windows.Media;

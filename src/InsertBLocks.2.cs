@@ -10,12 +10,6 @@ namespace TelroVex
 {
     public partial class InsertBLocks : Form
     {
-        public string Form_type;
-        private System.Windows.Forms.DataGridView ListDevices;
-        private System.Windows.Forms.DataGridViewTextBoxColumn name;
-
-        private System.Windows.Forms.TextBox edtFind;
-
         /// <summary>
         /// Builds an XPath string literal from any text. XPath 1.0 has no escape inside literals,
         /// so text with only apostrophes is wrapped in double quotes. Text with both quote kinds is

@@ -23,8 +23,6 @@ namespace TelroVex
 {
     public partial class InsertBLocks : Form
     {
-        public bool new_equipment_fake;
-        public XmlNode LastUgoData;
         /// <summary>
         /// Assigning a name to DIMBLK makes AutoCAD load that arrowhead block into the drawing's
         /// block table, so the lookup below can find it even if the drawing never used it.

@@ -11,7 +11,7 @@ using System.Windows.Forms;
 using Autodesk.AutoCAD.ApplicationServices;
 using System.Linq;
 using System.IO;
-using MigraDoc.DocumentObjectModel.Tables;
+using MigraDocCore.DocumentObjectModel.Tables;
 using System.Xml;
 using System.Text.RegularExpressions;
 

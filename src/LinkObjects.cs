@@ -19,7 +19,7 @@ namespace TelroVex
     /// Cable-routing entry point. It detects which kind of object lies at the picked point and
     /// offers or continues the matching communication lines.
     /// </summary>
-    internal static class LinkObjects
+    internal static partial class LinkObjects
     {
         #region Соединение кабелей с прибором
 
@@ -191,7 +191,7 @@ namespace TelroVex
                                                             // method and tr1 is disposed in the outer finally.
                                                             tr1.Commit();
                                                             gg = true;
-                                                            CreateCabel form1 = new CreateCabel();
+                                                            FrmLineCreate form1 = new FrmLineCreate();
                                                             form1.doc = doc;
                                                             form1.StartPoint = ((BlockReference)UnitGraph).Position;
                                                             // The dialog receives the symbol XML and the symbol

@@ -7,7 +7,7 @@ namespace TelroVex
     {
         private int startValue;
         private int endValue;
-        private ProgressBar progressBar;
+        protected ProgressBar progressBar;
 
         public ProgressForm(int startValue, int endValue, string text)
         {

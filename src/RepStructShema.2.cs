@@ -5,11 +5,11 @@ using System.IO;
 using System.IO.Compression;
 using System.Xml;
 
-using MigraDoc.DocumentObjectModel;
-using MigraDoc.Rendering;
-using MigraDoc.DocumentObjectModel.Shapes;
-using MigraDoc.DocumentObjectModel.Shapes.Charts;
-using Section = MigraDoc.DocumentObjectModel.Section;
+using MigraDocCore.DocumentObjectModel;
+using MigraDocCore.Rendering;
+using MigraDocCore.DocumentObjectModel.Shapes;
+using MigraDocCore.DocumentObjectModel.Shapes.Charts;
+using Section = MigraDocCore.DocumentObjectModel.Section;
 using DocumentFormat.OpenXml;
 using Autodesk.AutoCAD;
 using Autodesk.AutoCAD.ApplicationServices;

@@ -450,7 +450,7 @@ namespace TelroVex
                         if (LineNode.Nodes.Count == 1)
                         {
                             NodeUGO1 = LineNode.Nodes[0];
-                            DrawNeighbor(NodeUGO1, tree_section, doc, tr, Section, Scale, TextStyleID, IsFull, Coeff, UGOPositions, ref SegmentPositions, ref LinePositions, ref Lines);
+                            DrawNeighbor(Draw, NodeUGO1, tree_section, doc, tr, Section, Scale, TextStyleID, IsFull, Coeff, UGOPositions, ref SegmentPositions, ref LinePositions, ref Lines);
                         }
                         else //Если больше одного УГО
                         {
@@ -469,7 +469,7 @@ namespace TelroVex
                                 // close-segment passes below.
                                 if (NodeUGO1 == LineNode.Nodes[0])
                                 {
-                                    DrawNeighbor(NodeUGO1, tree_section, doc, tr, Section, Scale, TextStyleID, IsFull, Coeff, UGOPositions, ref SegmentPositions, ref LinePositions, ref Lines);
+                                    DrawNeighbor(Draw, NodeUGO1, tree_section, doc, tr, Section, Scale, TextStyleID, IsFull, Coeff, UGOPositions, ref SegmentPositions, ref LinePositions, ref Lines);
                                 }
 
                                 UGO_Handle_1 = "";

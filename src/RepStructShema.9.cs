@@ -433,14 +433,14 @@ namespace TelroVex
             {
                 if (TreeNode_UGO_1 == null)
                 {
-                    AddUGO_to_Tree(Tree);
+                    AddUGO_to_Tree(Tree, UGO_1, Section, LineName);
                 }
             }
             if (UGO_2.LineName == LineName || UGO_2.IsFirst)
             {
                 if (TreeNode_UGO_2 == null)
                 {
-                    AddUGO_to_Tree(Tree);
+                    AddUGO_to_Tree(Tree, UGO_2, Section, LineName);
                 }
             }
             // When no parent was found, every other line touching either device is passed to

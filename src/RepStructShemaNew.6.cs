@@ -11,16 +11,8 @@ using Autodesk.AutoCAD.Geometry;
 
 namespace TelroVex
 {
-   public class RepStructShemaNew
+   public partial class RepStructShemaNew
    {
-      public static double scale;
-      public static ObjectId TextStyleID;
-      public static List<ObjectId> objectIdsBlocks = new List<ObjectId>();
-      public static List<ObjectId> objectIdsPlylines = new List<ObjectId>();
-      public static double LayoutY;
-      public static Point3d insertionPoint;
-      public static List<Point2d> list_Point2d = new List<Point2d>();
-      public static ObjectIdCollection idsPolylines = new ObjectIdCollection();
       public static bool myInsertBlock(Database db, Transaction tr, string blockName, Point3d insertionPoint, string PSTN, double Scale)
       {
          BlockTable blockTable = tr.GetObject(db.BlockTableId, OpenMode.ForRead) as BlockTable;

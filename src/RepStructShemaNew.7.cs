@@ -11,7 +11,7 @@ using System.Runtime.InteropServices;
 using System.Drawing;
 using System.Windows.Media.Media3D;
 using System.Security.Cryptography;
-using static TelroVex.Rep_StructureSchema;
+using static TelroVex.RepStructShema;
 using System.Windows.Media;
 using System.ComponentModel;
 

@@ -1,15 +1,15 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using MigraDoc.DocumentObjectModel.Shapes;
+using MigraDocCore.DocumentObjectModel.Shapes;
 using System.Drawing;
-using MigraDoc.DocumentObjectModel.Tables;
+using MigraDocCore.DocumentObjectModel.Tables;
 using System.Windows.Forms;
-using MigraDoc.Rendering;
-using MigraDoc.DocumentObjectModel;
+using MigraDocCore.Rendering;
+using MigraDocCore.DocumentObjectModel;
 using System.IO;
-using Cell = MigraDoc.DocumentObjectModel.Tables.Cell;
-using Orientation = MigraDoc.DocumentObjectModel.Orientation;
+using Cell = MigraDocCore.DocumentObjectModel.Tables.Cell;
+using Orientation = MigraDocCore.DocumentObjectModel.Orientation;
 
 namespace TelroVex
 {
@@ -323,7 +323,7 @@ namespace TelroVex
 
             // Passing true selects Unicode text encoding in the PDF, which lets the Cyrillic
             // captions and data display correctly.
-            PdfDocumentRenderer renderer = new MigraDoc.Rendering.PdfDocumentRenderer(true);
+            PdfDocumentRenderer renderer = new MigraDocCore.Rendering.PdfDocumentRenderer(true);
             renderer.Document = document;
             renderer.RenderDocument();
             // Rendering must finish before saving, because PdfDocument is only populated by
@@ -820,7 +820,7 @@ namespace TelroVex
                 foreach (DocumentObject element in row.Cells)
                 {
                     Cell cell = (Cell)element;
-                    cell.VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
+                    cell.VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
                     cell.Format.Alignment = ParagraphAlignment.Center;
                 }
 
@@ -1130,7 +1130,10 @@ namespace TelroVex
         public static void AddImageToCell(Cell cell, string imagePath, string WidtInCm, bool keepRatio = true)
         {
             // The image is added after any paragraph the cell already holds.
-            MigraDoc.DocumentObjectModel.Shapes.Image image = cell.AddImage(imagePath);
+            // MigraDocCore takes a picture as an image source; PdfSharpCore reads the file with ImageSharp.
+            if (MigraDocCore.DocumentObjectModel.MigraDoc.DocumentObjectModel.Shapes.ImageSource.ImageSourceImpl == null)
+                MigraDocCore.DocumentObjectModel.MigraDoc.DocumentObjectModel.Shapes.ImageSource.ImageSourceImpl = new PdfSharpCore.Utils.ImageSharpImageSource<SixLabors.ImageSharp.PixelFormats.Rgba32>();
+            MigraDocCore.DocumentObjectModel.Shapes.Image image = cell.AddImage(MigraDocCore.DocumentObjectModel.MigraDoc.DocumentObjectModel.Shapes.ImageSource.FromFile(imagePath));
 
             image.Width = WidtInCm;
             image.LockAspectRatio = keepRatio;

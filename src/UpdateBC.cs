@@ -1,5 +1,5 @@
 using Autodesk.AutoCAD.ApplicationServices.Core;
-using PdfSharp.Pdf;
+using PdfSharpCore.Pdf;
 using System;
 using System.ComponentModel;
 using System.Net.Http;

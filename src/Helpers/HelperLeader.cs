@@ -1340,6 +1340,18 @@ namespace TelroVex.Helpers
         }
 
 
+        /// <summary>
+        /// Extents of the cables of the active drawing (see BuildCableExtents), read in the
+        /// transaction the caller has open on it.
+        /// </summary>
+        private static Dictionary<string, CABELDATA> cableExtents
+        {
+            get
+            {
+                Database db = Autodesk.AutoCAD.ApplicationServices.Application.DocumentManager.MdiActiveDocument.Database;
+                return BuildCableExtents(db.TransactionManager.TopTransaction, db);
+            }
+        }
     }
 
 }

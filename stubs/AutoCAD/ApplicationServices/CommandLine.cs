@@ -1,0 +1,164 @@
+// Stand-in for the AutoCAD .NET API (Autodesk.AutoCAD.ApplicationServices), written for this project.
+// CommandLine is the stand-in's own part (the real API has no such class): the one queue of typed
+// lines that the host fills from standard input and a test fills with its own lines, and the
+// output that Editor.WriteMessage writes to.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Threading;
+
+namespace Autodesk.AutoCAD.ApplicationServices
+{
+    /// <summary>
+    /// The command line: typed lines wait here until a command name or a prompt takes them.
+    /// A prompt with no line left answers Cancel, unless the host keeps the input open, when it
+    /// waits for the next line and keeps the WinForms messages flowing meanwhile.
+    /// </summary>
+    public static class CommandLine
+    {
+        private static readonly LinkedList<string> lines = new LinkedList<string>();
+        private static TextWriter output = Console.Out;
+        private static volatile bool inputOpen;
+
+        /// <summary>Where the editor's messages and prompts go (standard output by default).</summary>
+        public static TextWriter Output
+        {
+            get { return output; }
+            set { output = value ?? TextWriter.Null; }
+        }
+
+        /// <summary>
+        /// True while more lines can come (the host's standard input is open): a prompt then waits
+        /// for a line instead of answering Cancel.
+        /// </summary>
+        public static bool InputOpen
+        {
+            get { return inputOpen; }
+            set { inputOpen = value; }
+        }
+
+        /// <summary>True while a prompt is waiting for a line.</summary>
+        public static bool PromptWaiting { get; private set; }
+
+        /// <summary>Puts a line at the end of the queue.</summary>
+        public static void Add(string line)
+        {
+            lock (lines) lines.AddLast(line ?? "");
+        }
+
+        public static void AddRange(IEnumerable<string> newLines)
+        {
+            foreach (string line in newLines) Add(line);
+        }
+
+        public static int Count
+        {
+            get { lock (lines) return lines.Count; }
+        }
+
+        public static void Clear()
+        {
+            lock (lines) lines.Clear();
+        }
+
+        /// <summary>Takes the next line if there is one (the host takes command names this way).</summary>
+        public static bool TryTake(out string line)
+        {
+            lock (lines)
+            {
+                if (lines.Count == 0) { line = null; return false; }
+                line = lines.First.Value;
+                lines.RemoveFirst();
+                return true;
+            }
+        }
+
+        /// <summary>
+        /// The answer to a prompt: the next line, or null when there is none and none can come
+        /// (the prompt then answers Cancel).
+        /// </summary>
+        internal static string ReadAnswer()
+        {
+            string line;
+            if (TryTake(out line)) return line;
+            if (!inputOpen) return null;
+            PromptWaiting = true;
+            try
+            {
+                while (true)
+                {
+                    if (TryTake(out line)) return line;
+                    if (!inputOpen) return null;
+                    System.Windows.Forms.Application.DoEvents();
+                    Thread.Sleep(15);
+                }
+            }
+            finally
+            {
+                PromptWaiting = false;
+            }
+        }
+
+        /// <summary>
+        /// The host's commands: gives the body of the command with this global name (upper case,
+        /// without "_" or "."), or null for a name the host does not know.
+        /// </summary>
+        public static Func<string, Action> CommandResolver { get; set; }
+
+        /// <summary>
+        /// Runs a command in a document as the host does: CommandInProgress names it while it
+        /// runs, then the document raises CommandEnded, or CommandCancelled if the command threw.
+        /// </summary>
+        public static void Run(Document document, string globalName, Action body)
+        {
+            string name = globalName.ToUpperInvariant();
+            string previous = document == null ? null : document.CommandInProgress;
+            if (document != null) document.CommandInProgress = name;
+            bool failed = true;
+            try
+            {
+                body();
+                failed = false;
+            }
+            finally
+            {
+                if (document != null)
+                {
+                    document.CommandInProgress = previous ?? "";
+                    document.RaiseCommandEnded(name, failed);
+                }
+            }
+        }
+
+        /// <summary>Runs a host command from code, its answers first in the queue; false when it is unknown.</summary>
+        internal static bool RunCommand(string name, IList<string> answers)
+        {
+            Func<string, Action> resolver = CommandResolver;
+            Action body = resolver == null ? null : resolver(name);
+            if (body == null) return false;
+            AddFirst(answers);
+            Run(Core.Application.DocumentManager.MdiActiveDocument, name, body);
+            return true;
+        }
+
+        /// <summary>Puts lines at the front of the queue, before the lines already waiting.</summary>
+        public static void AddFirst(IList<string> firstLines)
+        {
+            lock (lines)
+            {
+                for (int i = firstLines.Count - 1; i >= 0; i--) lines.AddFirst(firstLines[i] ?? "");
+            }
+        }
+
+        /// <summary>Writes text to the output as it is (the editor adds no line breaks of its own).</summary>
+        internal static void Write(string text)
+        {
+            TextWriter w = output;
+            lock (w)
+            {
+                w.Write(text);
+                w.Flush();
+            }
+        }
+    }
+}

@@ -1,0 +1,232 @@
+// Stand-in for the AutoCAD .NET API (Autodesk.AutoCAD.DatabaseServices), written for this project.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+using Autodesk.AutoCAD.Geometry;
+using Autodesk.AutoCAD.Runtime;
+
+namespace Autodesk.AutoCAD.DatabaseServices
+{
+    public sealed class BlockTable : SymbolTable
+    {
+        public BlockTable() { }
+    }
+
+    /// <summary>A block definition, model space or paper space: an ordered list of entity ids.</summary>
+    public class BlockTableRecord : SymbolTableRecord, IEnumerable
+    {
+        public const string ModelSpace = "*Model_Space";
+        public const string PaperSpace = "*Paper_Space";
+
+        private List<ObjectId> entities = new List<ObjectId>();
+        private Point3d origin = Point3d.Origin;
+        private string comments = "";
+        private string pathName = "";
+        private bool isFromExternalReference;
+        private bool isFromOverlayReference;
+        private bool isUnloaded;
+        private bool isDynamicBlock;
+        private bool explodable = true;
+        private UnitsValue units = UnitsValue.Undefined;
+        private ObjectId layoutId;
+        private ObjectId drawOrderTableId;
+        private byte[] previewIcon;
+        [NonSerialized] private bool includingErased;
+
+        public BlockTableRecord() { }
+
+        public Point3d Origin { get { return origin; } set { origin = value; } }
+
+        public string Comments { get { return comments; } set { comments = value ?? ""; } }
+
+        public UnitsValue Units { get { return units; } set { units = value; } }
+
+        public bool Explodable { get { return explodable; } set { explodable = value; } }
+
+        public ObjectId LayoutId { get { return layoutId; } set { layoutId = value; } }
+
+        /// <summary>The draw order of this block's entities (made on first use).</summary>
+        public ObjectId DrawOrderTableId
+        {
+            get
+            {
+                DBObject d = drawOrderTableId.Target;
+                if (d != null && !d.IsErased) return drawOrderTableId;
+                if (Database == null) return ObjectId.Null;
+                drawOrderTableId = Database.AddObject(new DrawOrderTable(), ObjectId);
+                drawOrderTableId.Target.openMode = OpenMode.ForRead;
+                return drawOrderTableId;
+            }
+        }
+
+        /// <summary>The block's preview image, kept as PNG bytes so that it is saved with the drawing.</summary>
+        public System.Drawing.Bitmap PreviewIcon
+        {
+            get
+            {
+                if (previewIcon == null || previewIcon.Length == 0) return null;
+                using (System.IO.MemoryStream ms = new System.IO.MemoryStream(previewIcon))
+                using (System.Drawing.Bitmap b = new System.Drawing.Bitmap(ms))
+                    return new System.Drawing.Bitmap(b);
+            }
+            set
+            {
+                if (value == null) { previewIcon = null; return; }
+                using (System.IO.MemoryStream ms = new System.IO.MemoryStream())
+                {
+                    value.Save(ms, System.Drawing.Imaging.ImageFormat.Png);
+                    previewIcon = ms.ToArray();
+                }
+            }
+        }
+
+        public bool IsLayout
+        {
+            get
+            {
+                return !layoutId.IsNull
+                    || string.Equals(Name, ModelSpace, StringComparison.OrdinalIgnoreCase)
+                    || Name.StartsWith(PaperSpace, StringComparison.OrdinalIgnoreCase);
+            }
+        }
+
+        /// <summary>Anonymous blocks have names starting with '*' ("*U12", "*D3"), layouts aside.</summary>
+        public bool IsAnonymous
+        {
+            get { return Name.StartsWith("*") && !IsLayout; }
+        }
+
+        public string PathName { get { return pathName; } set { pathName = value ?? ""; } }
+
+        public bool IsFromExternalReference { get { return isFromExternalReference; } }
+        public bool IsFromOverlayReference { get { return isFromOverlayReference; } }
+        public bool IsUnloaded { get { return isUnloaded; } internal set { isUnloaded = value; } }
+        internal void SetXref(string path, bool overlay)
+        {
+            pathName = path ?? "";
+            isFromExternalReference = true;
+            isFromOverlayReference = overlay;
+        }
+
+        public bool IsDynamicBlock { get { return isDynamicBlock; } }
+
+        public bool HasAttributeDefinitions
+        {
+            get
+            {
+                foreach (ObjectId id in entities)
+                {
+                    DBObject o = id.Target;
+                    if (o != null && !o.IsErased && o.GetType().Name == "AttributeDefinition") return true;
+                }
+                return false;
+            }
+        }
+
+        /// <summary>Adds an entity at the end of this block (and so to the database).</summary>
+        public ObjectId AppendEntity(Entity entity)
+        {
+            if (entity == null) throw new ArgumentNullException("entity");
+            if (Database == null) throw new Runtime.Exception(ErrorStatus.NoDatabase);
+            if (entity.Database != null && entity.Database != Database)
+                throw new Runtime.Exception(ErrorStatus.WrongObjectType, "The entity belongs to another database.");
+            ObjectId id = Database.AddObject(entity, ObjectId);
+            if (!entities.Contains(id)) entities.Add(id);
+            return id;
+        }
+
+        internal void AppendEntityId(ObjectId id)
+        {
+            if (!entities.Contains(id)) entities.Add(id);
+        }
+
+        internal List<ObjectId> EntityIds { get { return entities; } set { entities = value; } }
+
+        /// <summary>The block references (in any space or block) that insert this block.</summary>
+        public ObjectIdCollection GetBlockReferenceIds(bool directOnly, bool forceValidity)
+        {
+            ObjectIdCollection result = new ObjectIdCollection();
+            if (Database == null) return result;
+            ObjectId me = ObjectId;
+            foreach (DBObject o in Database.AllObjects)
+            {
+                if (o.IsErased) continue;
+                ObjectId target;
+                if (BlockReferenceTarget(o, out target) && target == me) result.Add(o.ObjectId);
+            }
+            return result;
+        }
+
+        private static readonly Dictionary<Type, PropertyInfo> blockProperty = new Dictionary<Type, PropertyInfo>();
+
+        /// <summary>The block a block reference (or one of its subclasses) inserts.</summary>
+        internal static bool BlockReferenceTarget(DBObject o, out ObjectId target)
+        {
+            target = ObjectId.Null;
+            Type t = o.GetType();
+            PropertyInfo p;
+            lock (blockProperty)
+            {
+                if (!blockProperty.TryGetValue(t, out p))
+                {
+                    p = null;
+                    for (Type b = t; b != null && b != typeof(DBObject); b = b.BaseType)
+                        if (b.Name == "BlockReference") { p = t.GetProperty("BlockTableRecord", typeof(ObjectId)); break; }
+                    blockProperty[t] = p;
+                }
+            }
+            if (p == null) return false;
+            target = (ObjectId)p.GetValue(o, null);
+            return true;
+        }
+
+        public BlockTableRecord IncludingErased
+        {
+            get { includingErased = true; return this; }
+        }
+
+        IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }
+
+        public BlockTableRecordEnumerator GetEnumerator()
+        {
+            bool all = includingErased;
+            includingErased = false;
+            List<ObjectId> list = new List<ObjectId>(entities.Count);
+            foreach (ObjectId id in entities)
+            {
+                DBObject o = id.Target;
+                if (o != null && (all || !o.IsErased)) list.Add(id);
+            }
+            return new BlockTableRecordEnumerator(list);
+        }
+
+        internal override IEnumerable<ObjectId> OwnedIds()
+        {
+            foreach (ObjectId id in base.OwnedIds()) yield return id;
+            foreach (ObjectId id in entities) yield return id;
+            if (!drawOrderTableId.IsNull) yield return drawOrderTableId;
+        }
+
+        internal override void RemoveOwned(ObjectId id)
+        {
+            base.RemoveOwned(id);
+            entities.Remove(id);
+            if (drawOrderTableId == id) drawOrderTableId = ObjectId.Null;
+        }
+    }
+
+    public sealed class BlockTableRecordEnumerator : IEnumerator<ObjectId>
+    {
+        private readonly List<ObjectId> ids;
+        private int index = -1;
+
+        internal BlockTableRecordEnumerator(List<ObjectId> ids) { this.ids = ids; }
+
+        public ObjectId Current { get { return ids[index]; } }
+        object IEnumerator.Current { get { return Current; } }
+        public bool MoveNext() { return ++index < ids.Count; }
+        public void Reset() { index = -1; }
+        public void Dispose() { }
+    }
+}
