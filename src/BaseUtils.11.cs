@@ -43,6 +43,7 @@ using Style = MigraDocCore.DocumentObjectModel.Style;
 using A = DocumentFormat.OpenXml.Drawing;
 using System.Net.Http;
 using Microsoft.VisualBasic;
+using OpenMode = Autodesk.AutoCAD.DatabaseServices.OpenMode;
 using System.Media;
 using MsgBox = Autodesk.AutoCAD.ApplicationServices.Core.Application;
 

@@ -31,7 +31,7 @@ namespace TelroVex
         /// Метод обновляет все xml-данные объектов списков впередаваемых параметров
         /// </summary>
         public static void UpdateDwg(Transaction tr, List<CabelRecord> Segments, List<UgoRecord> UgoList,
-            List<UnitRecord> UnitList, List<RiserRecord> RiserList, List<BreakRecord> BreakList)
+            List<UnitRecord> UnitList = null, List<RiserRecord> RiserList = null, List<BreakRecord> BreakList = null)
         {
             // The active document is captured once. Its editor receives every error message, and
             // its name is used to tell the active drawing apart from the others.

@@ -376,7 +376,7 @@ namespace TelroVex
 
 
         // Функция получает отрезки около определенной точки
-        public static List<CabelRecord> GetNearSegments(string DwgID, List<CabelRecord> Segments, Point3d StartPoint, List<StructPoints> OtherPoints, string LineType)
+        public static List<CabelRecord> GetNearSegments(string DwgID, List<CabelRecord> Segments, Point3d StartPoint, List<StructPoints> OtherPoints, string LineType = "")
         {
             List<CabelRecord> NewSegments = new List<CabelRecord>();
             Point3d? other_start_point;

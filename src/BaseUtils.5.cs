@@ -16,7 +16,6 @@ using Autodesk.AutoCAD.ApplicationServices;
 using System.Xml;
 using Application = Autodesk.AutoCAD.ApplicationServices.Application;
 using System.IO;
-using MsgBox = Autodesk.AutoCAD.Windows.MessageBox;
 using WinCF = System.Windows.Forms.Cursor;
 using WinCurs = System.Windows.Forms.Cursors;
 using TelroVex.Helpers;

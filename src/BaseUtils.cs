@@ -14,6 +14,7 @@ using System.Xml;
 using Color = System.Drawing.Color;
 using TelroVex.Панели;
 using Application = Autodesk.AutoCAD.ApplicationServices.Application;
+using Core = Autodesk.AutoCAD.ApplicationServices.Core;
 
 namespace TelroVex
 {

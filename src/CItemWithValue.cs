@@ -23,7 +23,7 @@ namespace TelroVex
     /// </summary>
     /// <param name="pText">текст</param>
     /// <param name="pValue">значение</param>
-    public CItemWithValue(string pText, string pValue, string pID)
+    public CItemWithValue(string pText, string pValue, string pID = "")
     {
       text = pText;
       val = pValue;

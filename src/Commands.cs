@@ -21,6 +21,7 @@ using Application = Autodesk.AutoCAD.ApplicationServices.Application;
 using Autodesk.AutoCAD.Geometry;
 using System.Windows.Controls;
 using Microsoft.VisualBasic;
+using OpenMode = Autodesk.AutoCAD.DatabaseServices.OpenMode;
 using Microsoft.VisualBasic.FileIO;
 using System.Windows.Media.Imaging;
 using Autodesk.AutoCAD.Windows;

@@ -99,7 +99,7 @@ namespace TelroVex
         public bool Visible;
         public TypeConverter Converter;
 
-        public CustomProperty(string sID, string sCategory, string sName, string sDescription, object value, Type type, bool bReadOnly, bool bVisible, TypeConverter converter)
+        public CustomProperty(string sID, string sCategory, string sName, string sDescription, object value, Type type, bool bReadOnly, bool bVisible, TypeConverter converter = null)
         {
             ID = sID;
             Category = sCategory;

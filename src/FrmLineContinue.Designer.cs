@@ -13,7 +13,7 @@ namespace TelroVex
 {
     public partial class FrmLineContinue : Form
     {
-        public Document doc = Application.DocumentManager.MdiActiveDocument;
+        public Document doc = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
         public Point3d StartPoint;
         public string Segs_DwgID = "";
         public List<StructSelectedLine> LinesList = new List<StructSelectedLine>();

@@ -21,7 +21,7 @@ namespace TelroVex
             this.label2 = new System.Windows.Forms.Label();
             this.edtProjectPath = new System.Windows.Forms.TextBox();
             this.toolStrip1 = new System.Windows.Forms.ToolStrip();
-            this.tbNewDwgName = new System.Windows.Forms.ToolStripTextBox();
+            this.tbNewDwgName = new System.Windows.Forms.TextBox();
             this.btnNewDwg = new System.Windows.Forms.ToolStripButton();
             this.toolStripSeparator1 = new System.Windows.Forms.ToolStripSeparator();
             this.btnAddDwg = new System.Windows.Forms.ToolStripButton();
@@ -87,23 +87,23 @@ namespace TelroVex
             this.toolStrip1.Dock = System.Windows.Forms.DockStyle.None;
             this.toolStrip1.GripStyle = System.Windows.Forms.ToolStripGripStyle.Hidden;
             this.toolStrip1.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
-            this.tbNewDwgName,
             this.btnNewDwg,
             this.toolStripSeparator1,
             this.btnAddDwg,
             this.btnOpenDwg,
             this.btnRemoveDwg});
-            this.toolStrip1.Location = new System.Drawing.Point(12, 100);
+            this.toolStrip1.Location = new System.Drawing.Point(168, 100);
             this.toolStrip1.Name = "toolStrip1";
-            this.toolStrip1.Size = new System.Drawing.Size(576, 25);
+            this.toolStrip1.Size = new System.Drawing.Size(420, 25);
             this.toolStrip1.TabIndex = 4;
             this.toolStrip1.Text = "toolStrip1";
             // 
             // tbNewDwgName
             // 
+            this.tbNewDwgName.Location = new System.Drawing.Point(12, 102);
             this.tbNewDwgName.Name = "tbNewDwgName";
-            this.tbNewDwgName.Size = new System.Drawing.Size(150, 25);
-            this.tbNewDwgName.ToolTipText = "Имя нового чертежа";
+            this.tbNewDwgName.Size = new System.Drawing.Size(150, 20);
+            this.tbNewDwgName.TabIndex = 4;
             // 
             // btnNewDwg
             // 
@@ -261,6 +261,7 @@ namespace TelroVex
             this.Controls.Add(this.edtProjectName);
             this.Controls.Add(this.label2);
             this.Controls.Add(this.edtProjectPath);
+            this.Controls.Add(this.tbNewDwgName);
             this.Controls.Add(this.toolStrip1);
             this.Controls.Add(this.dgvDwg);
             this.Controls.Add(this.panel1);
@@ -285,7 +286,7 @@ namespace TelroVex
         private System.Windows.Forms.Label label2;
         private System.Windows.Forms.TextBox edtProjectPath;
         private System.Windows.Forms.ToolStrip toolStrip1;
-        private System.Windows.Forms.ToolStripTextBox tbNewDwgName;
+        private System.Windows.Forms.TextBox tbNewDwgName;
         private System.Windows.Forms.ToolStripButton btnNewDwg;
         private System.Windows.Forms.ToolStripSeparator toolStripSeparator1;
         private System.Windows.Forms.ToolStripButton btnAddDwg;

@@ -348,7 +348,7 @@ namespace TelroVex
         public string NAME;
 
         //Конструктор классаб или метод его описывающий
-        public StructLines(Autodesk.AutoCAD.DatabaseServices.Line OneLine, int PageNumber, string SectionHandle, string NAME)
+        public StructLines(Autodesk.AutoCAD.DatabaseServices.Line OneLine, int PageNumber, string SectionHandle, string NAME = "")
         {
             // Keeps its own copy of the line, flattened to Z = 0, so later changes to the line
             // passed in do not affect it.

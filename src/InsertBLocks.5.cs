@@ -541,7 +541,6 @@ namespace TelroVex
                     // restored later.
                     if (Globals.hash_code != "")
                     {
-                        Image my_img;
                         if (Globals._ImageListUgo.TryGetValue(tag + "-2", out my_img))
                         {
                             if (InfoTable.RowStyles[0].Height == 0)

@@ -15,6 +15,7 @@ using Autodesk.AutoCAD.Windows;
 
 using System.Xml;
 using System.Drawing;
+using Color = System.Drawing.Color;
 
 namespace TelroVex
 {

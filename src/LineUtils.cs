@@ -54,7 +54,7 @@ namespace TelroVex
             }
 
             // Max + 1 overflows to int.MinValue, so this value is negative.
-            Result = Max + 1;
+            Result = unchecked(Max + 1);
 
             return Result.ToString();
         }
@@ -145,7 +145,7 @@ namespace TelroVex
         /// Collects the trailing digits of the name, e.g. "KL12" gives "12"; a name that does not
         /// end in a digit yields DefaultNumber.
         /// </summary>
-        public static string GetLineNumberFromName(string lsName, string DefaultNumber)
+        public static string GetLineNumberFromName(string lsName, string DefaultNumber = "1")
 		{
             string Result = "";
 

@@ -18,7 +18,7 @@ namespace TelroVex
         /// chain. It collects every changed record in UgoDicList and writes them to the drawing in
         /// one transaction at the end. An unknown handle returns without changes.
         /// </summary>
-        public static void UgoRadioUpdateCascade(string MainUgoPath, string MainLines, string ugo_handle, string parent_handle, bool number_is_full = false)
+        public static void UgoRadioUpdateCascade(string MainUgoPath, string MainLines, string ugo_handle, string parent_handle = "", bool number_is_full = false)
         {
             var UgoDicList = new List<UgoRecord>();
             var ListRadioDevises = new List<UgoRecord>();

@@ -38,7 +38,7 @@ namespace TelroVex
             dbText.Position = point;
             if (align == "right")
             {
-                dbText.HorizontalMode = TextHorizontalMode.TextRight;
+                dbText.Justify = AttachmentPoint.BaseRight;
                 dbText.AlignmentPoint = point;
             }
             ms.AppendEntity(dbText);

@@ -68,7 +68,7 @@ namespace TelroVex
             selectColor.FormClosing += (s, args) =>
             {
                 if (selectColor.DialogResult == DialogResult.OK && rowIndex < dgvZKPS.Rows.Count)
-                    dgvZKPS[colColor.Index, rowIndex].Value = selectColor.SelectedColor.ToString();
+                    dgvZKPS[colColor.Index, rowIndex].Value = Convert.ToString(selectColor.SelectedColor);
             };
             Autodesk.AutoCAD.ApplicationServices.Application.ShowModalDialog(selectColor);
         }

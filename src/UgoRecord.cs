@@ -33,6 +33,8 @@ namespace TelroVex
         public string IsFixed;
 
         public string XmlContent;
+        // An empty record, filled in field by field.
+        public UgoRecord() { }
         public UgoRecord(string aDwgID, string aEquipmentID, string aHandle, string aParentHandle, string aParentLine, ObjectId aID,
                          string aPositType, string aPositName, string aAcronym, string aNumber, Point3d aPosition, string aIsFixed, string aSelfNumber, string aMaster_types,
                          string aAddress_count, string aPath, string aPorts, string aXmlContent, string aParentHandle2 = "-1")

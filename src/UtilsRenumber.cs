@@ -7,7 +7,7 @@ namespace TelroVex
 {
     class UtilsRenumber
     {
-        public static void RenumberUgoCascade(string DwgID, string MainHandle, Point3d MainPosition, string MainPath, string LineType, string LineName, ref List<UgoRecord> BusyNumbers, bool IsFull, string oldName = "")
+        public static void RenumberUgoCascade(string DwgID, string MainHandle, Point3d MainPosition, string MainPath, string LineType, string LineName, ref List<UgoRecord> BusyNumbers, bool IsFull = true, string oldName = "")
         {
             string is485 = "0";
             if (LineType == "interface_485")

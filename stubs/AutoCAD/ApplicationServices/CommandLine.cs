@@ -17,14 +17,15 @@ namespace Autodesk.AutoCAD.ApplicationServices
     public static class CommandLine
     {
         private static readonly LinkedList<string> lines = new LinkedList<string>();
-        private static TextWriter output = Console.Out;
+        private static readonly Queue<string> sent = new Queue<string>();
+        private static TextWriter output;
         private static volatile bool inputOpen;
 
-        /// <summary>Where the editor's messages and prompts go (standard output by default).</summary>
+        /// <summary>Where the editor's messages and prompts go (Console.Out unless set).</summary>
         public static TextWriter Output
         {
-            get { return output; }
-            set { output = value ?? TextWriter.Null; }
+            get { return output ?? Console.Out; }
+            set { output = value; }
         }
 
         /// <summary>
@@ -46,23 +47,30 @@ namespace Autodesk.AutoCAD.ApplicationServices
             lock (lines) lines.AddLast(line ?? "");
         }
 
-        public static void AddRange(IEnumerable<string> newLines)
-        {
-            foreach (string line in newLines) Add(line);
-        }
-
-        public static int Count
-        {
-            get { lock (lines) return lines.Count; }
-        }
-
+        /// <summary>Drops every waiting line (typed or sent).</summary>
         public static void Clear()
         {
-            lock (lines) lines.Clear();
+            lock (lines)
+            {
+                lines.Clear();
+                sent.Clear();
+            }
         }
 
-        /// <summary>Takes the next line if there is one (the host takes command names this way).</summary>
+        /// <summary>
+        /// Takes the next line between commands (the host takes command names this way): the
+        /// lines sent by code (SendStringToExecute) come before the typed ones.
+        /// </summary>
         public static bool TryTake(out string line)
+        {
+            lock (lines)
+            {
+                if (sent.Count > 0) { line = sent.Dequeue(); return true; }
+                return TakeTyped(out line);
+            }
+        }
+
+        private static bool TakeTyped(out string line)
         {
             lock (lines)
             {
@@ -74,20 +82,33 @@ namespace Autodesk.AutoCAD.ApplicationServices
         }
 
         /// <summary>
+        /// A line sent by code: while a prompt waits (the code runs from a dialog or an event) the
+        /// prompt takes it next; otherwise it runs when the current command has ended.
+        /// </summary>
+        internal static void Send(string line)
+        {
+            lock (lines)
+            {
+                if (PromptWaiting) lines.AddFirst(line);
+                else sent.Enqueue(line);
+            }
+        }
+
+        /// <summary>
         /// The answer to a prompt: the next line, or null when there is none and none can come
         /// (the prompt then answers Cancel).
         /// </summary>
         internal static string ReadAnswer()
         {
             string line;
-            if (TryTake(out line)) return line;
+            if (TakeTyped(out line)) return line;
             if (!inputOpen) return null;
             PromptWaiting = true;
             try
             {
                 while (true)
                 {
-                    if (TryTake(out line)) return line;
+                    if (TakeTyped(out line)) return line;
                     if (!inputOpen) return null;
                     System.Windows.Forms.Application.DoEvents();
                     Thread.Sleep(15);
@@ -153,7 +174,7 @@ namespace Autodesk.AutoCAD.ApplicationServices
         /// <summary>Writes text to the output as it is (the editor adds no line breaks of its own).</summary>
         internal static void Write(string text)
         {
-            TextWriter w = output;
+            TextWriter w = Output;
             lock (w)
             {
                 w.Write(text);

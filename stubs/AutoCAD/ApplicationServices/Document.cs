@@ -1,21 +1,11 @@
 // Stand-in for the AutoCAD .NET API (Autodesk.AutoCAD.ApplicationServices), written for this project.
 using System;
-using System.Collections;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.EditorInput;
 using Autodesk.AutoCAD.Interop;
 
 namespace Autodesk.AutoCAD.ApplicationServices
 {
-    public enum DocumentLockMode
-    {
-        NotLocked = 0,
-        AutoWrite = 1,
-        Read = 8,
-        Write = 4,
-        ExclusiveWrite = 16,
-    }
-
     public delegate void CommandEventHandler(object sender, CommandEventArgs e);
 
     public delegate void DocumentBeginCloseEventHandler(object sender, DocumentBeginCloseEventArgs e);
@@ -48,7 +38,6 @@ namespace Autodesk.AutoCAD.ApplicationServices
         private readonly Database database;
         private readonly Editor editor;
         private readonly bool readOnly;
-        private readonly Hashtable userData = new Hashtable();
         private AcadDocument acadDocument;
         private string name;
         private int lockCount;
@@ -126,12 +115,6 @@ namespace Autodesk.AutoCAD.ApplicationServices
         /// <summary>The global name of the command running in this drawing, or "" when none is.</summary>
         public string CommandInProgress { get; internal set; }
 
-        /// <summary>Objects the application keeps with the drawing.</summary>
-        public Hashtable UserData
-        {
-            get { return userData; }
-        }
-
         /// <summary>True while at least one DocumentLock of this drawing is not disposed.</summary>
         internal bool IsLocked
         {
@@ -144,15 +127,11 @@ namespace Autodesk.AutoCAD.ApplicationServices
             get { return modified; }
         }
 
+        /// <summary>Locks the drawing for writing until the lock is disposed.</summary>
         public DocumentLock LockDocument()
         {
-            return LockDocument(DocumentLockMode.Write, null, null, true);
-        }
-
-        public DocumentLock LockDocument(DocumentLockMode lockMode, string globalCommandName, string localCommandName, bool promptIfFails)
-        {
             lockCount++;
-            return new DocumentLock(this, lockMode);
+            return new DocumentLock(this);
         }
 
         internal void Unlock()
@@ -161,10 +140,11 @@ namespace Autodesk.AutoCAD.ApplicationServices
         }
 
         /// <summary>
-        /// Queues the text as typed input for the host, one input line per line break; Esc
-        /// (char 27) or Ctrl+C (char 3) becomes the line "esc". The host takes the first word of
-        /// a line as the command and the other words as its first answers, as a space ends an
-        /// input on the command line.
+        /// Queues the text as input for the host, one input line per line break; Esc (char 27)
+        /// or Ctrl+C (char 3) becomes the line "esc". It runs when the current command has ended
+        /// (at once if a prompt is waiting). The host takes the first word of a line as the
+        /// command and the other words as its first answers, as a space ends an input on the
+        /// command line.
         /// </summary>
         public void SendStringToExecute(string command, bool activate, bool wrapUpInactiveDoc, bool echoCommand)
         {
@@ -176,14 +156,14 @@ namespace Autodesk.AutoCAD.ApplicationServices
                 if (c == (char)27 || c == (char)3 || c == '\n' || c == '\r')
                 {
                     string line = current.ToString().Trim();
-                    if (line.Length > 0) CommandLine.Add(line);
+                    if (line.Length > 0) CommandLine.Send(line);
                     current.Length = 0;
-                    if (c == (char)27 || c == (char)3) CommandLine.Add("esc");
+                    if (c == (char)27 || c == (char)3) CommandLine.Send("esc");
                 }
                 else current.Append(c);
             }
             string last = current.ToString().Trim();
-            if (last.Length > 0) CommandLine.Add(last);
+            if (last.Length > 0) CommandLine.Send(last);
         }
 
         internal AcadDocument AcadDocument
@@ -214,13 +194,10 @@ namespace Autodesk.AutoCAD.ApplicationServices
     {
         private Document document;
 
-        internal DocumentLock(Document document, DocumentLockMode mode)
+        internal DocumentLock(Document document)
         {
             this.document = document;
-            Mode = mode;
         }
-
-        public DocumentLockMode Mode { get; private set; }
 
         protected override void Dispose(bool disposing)
         {

@@ -106,7 +106,8 @@ namespace Autodesk.AutoCAD.ApplicationServices
             if (!File.Exists(fileName)) throw new Runtime.Exception(Runtime.ErrorStatus.FileNotFound, "File not found: " + fileName);
             Database db = new Database(false, true);
             db.ReadDwgFile(fileName, FileShare.ReadWrite, true, password ?? "");
-            Document doc = new Document(this, db, fileName, forReadOnly);
+            bool readOnly = forReadOnly || (File.GetAttributes(fileName) & FileAttributes.ReadOnly) != 0;
+            Document doc = new Document(this, db, fileName, readOnly);
             AddDocument(doc);
             return doc;
         }

@@ -21,11 +21,6 @@ namespace Autodesk.AutoCAD.Customization
             cuiFileName = fileName;
         }
 
-        public string CUIFileName
-        {
-            get { return cuiFileName; }
-        }
-
         /// <summary>The partial menu files of this (main) menu.</summary>
         public List<string> PartialCuiFiles
         {
@@ -59,21 +54,19 @@ namespace Autodesk.AutoCAD.Customization
         /// <summary>Marks the workspace changes as complete.</summary>
         public void UpdateWorkspaceComplete()
         {
-            WorkspaceComplete = true;
+            workspaceComplete = true;
         }
 
         /// <summary>Sets which workspace is current and whether it is the default one.</summary>
         public void UpdateWorkspaceConfig(string workspaceName, bool current, bool isDefault)
         {
-            if (current) CurrentWorkspace = workspaceName;
-            if (isDefault) DefaultWorkspace = workspaceName;
+            if (current) currentWorkspace = workspaceName;
+            if (isDefault) defaultWorkspace = workspaceName;
         }
 
-        public bool WorkspaceComplete { get; private set; }
-
-        public string CurrentWorkspace { get; private set; }
-
-        public string DefaultWorkspace { get; private set; }
+        private bool workspaceComplete;
+        private string currentWorkspace;
+        private string defaultWorkspace;
 
         /// <summary>Keeps the changes (the stand-in writes no menu file).</summary>
         public bool Save()
@@ -98,24 +91,23 @@ namespace Autodesk.AutoCAD.Customization
         }
     }
 
-    /// <summary>A menu macro: its element id and the macro itself.</summary>
+    /// <summary>A menu macro, found by its element id.</summary>
     public class MenuMacro
     {
         internal MenuMacro(string elementId)
         {
-            ElementID = elementId;
+            this.elementId = elementId;
             macro = new Macro();
         }
 
-        public string ElementID { get; private set; }
+        private readonly string elementId;
 
         public Macro macro;
     }
 
-    /// <summary>The command a macro runs and its button images.</summary>
+    /// <summary>A macro's button images.</summary>
     public class Macro
     {
-        public string Command { get; set; }
         public string SmallImage { get; set; }
         public string LargeImage { get; set; }
     }

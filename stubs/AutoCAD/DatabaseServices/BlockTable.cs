@@ -2,7 +2,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Reflection;
 using Autodesk.AutoCAD.Geometry;
 using Autodesk.AutoCAD.Runtime;
 
@@ -24,25 +23,17 @@ namespace Autodesk.AutoCAD.DatabaseServices
         private string comments = "";
         private string pathName = "";
         private bool isFromExternalReference;
-        private bool isFromOverlayReference;
         private bool isUnloaded;
         private bool isDynamicBlock;
-        private bool explodable = true;
-        private UnitsValue units = UnitsValue.Undefined;
         private ObjectId layoutId;
         private ObjectId drawOrderTableId;
         private byte[] previewIcon;
-        [NonSerialized] private bool includingErased;
 
         public BlockTableRecord() { }
 
         public Point3d Origin { get { return origin; } set { origin = value; } }
 
         public string Comments { get { return comments; } set { comments = value ?? ""; } }
-
-        public UnitsValue Units { get { return units; } set { units = value; } }
-
-        public bool Explodable { get { return explodable; } set { explodable = value; } }
 
         public ObjectId LayoutId { get { return layoutId; } set { layoutId = value; } }
 
@@ -97,32 +88,13 @@ namespace Autodesk.AutoCAD.DatabaseServices
             get { return Name.StartsWith("*") && !IsLayout; }
         }
 
-        public string PathName { get { return pathName; } set { pathName = value ?? ""; } }
+        /// <summary>The file of an external reference.</summary>
+        internal string PathName { get { return pathName; } }
 
         public bool IsFromExternalReference { get { return isFromExternalReference; } }
-        public bool IsFromOverlayReference { get { return isFromOverlayReference; } }
         public bool IsUnloaded { get { return isUnloaded; } internal set { isUnloaded = value; } }
-        internal void SetXref(string path, bool overlay)
-        {
-            pathName = path ?? "";
-            isFromExternalReference = true;
-            isFromOverlayReference = overlay;
-        }
 
         public bool IsDynamicBlock { get { return isDynamicBlock; } }
-
-        public bool HasAttributeDefinitions
-        {
-            get
-            {
-                foreach (ObjectId id in entities)
-                {
-                    DBObject o = id.Target;
-                    if (o != null && !o.IsErased && o.GetType().Name == "AttributeDefinition") return true;
-                }
-                return false;
-            }
-        }
 
         /// <summary>Adds an entity at the end of this block (and so to the database).</summary>
         public ObjectId AppendEntity(Entity entity)
@@ -143,60 +115,15 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         internal List<ObjectId> EntityIds { get { return entities; } set { entities = value; } }
 
-        /// <summary>The block references (in any space or block) that insert this block.</summary>
-        public ObjectIdCollection GetBlockReferenceIds(bool directOnly, bool forceValidity)
-        {
-            ObjectIdCollection result = new ObjectIdCollection();
-            if (Database == null) return result;
-            ObjectId me = ObjectId;
-            foreach (DBObject o in Database.AllObjects)
-            {
-                if (o.IsErased) continue;
-                ObjectId target;
-                if (BlockReferenceTarget(o, out target) && target == me) result.Add(o.ObjectId);
-            }
-            return result;
-        }
-
-        private static readonly Dictionary<Type, PropertyInfo> blockProperty = new Dictionary<Type, PropertyInfo>();
-
-        /// <summary>The block a block reference (or one of its subclasses) inserts.</summary>
-        internal static bool BlockReferenceTarget(DBObject o, out ObjectId target)
-        {
-            target = ObjectId.Null;
-            Type t = o.GetType();
-            PropertyInfo p;
-            lock (blockProperty)
-            {
-                if (!blockProperty.TryGetValue(t, out p))
-                {
-                    p = null;
-                    for (Type b = t; b != null && b != typeof(DBObject); b = b.BaseType)
-                        if (b.Name == "BlockReference") { p = t.GetProperty("BlockTableRecord", typeof(ObjectId)); break; }
-                    blockProperty[t] = p;
-                }
-            }
-            if (p == null) return false;
-            target = (ObjectId)p.GetValue(o, null);
-            return true;
-        }
-
-        public BlockTableRecord IncludingErased
-        {
-            get { includingErased = true; return this; }
-        }
-
         IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }
 
         public BlockTableRecordEnumerator GetEnumerator()
         {
-            bool all = includingErased;
-            includingErased = false;
             List<ObjectId> list = new List<ObjectId>(entities.Count);
             foreach (ObjectId id in entities)
             {
                 DBObject o = id.Target;
-                if (o != null && (all || !o.IsErased)) list.Add(id);
+                if (o != null && !o.IsErased) list.Add(id);
             }
             return new BlockTableRecordEnumerator(list);
         }

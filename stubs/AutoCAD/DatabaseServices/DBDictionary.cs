@@ -33,15 +33,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
     public class DBDictionary : DBObject, IEnumerable<DBDictionaryEntry>, IEnumerable
     {
         private List<DictionaryItem> items = new List<DictionaryItem>();
-        private bool treatElementsAsHard;
 
         public DBDictionary() { }
-
-        public bool TreatElementsAsHard
-        {
-            get { return treatElementsAsHard; }
-            set { treatElementsAsHard = value; }
-        }
 
         private int IndexOf(string key)
         {
@@ -71,12 +64,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         {
             int i = IndexOf(searchKey);
             return i >= 0 && Live(items[i]);
-        }
-
-        public bool Contains(ObjectId id)
-        {
-            foreach (DictionaryItem item in items) if (item.Value == id && Live(item)) return true;
-            return false;
         }
 
         public ObjectId GetAt(string entryName)
@@ -115,7 +102,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         }
 
         /// <summary>The key of an entry, or null.</summary>
-        public string NameAt(ObjectId id)
+        internal string NameAt(ObjectId id)
         {
             foreach (DictionaryItem item in items) if (item.Value == id) return item.Key;
             return null;
@@ -131,13 +118,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             DBObject o = id.Target;
             if (o != null && o.OwnerId == ObjectId) o.OwnerId = ObjectId.Null;
             return id;
-        }
-
-        public void Remove(ObjectId objId)
-        {
-            string key = NameAt(objId);
-            if (key == null) throw new Runtime.Exception(ErrorStatus.KeyNotFound);
-            Remove(key);
         }
 
         public IEnumerator<DBDictionaryEntry> GetEnumerator()
@@ -166,7 +146,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
     public class Xrecord : DBObject
     {
         private List<TypedValue> data = new List<TypedValue>();
-        private bool xlateReferences;
 
         public Xrecord() { }
 
@@ -175,12 +154,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         {
             get { return new ResultBuffer(data.ToArray()); }
             set { data = value == null ? new List<TypedValue>() : new List<TypedValue>(value.AsArray()); }
-        }
-
-        public bool XlateReferences
-        {
-            get { return xlateReferences; }
-            set { xlateReferences = value; }
         }
     }
 

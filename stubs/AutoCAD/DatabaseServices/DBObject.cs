@@ -15,7 +15,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         [NonSerialized] internal Database database;
         [NonSerialized] internal long handle;
         [NonSerialized] internal OpenMode openMode = OpenMode.ForRead;
-        [NonSerialized] internal bool isNewObject = true;
 
         private ObjectId ownerId;
         private bool isErased;
@@ -40,22 +39,14 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public bool IsErased { get { return isErased; } }
 
-        /// <summary>True until the object has been saved to and read back from a file.</summary>
-        public bool IsNewObject { get { return isNewObject; } }
-
-        public bool IsPersistent { get { return database != null && handle != 0; } }
-
-        public bool IsWriteEnabled { get { return openMode == OpenMode.ForWrite || database == null; } }
-
-        public bool IsReadEnabled { get { return true; } }
+        internal bool IsPersistent { get { return database != null && handle != 0; } }
 
         internal void SetOpenMode(OpenMode mode)
         {
-            if (mode == OpenMode.ForWrite && openMode != OpenMode.ForWrite && database != null)
+            if (mode == OpenMode.ForWrite && database != null)
             {
                 Transaction tr = database.TransactionManager.TopTransaction;
                 if (tr != null) tr.NoteWrite(this);
-                else database.NoteModified(this);
             }
             openMode = mode == OpenMode.ForWrite ? OpenMode.ForWrite : openMode;
         }
@@ -84,19 +75,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             if (database != null) database.RaiseObjectErased(this, erasing);
         }
 
-        /// <summary>Closes an object opened without a transaction.</summary>
-        public void Close()
-        {
-            if (database != null && openMode == OpenMode.ForWrite && database.TransactionManager.TopTransaction == null)
-                database.RaiseObjectModified(this);
-            openMode = OpenMode.ForRead;
-        }
-
-        public void Cancel()
-        {
-            openMode = OpenMode.ForRead;
-        }
-
         // ---- extension dictionary ----
 
         public ObjectId ExtensionDictionary
@@ -114,19 +92,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
             if (!ExtensionDictionary.IsNull) return;
             if (database == null) throw new Runtime.Exception(ErrorStatus.NotInDatabase);
             DBDictionary dict = new DBDictionary();
-            dict.TreatElementsAsHard = true;
             database.AddObject(dict, ObjectId);
             extensionDictionary = dict.ObjectId;
-        }
-
-        public void ReleaseExtensionDictionary()
-        {
-            DBDictionary d = extensionDictionary.Target as DBDictionary;
-            if (d != null && d.Count == 0)
-            {
-                d.Erase();
-                extensionDictionary = ObjectId.Null;
-            }
         }
 
         // ---- extended data ----
@@ -203,7 +170,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             copy.ownerId = ObjectId.Null;
             copy.extensionDictionary = ObjectId.Null;
             copy.openMode = OpenMode.ForWrite;
-            copy.isNewObject = true;
             return copy;
         }
 
@@ -228,9 +194,11 @@ namespace Autodesk.AutoCAD.DatabaseServices
             if (extensionDictionary == id) extensionDictionary = ObjectId.Null;
         }
 
+        /// <summary>Disposing closes the object (it stays in its database); an object opened for write without a transaction reports its change.</summary>
         protected override void Dispose(bool disposing)
         {
-            // Disposing a database-resident object closes it; the object stays in its database.
+            if (database != null && openMode == OpenMode.ForWrite && database.TransactionManager.TopTransaction == null)
+                database.RaiseObjectModified(this);
             openMode = OpenMode.ForRead;
         }
     }

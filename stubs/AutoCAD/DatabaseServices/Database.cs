@@ -27,10 +27,9 @@ namespace Autodesk.AutoCAD.DatabaseServices
     {
         public ObjectId BlockTableId, LayerTableId, LinetypeTableId, TextStyleTableId, RegAppTableId,
             ViewTableId, DimStyleTableId, NamedObjectsDictionaryId;
-        public ObjectId Clayer, Celtype, Textstyle, Tablestyle, Dimstyle, CMLeaderStyle;
+        public ObjectId Clayer, Celtype, Textstyle, Tablestyle, Dimstyle;
         public double Plinewid;
         public double Textsize = 2.5;
-        public double Ltscale = 1.0;
         public bool TileMode = true;
         public Point3d Ucsorg = Point3d.Origin;
         public Vector3d Ucsxdir = Vector3d.XAxis;
@@ -47,14 +46,11 @@ namespace Autodesk.AutoCAD.DatabaseServices
     /// </summary>
     public partial class Database : RXObject
     {
-        public const string ModelSpaceName = "*Model_Space";
-
         private readonly Dictionary<long, DBObject> objects = new Dictionary<long, DBObject>();
         internal DatabaseHeader header = new DatabaseHeader();
         private readonly TransactionManager transactionManager;
         private string filename = "";
         private string originalFileName = "";
-        private readonly bool noDocument;
 
         public event ObjectEventHandler ObjectAppended;
         public event ObjectEventHandler ObjectModified;
@@ -62,12 +58,9 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public Database(bool buildDefaultDrawing, bool noDocument)
         {
-            this.noDocument = noDocument;
             transactionManager = new TransactionManager(this);
             if (buildDefaultDrawing) BuildDefaultDrawing();
         }
-
-        public Database() : this(true, false) { }
 
         public TransactionManager TransactionManager { get { return transactionManager; } }
 
@@ -108,7 +101,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             obj.handle = h;
             obj.OwnerId = ownerId;
             obj.openMode = OpenMode.ForWrite;
-            obj.isNewObject = true;
             objects[h] = obj;
             Transaction tr = transactionManager.TopTransaction;
             if (tr != null) tr.NoteAdded(obj);
@@ -124,7 +116,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             obj.database = this;
             obj.handle = h;
             obj.openMode = OpenMode.ForRead;
-            obj.isNewObject = false;
             objects[h] = obj;
             if (h >= header.NextHandle) header.NextHandle = h + 1;
         }
@@ -146,11 +137,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             obj.OwnerId = ObjectId.Null;
         }
 
-        internal void NoteModified(DBObject obj)
-        {
-            // Without a transaction the change shows on Close (see DBObject.Close).
-        }
-
         internal void RaiseObjectModified(DBObject obj)
         {
             ObjectEventHandler handler = ObjectModified;
@@ -161,11 +147,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         {
             ObjectErasedEventHandler handler = ObjectErased;
             if (handler != null) handler(this, new ObjectErasedEventArgs(obj, erased));
-        }
-
-        internal T Get<T>(ObjectId id) where T : DBObject
-        {
-            return id.Target as T;
         }
 
         // ---- symbol tables and dictionaries ----
@@ -187,11 +168,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
             return nod.GetAt(key);
         }
 
-        public ObjectId GroupDictionaryId { get { return NamedDictionaryEntry("ACAD_GROUP"); } }
         public ObjectId LayoutDictionaryId { get { return NamedDictionaryEntry("ACAD_LAYOUT"); } }
-        public ObjectId PlotSettingsDictionaryId { get { return NamedDictionaryEntry("ACAD_PLOTSETTINGS"); } }
-        public ObjectId TableStyleDictionaryId { get { return NamedDictionaryEntry("ACAD_TABLESTYLE"); } }
-        public ObjectId MLeaderStyleDictionaryId { get { return NamedDictionaryEntry("ACAD_MLEADERSTYLE"); } }
 
         private ObjectId TableRecord(ObjectId tableId, string name)
         {
@@ -200,9 +177,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
         }
 
         public ObjectId LayerZero { get { return TableRecord(header.LayerTableId, "0"); } }
-        public ObjectId ContinuousLinetype { get { return TableRecord(header.LinetypeTableId, "Continuous"); } }
-        public ObjectId ByLayerLinetype { get { return TableRecord(header.LinetypeTableId, "ByLayer"); } }
-        public ObjectId ByBlockLinetype { get { return TableRecord(header.LinetypeTableId, "ByBlock"); } }
+        internal ObjectId ContinuousLinetype { get { return TableRecord(header.LinetypeTableId, "Continuous"); } }
+        internal ObjectId ByLayerLinetype { get { return TableRecord(header.LinetypeTableId, "ByLayer"); } }
 
         internal ObjectId ModelSpaceId { get { return TableRecord(header.BlockTableId, BlockTableRecord.ModelSpace); } }
         internal ObjectId PaperSpaceId { get { return TableRecord(header.BlockTableId, BlockTableRecord.PaperSpace); } }
@@ -233,21 +209,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
             set { header.Tablestyle = value; }
         }
 
-        public ObjectId Dimstyle
-        {
-            get { return header.Dimstyle; }
-            set { header.Dimstyle = value; }
-        }
-
-        public ObjectId MLeaderstyle
-        {
-            get { return header.CMLeaderStyle; }
-            set { header.CMLeaderStyle = value; }
-        }
-
         public double Plinewid { get { return header.Plinewid; } set { header.Plinewid = value; } }
         public double Textsize { get { return header.Textsize; } set { header.Textsize = value; } }
-        public double Ltscale { get { return header.Ltscale; } set { header.Ltscale = value; } }
         public bool TileMode { get { return header.TileMode; } set { header.TileMode = value; } }
         public Point3d Ucsorg { get { return header.Ucsorg; } set { header.Ucsorg = value; } }
         public Vector3d Ucsxdir { get { return header.Ucsxdir; } set { header.Ucsxdir = value; } }
@@ -271,8 +234,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
                 if (ps == null) return ObjectId.Null;
                 foreach (ObjectId id in ps)
                 {
-                    DBObject o = id.Target;
-                    if (o != null && o.GetType().Name == "Viewport") return id;
+                    if (id.Target is Viewport) return id;
                 }
                 return ObjectId.Null;
             }
@@ -369,7 +331,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
             foreach (string key in new[] { "ACAD_GROUP", "ACAD_LAYOUT", "ACAD_PLOTSETTINGS", "ACAD_TABLESTYLE", "ACAD_MLEADERSTYLE", "ACAD_MLINESTYLE" })
                 nod.SetAt(key, new DBDictionary());
 
-            DBDictionary tableStyles = TableStyleDictionaryId.Target as DBDictionary;
+            DBDictionary tableStyles = NamedDictionaryEntry("ACAD_TABLESTYLE").Target as DBDictionary;
             TableStyle tableStandard = new TableStyle { Name = "Standard" };
             tableStyles.SetAt("Standard", tableStandard);
             header.Tablestyle = tableStandard.ObjectId;

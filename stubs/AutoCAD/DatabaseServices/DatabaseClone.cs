@@ -56,9 +56,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             if (mapping == null) throw new ArgumentNullException("mapping");
             Database dest = id.Database;
             if (dest == null || id.Target == null) throw new Runtime.Exception(ErrorStatus.NullObjectId);
-            mapping.OriginalDatabase = this;
-            mapping.DestinationDatabase = dest;
-            mapping.DuplicateRecordCloning = cloning;
             Cloner cloner = new Cloner(this, dest, mapping);
             cloner.ClonePrimaries(identifiers, id, cloning);
             cloner.Finish();
@@ -70,8 +67,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             if (identifiers == null) throw new ArgumentNullException("identifiers");
             if (mapping == null) throw new ArgumentNullException("mapping");
             if (id.Database != this || id.Target == null) throw new Runtime.Exception(ErrorStatus.WrongObjectType);
-            mapping.OriginalDatabase = this;
-            mapping.DestinationDatabase = this;
             Cloner cloner = new Cloner(this, this, mapping);
             cloner.ClonePrimaries(identifiers, id, DuplicateRecordCloning.Ignore);
             cloner.Finish();
@@ -104,7 +99,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
             /// <summary>Maps a source container to an existing destination container that new copies are appended to.</summary>
             public void PreMap(ObjectId srcOwner, ObjectId destOwner)
             {
-                if (!mapping.Contains(srcOwner)) mapping.Add(new IdPair(srcOwner, destOwner, false, false, true));
+                if (!mapping.Contains(srcOwner)) mapping.Add(new IdPair(srcOwner, destOwner));
                 appendTargets.Add(destOwner);
             }
 
@@ -142,7 +137,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
                                 table.AppendRecordId(copy.ObjectId);
                                 continue;
                             }
-                            mapping.Add(new IdPair(id, found, false, true, true));
+                            mapping.Add(new IdPair(id, found));
                             continue;
                         }
                     }
@@ -164,7 +159,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
                         DBObject o = old.Target;
                         if (o != null && !o.IsErased) o.Erase();
                     }
-                mapping.Add(new IdPair(from.ObjectId, into.ObjectId, true, true, true));
+                mapping.Add(new IdPair(from.ObjectId, into.ObjectId));
                 ObjectId owner = into.OwnerId;
                 string name = into.Name;
                 ObjectId layout = btr != null ? btr.LayoutId : ObjectId.Null;
@@ -197,7 +192,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
                 DBObject copy = (DBObject)ObjectCopier.NewInstance(o.GetType());
                 long h = dest.ReserveHandle();
                 ObjectId newId = new ObjectId(dest, h);
-                mapping.Add(new IdPair(o.ObjectId, newId, true, primary, true));
+                mapping.Add(new IdPair(o.ObjectId, newId));
                 ObjectCopier.CopyFields(o, copy, Map);
                 dest.AddObject(copy, destOwner, h);
                 copy.openMode = OpenMode.ForRead;
@@ -225,7 +220,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
                     ObjectId found = table.Find(rec.Name);
                     if (!found.IsNull)
                     {
-                        mapping.Add(new IdPair(id, found, false, false, true));
+                        mapping.Add(new IdPair(id, found));
                         return found;
                     }
                     DBObject c = Clone(o, destTable, false);
@@ -269,7 +264,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
                         if (destDict.Contains(last))
                         {
                             ObjectId existing = destDict.GetAt(last);
-                            mapping.Add(new IdPair(id, existing, false, false, true));
+                            mapping.Add(new IdPair(id, existing));
                             return existing;
                         }
                         destDict.SetOpenMode(OpenMode.ForWrite);

@@ -10,7 +10,7 @@
 // A value is written as: v="text" (numbers in invariant culture, enums as numbers, ObjectId and
 // Handle as hex handles, strings; b64="..." for byte[] and strings with characters XML can't hold),
 // ref="HANDLE" (a field holding a database-resident DBObject), null="1", or child elements:
-// <i> per item of an array or list, <e><k/><v/></e> per dictionary entry, <f n="field"> per field of
+// s="x;y;z" for a struct or class of plain numbers (points, vectors, colours), <i> per item of an array or list, <e><k/><v/></e> per dictionary entry, <f n="field"> per field of
 // any other object or struct. t="type" is given when the value's class is not the field's own.
 // Every DBObject subclass is saved this way without code of its own; [NonSerialized] fields are not.
 using System;
@@ -30,7 +30,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
     {
         internal const string FileFormatName = "TelroVex-AutoCAD-stand-in";
         private DwgVersion fileVersion = DwgVersion.Current;
-        private bool inputOpen;
 
         /// <summary>Paths come with backslashes from the program; on Unix they are turned into slashes.</summary>
         internal static string MapPath(string path)
@@ -55,7 +54,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         /// <summary>The whole file is read at once, so closing the input only marks it closed.</summary>
         public void CloseInput(bool closeFile)
         {
-            inputOpen = false;
         }
 
         private void ReadFile(string fileName)
@@ -70,7 +68,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
                 objects.Clear();
                 header = new DatabaseHeader();
                 BuildDefaultDrawing();
-                foreach (DBObject o in objects.Values) o.isNewObject = false;
             }
             else
             {
@@ -90,7 +87,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             }
             filename = fileName;
             originalFileName = fileName;
-            inputOpen = true;
         }
 
         private void Load(XElement root)
@@ -158,7 +154,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             File.Move(temp, path);
             fileVersion = version;
             filename = fileName;
-            foreach (DBObject o in objects.Values) o.isNewObject = false;
         }
 
         /// <summary>Writes the drawing back to the file it was read from (or last saved as).</summary>
@@ -196,6 +191,26 @@ namespace Autodesk.AutoCAD.DatabaseServices
         }
 
         // ---- value writer and reader ----
+
+        private static readonly Dictionary<Type, bool> flatStructs = new Dictionary<Type, bool>();
+
+        /// <summary>A struct or plain class (points, vectors, colours) whose stored fields are all numbers, booleans or enums.</summary>
+        private static bool IsFlatStruct(Type t)
+        {
+            if (t.IsPrimitive || t.IsEnum || t == typeof(decimal) || t.IsGenericType || t.IsArray || t.IsAbstract || t.IsInterface
+                || t == typeof(string) || typeof(DBObject).IsAssignableFrom(t) || ObjectCopier.IsShared(t)) return false;
+            lock (flatStructs)
+            {
+                bool flat;
+                if (flatStructs.TryGetValue(t, out flat)) return flat;
+                FieldInfo[] fields = ObjectCopier.Fields(t);
+                flat = fields.Length > 0;
+                foreach (FieldInfo f in fields)
+                    if (!(f.FieldType.IsPrimitive && f.FieldType != typeof(IntPtr) && f.FieldType != typeof(char)) && !f.FieldType.IsEnum) { flat = false; break; }
+                flatStructs[t] = flat;
+                return flat;
+            }
+        }
 
         private sealed class FileWriter
         {
@@ -239,6 +254,14 @@ namespace Autodesk.AutoCAD.DatabaseServices
                 if (value is TimeSpan) { target.Add(new XAttribute("v", ((TimeSpan)value).Ticks.ToString(CultureInfo.InvariantCulture))); return; }
                 if (value is Guid) { target.Add(new XAttribute("v", value.ToString())); return; }
                 if (rt.IsPrimitive || value is decimal) { target.Add(new XAttribute("v", Convert.ToString(value, CultureInfo.InvariantCulture))); return; }
+                if (IsFlatStruct(rt))
+                {
+                    // Plain numbers (points, vectors, colours...): the fields in order, separated by ';'.
+                    List<string> parts = new List<string>();
+                    foreach (FieldInfo f in ObjectCopier.Fields(rt)) parts.Add(Flat(f.GetValue(value)));
+                    target.Add(new XAttribute("s", string.Join(";", parts)));
+                    return;
+                }
                 if (value is byte[]) { target.Add(new XAttribute("b64", Convert.ToBase64String((byte[])value))); return; }
                 DBObject dbo = value as DBObject;
                 if (dbo != null && dbo.IsPersistent) { target.Add(new XAttribute("ref", dbo.handle.ToString("X"))); return; }
@@ -283,6 +306,14 @@ namespace Autodesk.AutoCAD.DatabaseServices
                     }
                 }
                 finally { depth--; }
+            }
+
+            private static string Flat(object v)
+            {
+                if (v is double) return ((double)v).ToString("R", CultureInfo.InvariantCulture);
+                if (v is float) return ((float)v).ToString("R", CultureInfo.InvariantCulture);
+                if (v is Enum) return Convert.ToString(Convert.ChangeType(v, Enum.GetUnderlyingType(v.GetType())), CultureInfo.InvariantCulture);
+                return Convert.ToString(v, CultureInfo.InvariantCulture);
             }
 
             private static bool IsXmlSafe(string s)
@@ -368,6 +399,23 @@ namespace Autodesk.AutoCAD.DatabaseServices
                     return true;
                 }
                 if (t == typeof(Handle)) { value = new Handle(long.Parse(v ?? "0", NumberStyles.HexNumber, CultureInfo.InvariantCulture)); return true; }
+                string flat = (string)e.Attribute("s");
+                if (flat != null && IsFlatStruct(t))
+                {
+                    object st = ObjectCopier.NewInstance(t);
+                    FieldInfo[] fields = ObjectCopier.Fields(t);
+                    string[] parts = flat.Split(';');
+                    for (int i = 0; i < fields.Length && i < parts.Length; i++)
+                    {
+                        Type ft = fields[i].FieldType;
+                        object fv = ft.IsEnum
+                            ? Enum.ToObject(ft, Convert.ChangeType(parts[i], Enum.GetUnderlyingType(ft), CultureInfo.InvariantCulture))
+                            : Convert.ChangeType(parts[i], ft, CultureInfo.InvariantCulture);
+                        fields[i].SetValue(st, fv);
+                    }
+                    value = st;
+                    return true;
+                }
                 if (v != null)
                 {
                     if (t.IsEnum) { value = Enum.ToObject(t, Convert.ChangeType(v, Enum.GetUnderlyingType(t), CultureInfo.InvariantCulture)); return true; }

@@ -6,40 +6,28 @@ namespace Autodesk.AutoCAD.DatabaseServices
     {
         ForRead = 0,
         ForWrite = 1,
-        ForNotify = 2,
     }
 
     /// <summary>Drawing file versions; the stand-in's file format records the one asked for.</summary>
     public enum DwgVersion
     {
-        Unknown = -1,
-        AC1014 = 23,
-        AC1015 = 25,
         AC1800 = 27,
         AC1021 = 29,
-        AC1024 = 31,
-        AC1027 = 33,
         AC1032 = 35,
         Current = 35,
-        MC0To0 = 0,
     }
 
     public enum FileOpenMode
     {
-        OpenForReadAndReadShare = 1,
-        OpenForReadAndWriteNoShare = 2,
         OpenForReadAndAllShare = 3,
-        OpenTryForReadShare = 4,
     }
 
     public enum DuplicateRecordCloning
     {
-        NotApplicable = 0,
         Ignore = 1,
         Replace = 2,
         XrefMangleName = 3,
         MangleName = 4,
-        MergeSortentsTable = 5,
     }
 
     /// <summary>How IntersectWith treats the two curves: as drawn, or extended.</summary>
@@ -81,17 +69,5 @@ namespace Autodesk.AutoCAD.DatabaseServices
         ByLineWeightDefault = -3,
         ByBlock = -2,
         ByLayer = -1,
-    }
-
-    public enum UnitsValue
-    {
-        Undefined = 0,
-        Inches = 1,
-        Feet = 2,
-        Miles = 3,
-        Millimeters = 4,
-        Centimeters = 5,
-        Meters = 6,
-        Kilometers = 7,
     }
 }

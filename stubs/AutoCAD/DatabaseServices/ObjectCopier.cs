@@ -103,10 +103,10 @@ namespace Autodesk.AutoCAD.DatabaseServices
             if (value is ObjectId) return map == null ? value : map((ObjectId)value);
             if (IsPlainValue(type)) return value;
             if (IsShared(type)) return value;
-            if (!top && value is DBObject && ((DBObject)value).IsPersistent)
-                return value; // a reference to a database-resident object stays a reference
             object done;
             if (!type.IsValueType && seen.TryGetValue(value, out done)) return done;
+            if (!top && value is DBObject && ((DBObject)value).IsPersistent)
+                return value; // a reference to another database-resident object stays a reference
 
             if (type.IsArray)
             {
@@ -149,6 +149,17 @@ namespace Autodesk.AutoCAD.DatabaseServices
             ConstructorInfo ctor = type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
             if (ctor != null && !type.IsAbstract) return ctor.Invoke(null);
             return FormatterServices.GetUninitializedObject(type);
+        }
+
+        private static readonly FieldInfo disposedFlag = typeof(Runtime.DisposableWrapper).GetField("isDisposed", BindingFlags.Instance | BindingFlags.NonPublic);
+
+        /// <summary>
+        /// A database-resident object opened again is a fresh wrapper in the real API: one disposed
+        /// after an earlier open reads as not disposed when it is opened anew.
+        /// </summary>
+        public static void Revive(DBObject obj)
+        {
+            if (obj.IsDisposed && disposedFlag != null && disposedFlag.FieldType == typeof(bool)) disposedFlag.SetValue(obj, false);
         }
 
         internal sealed class ReferenceComparer : IEqualityComparer<object>

@@ -8,7 +8,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
     /// Id of an object in an open database: the database and the object's handle.
     /// Two ids are equal when they name the same handle of the same database.
     /// </summary>
-    public struct ObjectId : IEquatable<ObjectId>, IComparable<ObjectId>
+    public struct ObjectId : IEquatable<ObjectId>
     {
         private readonly Database database;
         private readonly long handle;
@@ -35,28 +35,16 @@ namespace Autodesk.AutoCAD.DatabaseServices
         /// <summary>True when the id names an object that its database still holds.</summary>
         public bool IsValid { get { return Target != null; } }
 
+        /// <summary>Erased, or gone from the database (dropped by an aborted transaction, not saved because erased).</summary>
         public bool IsErased
-        {
-            get { DBObject o = Target; return o != null && o.IsErased; }
-        }
-
-        /// <summary>Erased itself or owned (directly or not) by an erased object.</summary>
-        public bool IsEffectivelyErased
         {
             get
             {
+                if (IsNull) return false;
                 DBObject o = Target;
-                int depth = 0;
-                while (o != null && depth++ < 64)
-                {
-                    if (o.IsErased) return true;
-                    o = o.OwnerId.Target;
-                }
-                return false;
+                return o == null || o.IsErased;
             }
         }
-
-        public bool IsResident { get { return Target != null; } }
 
         public RXClass ObjectClass
         {
@@ -70,44 +58,22 @@ namespace Autodesk.AutoCAD.DatabaseServices
         /// <summary>Opens the object through the top transaction of its database.</summary>
         public DBObject GetObject(OpenMode mode)
         {
-            return GetObject(mode, false, false);
-        }
-
-        public DBObject GetObject(OpenMode mode, bool openErased)
-        {
-            return GetObject(mode, openErased, false);
-        }
-
-        public DBObject GetObject(OpenMode mode, bool openErased, bool forceOpenOnLockedLayer)
-        {
             if (IsNull) throw new Runtime.Exception(ErrorStatus.NullObjectId);
             Transaction tr = database.TransactionManager.TopTransaction;
             if (tr == null) throw new Runtime.Exception(ErrorStatus.NoActiveTransactions);
-            return tr.GetObject(this, mode, openErased, forceOpenOnLockedLayer);
+            return tr.GetObject(this, mode);
         }
 
         /// <summary>Opens the object without a transaction (open/close style).</summary>
-        [Obsolete("Use Transaction.GetObject")]
         public DBObject Open(OpenMode mode)
-        {
-            return Open(mode, false, false);
-        }
-
-        [Obsolete("Use Transaction.GetObject")]
-        public DBObject Open(OpenMode mode, bool openErased)
-        {
-            return Open(mode, openErased, false);
-        }
-
-        [Obsolete("Use Transaction.GetObject")]
-        public DBObject Open(OpenMode mode, bool openErased, bool forceOpenOnLockedLayer)
         {
             if (IsNull) throw new Runtime.Exception(ErrorStatus.NullObjectId);
             DBObject o = Target;
             if (o == null) throw new Runtime.Exception(ErrorStatus.NotInDatabase);
-            if (o.IsErased && !openErased) throw new Runtime.Exception(ErrorStatus.WasErased);
+            if (o.IsErased) throw new Runtime.Exception(ErrorStatus.WasErased);
             Transaction tr = database.TransactionManager.TopTransaction;
-            if (tr != null) return tr.GetObject(this, mode, openErased, forceOpenOnLockedLayer);
+            if (tr != null) return tr.GetObject(this, mode);
+            ObjectCopier.Revive(o);
             o.SetOpenMode(mode);
             return o;
         }
@@ -127,15 +93,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
             return database == null ? 0 : (handle.GetHashCode() * 397) ^ database.GetHashCode();
         }
 
-        public int CompareTo(ObjectId other)
-        {
-            return handle.CompareTo(other.handle);
-        }
-
         public static bool operator ==(ObjectId a, ObjectId b) { return a.Equals(b); }
         public static bool operator !=(ObjectId a, ObjectId b) { return !a.Equals(b); }
-        public static bool operator <(ObjectId a, ObjectId b) { return a.handle < b.handle; }
-        public static bool operator >(ObjectId a, ObjectId b) { return a.handle > b.handle; }
 
         public override string ToString()
         {

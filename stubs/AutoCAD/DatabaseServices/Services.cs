@@ -17,19 +17,10 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
     public static class SymbolUtilityServices
     {
-        public const string BlockModelSpaceName = BlockTableRecord.ModelSpace;
-        public const string BlockPaperSpaceName = BlockTableRecord.PaperSpace;
-
         public static ObjectId GetBlockModelSpaceId(Database database)
         {
             if (database == null) throw new System.ArgumentNullException("database");
             return database.ModelSpaceId;
-        }
-
-        public static ObjectId GetBlockPaperSpaceId(Database database)
-        {
-            if (database == null) throw new System.ArgumentNullException("database");
-            return database.PaperSpaceId;
         }
     }
 }

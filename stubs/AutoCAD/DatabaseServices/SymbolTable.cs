@@ -13,14 +13,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         protected SymbolTable() { }
 
-        /// <summary>When true, enumeration also yields erased records.</summary>
-        [NonSerialized] private bool includingErased;
-
-        public SymbolTable IncludingErased
-        {
-            get { includingErased = true; return this; }
-        }
-
         internal ObjectId Find(string name)
         {
             if (name == null) return ObjectId.Null;
@@ -87,13 +79,11 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public SymbolTableEnumerator GetEnumerator()
         {
-            bool all = includingErased;
-            includingErased = false;
             List<ObjectId> list = new List<ObjectId>();
             foreach (ObjectId id in records)
             {
                 DBObject o = id.Target;
-                if (o != null && (all || !o.IsErased)) list.Add(id);
+                if (o != null && !o.IsErased) list.Add(id);
             }
             return new SymbolTableEnumerator(list);
         }
@@ -126,9 +116,5 @@ namespace Autodesk.AutoCAD.DatabaseServices
             set { name = value ?? ""; }
         }
 
-        /// <summary>A record that comes from an external reference ("xref|name").</summary>
-        public bool IsDependent { get { return name.IndexOf('|') > 0; } }
-
-        public bool IsResolved { get { return true; } }
     }
 }

@@ -38,10 +38,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         private bool isOff;
         private bool isFrozen;
         private bool isLocked;
-        private bool isPlottable = true;
-        private bool isHidden;
         private LineWeight lineWeight = LineWeight.ByLineWeightDefault;
-        private string description = "";
         private Transparency transparency = new Transparency(TransparencyMethod.ByAlpha);
 
         public LayerTableRecord() { }
@@ -66,10 +63,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public bool IsOff { get { return isOff; } set { isOff = value; } }
         public bool IsFrozen { get { return isFrozen; } set { isFrozen = value; } }
         public bool IsLocked { get { return isLocked; } set { isLocked = value; } }
-        public bool IsPlottable { get { return isPlottable; } set { isPlottable = value; } }
-        public bool IsHidden { get { return isHidden; } set { isHidden = value; } }
         public LineWeight LineWeight { get { return lineWeight; } set { lineWeight = value; } }
-        public string Description { get { return description; } set { description = value ?? ""; } }
         public Transparency Transparency { get { return transparency; } set { transparency = value; } }
 
         /// <summary>Set by LayerTable.GenerateUsageData.</summary>
@@ -86,19 +80,13 @@ namespace Autodesk.AutoCAD.DatabaseServices
     public class LinetypeTableRecord : SymbolTableRecord
     {
         private string asciiDescription = "";
-        private string comments = "";
         private List<double> dashes = new List<double>();
-        private bool isScaledToFit;
 
         public LinetypeTableRecord() { }
 
-        public string AsciiDescription { get { return asciiDescription; } set { asciiDescription = value ?? ""; } }
+        internal string AsciiDescription { get { return asciiDescription; } set { asciiDescription = value ?? ""; } }
 
-        public string Comments { get { return comments; } set { comments = value ?? ""; } }
-
-        public bool IsScaledToFit { get { return isScaledToFit; } set { isScaledToFit = value; } }
-
-        public int NumDashes
+        internal int NumDashes
         {
             get { return dashes.Count; }
             set
@@ -108,19 +96,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
             }
         }
 
-        public double DashLengthAt(int index) { return dashes[index]; }
-
-        public void SetDashLengthAt(int index, double value) { dashes[index] = value; }
-
-        public double PatternLength
-        {
-            get
-            {
-                double total = 0;
-                foreach (double d in dashes) total += Math.Abs(d);
-                return total;
-            }
-        }
+        internal void SetDashLengthAt(int index, double value) { dashes[index] = value; }
     }
 
     public sealed class TextStyleTable : SymbolTable
@@ -131,18 +107,14 @@ namespace Autodesk.AutoCAD.DatabaseServices
     public class TextStyleTableRecord : SymbolTableRecord
     {
         private string fileName = "";
-        private string bigFontFileName = "";
         private FontDescriptor font;
         private double textSize;
         private double xScale = 1.0;
         private double obliquingAngle;
-        private bool isVertical;
-        private bool isShapeFile;
 
         public TextStyleTableRecord() { }
 
         public string FileName { get { return fileName; } set { fileName = value ?? ""; } }
-        public string BigFontFileName { get { return bigFontFileName; } set { bigFontFileName = value ?? ""; } }
 
         /// <summary>The TrueType font of the style (an empty typeface when it uses a shape font).</summary>
         public FontDescriptor Font
@@ -154,8 +126,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public double TextSize { get { return textSize; } set { textSize = value; } }
         public double XScale { get { return xScale; } set { xScale = value; } }
         public double ObliquingAngle { get { return obliquingAngle; } set { obliquingAngle = value; } }
-        public bool IsVertical { get { return isVertical; } set { isVertical = value; } }
-        public bool IsShapeFile { get { return isShapeFile; } set { isShapeFile = value; } }
     }
 
     public sealed class RegAppTable : SymbolTable

@@ -47,6 +47,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
             DBObject obj = id.Target;
             if (obj == null) throw new Runtime.Exception(ErrorStatus.NotInDatabase);
             if (obj.IsErased && !openErased) throw new Runtime.Exception(ErrorStatus.WasErased);
+            ObjectCopier.Revive(obj);
             if (openedSet.Add(obj)) opened.Add(obj);
             if (mode == OpenMode.ForWrite)
             {
@@ -54,11 +55,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
                 obj.openMode = OpenMode.ForWrite;
             }
             return obj;
-        }
-
-        public T GetObject<T>(ObjectId id, OpenMode mode) where T : DBObject
-        {
-            return (T)GetObject(id, mode, false, false);
         }
 
         /// <summary>Puts a new object (already appended to its owner) under this transaction.</summary>
@@ -69,7 +65,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             {
                 if (obj.database == null) throw new Runtime.Exception(ErrorStatus.NotInDatabase);
                 NoteAdded(obj);
-                if (openedSet.Add(obj)) opened.Add(obj);
             }
             else if (addedSet.Remove(obj))
             {
@@ -80,6 +75,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         internal void NoteAdded(DBObject obj)
         {
             if (addedSet.Add(obj)) added.Add(obj);
+            if (openedSet.Add(obj)) opened.Add(obj);
         }
 
         internal bool Owns(DBObject obj)
@@ -180,32 +176,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public Transaction TopTransaction
         {
             get { return stack.Count == 0 ? null : stack[stack.Count - 1]; }
-        }
-
-        public int NumberOfActiveTransactions { get { return stack.Count; } }
-
-        public DBObject GetObject(ObjectId id, OpenMode mode)
-        {
-            return GetObject(id, mode, false, false);
-        }
-
-        public DBObject GetObject(ObjectId id, OpenMode mode, bool openErased)
-        {
-            return GetObject(id, mode, openErased, false);
-        }
-
-        public DBObject GetObject(ObjectId id, OpenMode mode, bool openErased, bool forceOpenOnLockedLayer)
-        {
-            Transaction tr = TopTransaction;
-            if (tr == null) throw new Runtime.Exception(ErrorStatus.NoActiveTransactions);
-            return tr.GetObject(id, mode, openErased, forceOpenOnLockedLayer);
-        }
-
-        public void AddNewlyCreatedDBObject(DBObject obj, bool add)
-        {
-            Transaction tr = TopTransaction;
-            if (tr == null) throw new Runtime.Exception(ErrorStatus.NoActiveTransactions);
-            tr.AddNewlyCreatedDBObject(obj, add);
         }
 
         /// <summary>Takes an ended transaction off the stack (with any left open above it); returns the one below.</summary>

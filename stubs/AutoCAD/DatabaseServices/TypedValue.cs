@@ -17,8 +17,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             this.value = value;
         }
 
-        public TypedValue(int typeCode) : this(typeCode, null) { }
-
         public short TypeCode { get { return typeCode; } }
 
         public object Value { get { return value; } }
@@ -31,9 +29,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public override bool Equals(object obj) { return obj is TypedValue && Equals((TypedValue)obj); }
 
         public override int GetHashCode() { return typeCode ^ (value == null ? 0 : value.GetHashCode()); }
-
-        public static bool operator ==(TypedValue a, TypedValue b) { return a.Equals(b); }
-        public static bool operator !=(TypedValue a, TypedValue b) { return !a.Equals(b); }
 
         public override string ToString()
         {
@@ -70,16 +65,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         IEnumerator<TypedValue> IEnumerable<TypedValue>.GetEnumerator() { return GetEnumerator(); }
         IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }
-
-        public override bool Equals(object obj)
-        {
-            ResultBuffer other = obj as ResultBuffer;
-            if (other == null || other.values.Count != values.Count) return false;
-            for (int i = 0; i < values.Count; i++) if (!values[i].Equals(other.values[i])) return false;
-            return true;
-        }
-
-        public override int GetHashCode() { return values.Count; }
     }
 
     public sealed class ResultBufferEnumerator : IEnumerator<TypedValue>

@@ -14,16 +14,13 @@ namespace Autodesk.AutoCAD.EditorInput
 {
     public delegate void PointMonitorEventHandler(object sender, PointMonitorEventArgs e);
 
-    /// <summary>Where the cursor is: the point as given and as computed (the same here: no snaps).</summary>
+    /// <summary>Where the cursor is: the computed point (the point as given: the stand-in has no snaps).</summary>
     public class InputPointContext
     {
         internal InputPointContext(Point3d point)
         {
-            RawPoint = point;
             ComputedPoint = point;
         }
-
-        public Point3d RawPoint { get; private set; }
 
         public Point3d ComputedPoint { get; private set; }
     }
@@ -41,7 +38,6 @@ namespace Autodesk.AutoCAD.EditorInput
     public sealed class Editor
     {
         private readonly Document document;
-        private Matrix3d ucs = Matrix3d.Identity;
         private ObjectId[] implied = new ObjectId[0];
         private Point3d lastPoint = Point3d.Origin;
 
@@ -65,10 +61,24 @@ namespace Autodesk.AutoCAD.EditorInput
         /// <summary>Raised for every point given as input (the cursor "moves" there).</summary>
         public event PointMonitorEventHandler PointMonitor;
 
+        /// <summary>The UCS of model space (kept in the database's UCSORG/UCSXDIR/UCSYDIR), UCS to world.</summary>
         public Matrix3d CurrentUserCoordinateSystem
         {
-            get { return ucs; }
-            set { ucs = value; }
+            get
+            {
+                Database db = document.Database;
+                Vector3d x = db.Ucsxdir, y = db.Ucsydir;
+                return Matrix3d.AlignCoordinateSystem(Point3d.Origin, Vector3d.XAxis, Vector3d.YAxis, Vector3d.ZAxis,
+                    db.Ucsorg, x, y, x.CrossProduct(y));
+            }
+            set
+            {
+                CoordinateSystem3d cs = value.CoordinateSystem3d;
+                Database db = document.Database;
+                db.Ucsorg = cs.Origin;
+                db.Ucsxdir = cs.Xaxis;
+                db.Ucsydir = cs.Yaxis;
+            }
         }
 
         /// <summary>The viewport in use: the paper space viewport of a layout; model space has none here.</summary>
@@ -92,8 +102,6 @@ namespace Autodesk.AutoCAD.EditorInput
         // ---- display (nothing to show in the stand-in) ----
 
         public void Regen() { }
-
-        public void UpdateScreen() { }
 
         public void ApplyCurDwgLayerTableChanges() { }
 
@@ -124,7 +132,7 @@ namespace Autodesk.AutoCAD.EditorInput
 
         /// <summary>
         /// Runs a command with its input, as typed: REGEN and REGENALL regenerate; other names
-        /// go to the host's commands (CommandLine.CommandRunner) with the rest as their first answers.
+        /// go to the host's commands (CommandLine.CommandResolver) with the rest as their first answers.
         /// </summary>
         public void Command(params object[] parameter)
         {
@@ -166,11 +174,6 @@ namespace Autodesk.AutoCAD.EditorInput
             return line;
         }
 
-        public PromptPointResult GetPoint(string message)
-        {
-            return GetPoint(new PromptPointOptions(message));
-        }
-
         public PromptPointResult GetPoint(PromptPointOptions options)
         {
             return AcquirePoint(options.PromptText(), options.Keywords, options.AllowNone, options.UseBasePoint, options.BasePoint);
@@ -184,7 +187,6 @@ namespace Autodesk.AutoCAD.EditorInput
                 if (line == null) return new PromptPointResult(PromptStatus.Cancel, "", new Point3d());
                 if (line.Trim().Length == 0)
                 {
-                    if (keywords.Default != null) return new PromptPointResult(PromptStatus.Keyword, keywords.Default, new Point3d());
                     if (allowNone) return new PromptPointResult(PromptStatus.None, "", new Point3d());
                     continue;
                 }
@@ -193,7 +195,7 @@ namespace Autodesk.AutoCAD.EditorInput
                 Point3d point;
                 if (TryParsePoint(line, useBasePoint ? basePoint : lastPoint, out point))
                 {
-                    Point3d world = point.TransformBy(ucs);
+                    Point3d world = point.TransformBy(CurrentUserCoordinateSystem);
                     lastPoint = point;
                     PointMonitorEventHandler monitor = PointMonitor;
                     if (monitor != null) monitor(this, new PointMonitorEventArgs(new InputPointContext(world)));
@@ -215,7 +217,6 @@ namespace Autodesk.AutoCAD.EditorInput
                 if (line == null) return new PromptDoubleResult(PromptStatus.Cancel, "", 0);
                 if (line.Trim().Length == 0)
                 {
-                    if (keywords.Default != null) return new PromptDoubleResult(PromptStatus.Keyword, keywords.Default, 0);
                     if (allowNone) return new PromptDoubleResult(PromptStatus.None, "", 0);
                     continue;
                 }
@@ -230,7 +231,7 @@ namespace Autodesk.AutoCAD.EditorInput
                 {
                     lastPoint = point;
                     PointMonitorEventHandler monitor = PointMonitor;
-                    if (monitor != null) monitor(this, new PointMonitorEventArgs(new InputPointContext(point.TransformBy(ucs))));
+                    if (monitor != null) monitor(this, new PointMonitorEventArgs(new InputPointContext(point.TransformBy(CurrentUserCoordinateSystem))));
                     double value = angle ? Math.Atan2(point.Y - from.Y, point.X - from.X) : from.DistanceTo(point);
                     if (angle && value < 0) value += 2 * Math.PI;
                     return new PromptDoubleResult(PromptStatus.OK, "", value);
@@ -255,31 +256,23 @@ namespace Autodesk.AutoCAD.EditorInput
             return true;
         }
 
-        public PromptResult GetString(string message)
-        {
-            return GetString(new PromptStringOptions(message));
-        }
-
-        /// <summary>Text: the whole line (only its first word when spaces are not allowed); Enter gives the default or "".</summary>
+        /// <summary>
+        /// Text: the whole line, or, when spaces are not allowed, its first word (a space ends the
+        /// input, so the other words wait as the next lines). Enter gives "".
+        /// </summary>
         public PromptResult GetString(PromptStringOptions options)
         {
             string line = Ask(options.PromptText());
             if (line == null) return new PromptResult(PromptStatus.Cancel, "");
-            if (line.Length == 0 && options.UseDefaultValue) return new PromptResult(PromptStatus.OK, options.DefaultValue);
             Keyword k = options.Keywords.Match(line);
             if (k != null) return new PromptResult(PromptStatus.Keyword, k.GlobalName);
             if (!options.AllowSpaces)
             {
-                string trimmed = line.TrimStart();
-                int space = trimmed.IndexOf(' ');
-                line = space < 0 ? trimmed : trimmed.Substring(0, space);
+                string[] words = line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+                line = words.Length == 0 ? "" : words[0];
+                if (words.Length > 1) CommandLine.AddFirst(new List<string>(words).GetRange(1, words.Length - 1));
             }
             return new PromptResult(PromptStatus.OK, line);
-        }
-
-        public PromptIntegerResult GetInteger(string message)
-        {
-            return GetInteger(new PromptIntegerOptions(message));
         }
 
         public PromptIntegerResult GetInteger(PromptIntegerOptions options)
@@ -290,8 +283,6 @@ namespace Autodesk.AutoCAD.EditorInput
                 if (line == null) return new PromptIntegerResult(PromptStatus.Cancel, "", 0);
                 if (line.Trim().Length == 0)
                 {
-                    if (options.UseDefaultValue) return new PromptIntegerResult(PromptStatus.OK, "", options.DefaultValue);
-                    if (options.Keywords.Default != null) return new PromptIntegerResult(PromptStatus.Keyword, options.Keywords.Default, 0);
                     if (options.AllowNone) return new PromptIntegerResult(PromptStatus.None, "", 0);
                     continue;
                 }
@@ -301,13 +292,6 @@ namespace Autodesk.AutoCAD.EditorInput
                 if (!int.TryParse(line.Trim(), NumberStyles.Integer, CultureInfo.InvariantCulture, out value))
                 {
                     CommandLine.Write("Requires an integer value.\n");
-                    continue;
-                }
-                if (value == 0 && !options.AllowZero) { CommandLine.Write("Value must not be zero.\n"); continue; }
-                if (value < 0 && !options.AllowNegative) { CommandLine.Write("Value must be positive.\n"); continue; }
-                if (value < options.LowerLimit || value > options.UpperLimit)
-                {
-                    CommandLine.Write(string.Format(CultureInfo.InvariantCulture, "Value must be between {0} and {1}.\n", options.LowerLimit, options.UpperLimit));
                     continue;
                 }
                 return new PromptIntegerResult(PromptStatus.OK, "", value);
@@ -371,6 +355,7 @@ namespace Autodesk.AutoCAD.EditorInput
         /// <summary>The entities of the current space whose extents touch the window (corners in UCS).</summary>
         public PromptSelectionResult SelectCrossingWindow(Point3d pt1, Point3d pt2, SelectionFilter filter)
         {
+            Matrix3d ucs = CurrentUserCoordinateSystem;
             Point3d a = pt1.TransformBy(ucs), b = pt2.TransformBy(ucs);
             double minX = Math.Min(a.X, b.X), maxX = Math.Max(a.X, b.X);
             double minY = Math.Min(a.Y, b.Y), maxY = Math.Max(a.Y, b.Y);
@@ -386,6 +371,7 @@ namespace Autodesk.AutoCAD.EditorInput
         /// <summary>The entities of the current space whose extents touch the polygon (vertices in UCS).</summary>
         public PromptSelectionResult SelectCrossingPolygon(Point3dCollection polygon, SelectionFilter filter)
         {
+            Matrix3d ucs = CurrentUserCoordinateSystem;
             List<Point2d> poly = new List<Point2d>();
             foreach (Point3d p in polygon)
             {
@@ -404,6 +390,7 @@ namespace Autodesk.AutoCAD.EditorInput
         /// <summary>The entities of the current space whose extents the fence line crosses (vertices in UCS).</summary>
         public PromptSelectionResult SelectFence(Point3dCollection fence, SelectionFilter filter)
         {
+            Matrix3d ucs = CurrentUserCoordinateSystem;
             List<Point2d> line = new List<Point2d>();
             foreach (Point3d p in fence)
             {
@@ -458,7 +445,7 @@ namespace Autodesk.AutoCAD.EditorInput
                         continue;
                     }
                     if (filter != null && !filter.Matches(e)) continue;
-                    if (!options.AllowDuplicates && ids.Contains(e.ObjectId)) continue;
+                    if (ids.Contains(e.ObjectId)) continue;
                     ids.Add(e.ObjectId);
                     if (options.SingleOnly) break;
                 }

@@ -58,7 +58,7 @@ namespace Autodesk.AutoCAD.EditorInput
 
         internal override void Show()
         {
-            WorldDraw(new WorldDraw(true));
+            WorldDraw(new WorldDraw());
         }
     }
 

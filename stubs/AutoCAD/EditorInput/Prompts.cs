@@ -2,7 +2,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Text;
 using Autodesk.AutoCAD.Geometry;
 
 namespace Autodesk.AutoCAD.EditorInput
@@ -26,15 +25,11 @@ namespace Autodesk.AutoCAD.EditorInput
             GlobalName = globalName;
             LocalName = localName;
             DisplayName = displayName;
-            Enabled = true;
-            Visible = true;
         }
 
         public string GlobalName { get; private set; }
         public string LocalName { get; private set; }
         public string DisplayName { get; private set; }
-        public bool Enabled { get; set; }
-        public bool Visible { get; set; }
     }
 
     public class KeywordCollection : IEnumerable
@@ -56,23 +51,10 @@ namespace Autodesk.AutoCAD.EditorInput
             keywords.Add(new Keyword(globalName, localName, displayName));
         }
 
-        public void Clear()
+        internal void Clear()
         {
             keywords.Clear();
         }
-
-        public int Count
-        {
-            get { return keywords.Count; }
-        }
-
-        public Keyword this[int index]
-        {
-            get { return keywords[index]; }
-        }
-
-        /// <summary>The global name of the keyword Enter picks, or null.</summary>
-        public string Default { get; set; }
 
         public IEnumerator GetEnumerator()
         {
@@ -90,7 +72,6 @@ namespace Autodesk.AutoCAD.EditorInput
             if (t.Length == 0) t = text;
             foreach (Keyword k in keywords)
             {
-                if (!k.Enabled) continue;
                 if (string.Equals(k.LocalName, t, StringComparison.OrdinalIgnoreCase)
                     || string.Equals(k.GlobalName, t, StringComparison.OrdinalIgnoreCase)
                     || string.Equals("_" + k.GlobalName, t, StringComparison.OrdinalIgnoreCase))
@@ -99,7 +80,7 @@ namespace Autodesk.AutoCAD.EditorInput
             Keyword found = null;
             foreach (Keyword k in keywords)
             {
-                if (!k.Enabled || k.LocalName == null) continue;
+                if (k.LocalName == null) continue;
                 if (k.LocalName.StartsWith(t, StringComparison.OrdinalIgnoreCase))
                 {
                     if (found != null) return null;
@@ -107,18 +88,6 @@ namespace Autodesk.AutoCAD.EditorInput
                 }
             }
             return found;
-        }
-
-        internal string DisplayList()
-        {
-            StringBuilder sb = new StringBuilder();
-            foreach (Keyword k in keywords)
-            {
-                if (!k.Visible) continue;
-                if (sb.Length > 0) sb.Append('/');
-                sb.Append(k.DisplayName);
-            }
-            return sb.ToString();
         }
     }
 
@@ -138,8 +107,6 @@ namespace Autodesk.AutoCAD.EditorInput
         {
             get { return keywords; }
         }
-
-        public bool AppendKeywordsToMessage { get; set; }
 
         /// <summary>
         /// Sets the message and the keywords at once: globalKeywords are the global names, space
@@ -164,9 +131,7 @@ namespace Autodesk.AutoCAD.EditorInput
         /// <summary>The text shown on the command line for this prompt.</summary>
         internal string PromptText()
         {
-            string m = Message ?? "";
-            if (AppendKeywordsToMessage && keywords.Count > 0) m = m.TrimEnd(' ', ':') + " [" + keywords.DisplayList() + "]: ";
-            return m;
+            return Message ?? "";
         }
     }
 
@@ -185,8 +150,6 @@ namespace Autodesk.AutoCAD.EditorInput
         public bool AllowNone { get; set; }
         public bool UseBasePoint { get; set; }
         public Point3d BasePoint { get; set; }
-        public bool UseDashedLine { get; set; }
-        public bool AllowArbitraryInput { get; set; }
     }
 
     public class PromptStringOptions : PromptOptions
@@ -194,27 +157,16 @@ namespace Autodesk.AutoCAD.EditorInput
         public PromptStringOptions(string message) : base(message) { }
 
         public bool AllowSpaces { get; set; }
-        public string DefaultValue { get; set; }
-        public bool UseDefaultValue { get; set; }
     }
 
     public class PromptIntegerOptions : PromptOptions
     {
-        public PromptIntegerOptions(string message) : base(message)
-        {
-            AllowZero = true;
-            AllowNegative = true;
-            LowerLimit = int.MinValue;
-            UpperLimit = int.MaxValue;
-        }
+        public PromptIntegerOptions(string message) : base(message) { }
 
         public bool AllowNone { get; set; }
-        public bool AllowZero { get; set; }
-        public bool AllowNegative { get; set; }
-        public int LowerLimit { get; set; }
-        public int UpperLimit { get; set; }
+
+        /// <summary>The value shown as the default (Enter takes it only where the prompt allows None).</summary>
         public int DefaultValue { get; set; }
-        public bool UseDefaultValue { get; set; }
     }
 
     public class PromptSelectionOptions : IDisposable
@@ -224,11 +176,8 @@ namespace Autodesk.AutoCAD.EditorInput
         public PromptSelectionOptions() { }
 
         public string MessageForAdding { get; set; }
-        public string MessageForRemoval { get; set; }
         public bool SingleOnly { get; set; }
         public bool SinglePickInSpace { get; set; }
-        public bool AllowDuplicates { get; set; }
-        public bool RejectObjectsOnLockedLayers { get; set; }
 
         public KeywordCollection Keywords
         {

@@ -26,11 +26,6 @@ namespace Autodesk.AutoCAD.EditorInput
             values = value ?? new TypedValue[0];
         }
 
-        public TypedValue[] GetFilter()
-        {
-            return (TypedValue[])values.Clone();
-        }
-
         /// <summary>True when the groupings of the filter are balanced and known.</summary>
         internal bool IsValid
         {

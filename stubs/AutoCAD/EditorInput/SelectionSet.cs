@@ -5,28 +5,24 @@ using Autodesk.AutoCAD.DatabaseServices;
 
 namespace Autodesk.AutoCAD.EditorInput
 {
-    public enum SelectionMethod
+    internal enum SelectionMethod
     {
         NonGraphical = 0,
         PickPoint = 1,
         Window = 2,
         Crossing = 3,
         Fence = 4,
-        SubEntity = 5,
     }
 
     /// <summary>One object of a selection set.</summary>
     public class SelectedObject
     {
-        internal SelectedObject(ObjectId id, SelectionMethod method)
+        internal SelectedObject(ObjectId id)
         {
             ObjectId = id;
-            SelectionMethod = method;
         }
 
         public ObjectId ObjectId { get; private set; }
-
-        public SelectionMethod SelectionMethod { get; private set; }
     }
 
     /// <summary>The objects a selection took, in the order they were taken.</summary>
@@ -36,12 +32,7 @@ namespace Autodesk.AutoCAD.EditorInput
 
         internal SelectionSet(IEnumerable<ObjectId> ids, SelectionMethod method)
         {
-            foreach (ObjectId id in ids) objects.Add(new SelectedObject(id, method));
-        }
-
-        public static SelectionSet FromObjectIds(ObjectId[] ids)
-        {
-            return new SelectionSet(ids, SelectionMethod.NonGraphical);
+            foreach (ObjectId id in ids) objects.Add(new SelectedObject(id));
         }
 
         public int Count

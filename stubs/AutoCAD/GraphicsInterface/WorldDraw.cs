@@ -13,10 +13,7 @@ namespace Autodesk.AutoCAD.GraphicsInterface
         private readonly WorldGeometry geometry = new WorldGeometry();
         private readonly SubEntityTraits traits = new SubEntityTraits();
 
-        internal WorldDraw(bool isDragging)
-        {
-            IsDragging = isDragging;
-        }
+        internal WorldDraw() { }
 
         public WorldGeometry Geometry
         {
@@ -28,12 +25,6 @@ namespace Autodesk.AutoCAD.GraphicsInterface
             get { return traits; }
         }
 
-        public bool IsDragging { get; private set; }
-
-        public bool RegenAbort
-        {
-            get { return false; }
-        }
     }
 
     /// <summary>The properties the next geometry is drawn with.</summary>
@@ -51,8 +42,6 @@ namespace Autodesk.AutoCAD.GraphicsInterface
         public double LineTypeScale { get; set; }
 
         public ObjectId LineType { get; set; }
-
-        public ObjectId Layer { get; set; }
     }
 
     /// <summary>The drawing calls. Each returns false: the drawing was not aborted.</summary>
@@ -62,15 +51,10 @@ namespace Autodesk.AutoCAD.GraphicsInterface
 
         internal WorldGeometry() { }
 
-        /// <summary>The transform applied to what is drawn (the product of the pushed ones).</summary>
-        public Matrix3d ModelToWorldTransform
-        {
-            get { return modelTransforms.Count == 0 ? Matrix3d.Identity : modelTransforms.Peek(); }
-        }
-
+        /// <summary>Sets the transform of what is drawn next (combined with the transforms pushed before).</summary>
         public bool PushModelTransform(Matrix3d matrix)
         {
-            modelTransforms.Push(ModelToWorldTransform * matrix);
+            modelTransforms.Push(modelTransforms.Count == 0 ? matrix : modelTransforms.Peek() * matrix);
             return true;
         }
 

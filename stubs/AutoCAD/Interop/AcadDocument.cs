@@ -14,16 +14,6 @@ namespace Autodesk.AutoCAD.Interop
             this.document = document;
         }
 
-        public string Name
-        {
-            get { return System.IO.Path.GetFileName(document.Name.Replace('\\', '/')); }
-        }
-
-        public string FullName
-        {
-            get { return document.Name; }
-        }
-
         /// <summary>True when the drawing has no changes since it was opened or last saved.</summary>
         public bool Saved
         {

@@ -61,6 +61,12 @@ namespace Autodesk.AutoCAD.DatabaseServices
             return new Point3d(vertices[index].X, vertices[index].Y, elevation);
         }
 
+        public void SetPointAt(int index, Point2d pt)
+        {
+            CheckIndex(index);
+            vertices[index] = pt;
+        }
+
         public void SetStartWidthAt(int index, double startWidth)
         {
             CheckIndex(index);
