@@ -260,17 +260,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             throw new Runtime.Exception(ErrorStatus.InvalidInput, "No object with handle " + objHandle.ToString() + ".");
         }
 
-        public bool TryGetObjectId(Handle objHandle, out ObjectId id)
-        {
-            if (objects.ContainsKey(objHandle.Value))
-            {
-                id = new ObjectId(this, objHandle.Value);
-                return true;
-            }
-            id = ObjectId.Null;
-            return false;
-        }
-
         protected override void Dispose(bool disposing)
         {
             // The objects stay readable: a disposed wrapper of a document's database keeps serving it.
