@@ -863,6 +863,9 @@ namespace TelroVex
                                     {
                                         _item.CabelDescription = row.Cells["CabelDescription"].Value.ToString();
                                     }
+                                    // DrawCabel_Continue takes the cable from Cabel_ID: the id of the chosen cable's XML
+                                    doc2.LoadXml(_item.CabelDescription);
+                                    _item.Cabel_ID = XmlUtils.GetAttributValue(doc2.DocumentElement, "id", "");
 
                                     selectedItems.Add(_item);
                                 }

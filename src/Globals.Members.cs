@@ -69,6 +69,7 @@ namespace TelroVex
         /// <summary>MD5 файлов блоков, как их сверяет BaseUtils.CheckBlockAndLoad.</summary>
         public static string BreakBlockHash = "";
         public static string ArcBlockHash = "";
+        public static string BoxBlockHash = "";
 
         #endregion
 
@@ -565,6 +566,7 @@ namespace TelroVex
             }
             BreakBlockHash = FileHash(BreakBlockPath);
             ArcBlockHash = FileHash(ArcBlockPath);
+            BoxBlockHash = FileHash(BoxBlockPath);
         }
 
         private static string FileHash(string path)

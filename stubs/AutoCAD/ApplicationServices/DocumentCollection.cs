@@ -151,7 +151,7 @@ namespace Autodesk.AutoCAD.ApplicationServices
             if (activated != null) activated(this, new DocumentCollectionEventArgs(doc));
         }
 
-        /// <summary>Closes a drawing: the events before and after, then the next drawing becomes active.</summary>
+        /// <summary>Closes a drawing: the events before, the next drawing becomes active, the event after.</summary>
         internal void Close(Document doc)
         {
             if (!documents.Contains(doc) || !doc.RaiseBeginDocumentClose()) return;
@@ -166,9 +166,10 @@ namespace Autodesk.AutoCAD.ApplicationServices
                     HostApplicationServices.WorkingDatabase = null;
             }
             doc.Database.Dispose();
+            // The next drawing is active by the time DocumentDestroyed is raised: its handlers work in it.
+            if (active == null && documents.Count > 0) Activate(documents[documents.Count - 1]);
             DocumentDestroyedEventHandler destroyed = DocumentDestroyed;
             if (destroyed != null) destroyed(this, new DocumentDestroyedEventArgs(name));
-            if (active == null && documents.Count > 0) Activate(documents[documents.Count - 1]);
         }
 
         private static bool SamePath(string a, string b)

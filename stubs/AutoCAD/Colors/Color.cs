@@ -60,11 +60,6 @@ namespace Autodesk.AutoCAD.Colors
             return c;
         }
 
-        public static Color FromColor(System.Drawing.Color color)
-        {
-            return FromRgb(color.R, color.G, color.B);
-        }
-
         public ColorMethod ColorMethod { get { return colorMethod; } }
 
         /// <summary>The colour index; for a true colour, the nearest index.</summary>
@@ -73,14 +68,6 @@ namespace Autodesk.AutoCAD.Colors
         public byte Red { get { return red; } }
         public byte Green { get { return green; } }
         public byte Blue { get { return blue; } }
-
-        public System.Drawing.Color ColorValue { get { return System.Drawing.Color.FromArgb(red, green, blue); } }
-
-        public bool IsByLayer { get { return colorMethod == ColorMethod.ByLayer; } }
-        public bool IsByBlock { get { return colorMethod == ColorMethod.ByBlock; } }
-        public bool IsByAci { get { return colorMethod == ColorMethod.ByAci; } }
-        public bool IsByColor { get { return colorMethod == ColorMethod.ByColor; } }
-        public bool IsNone { get { return colorMethod == ColorMethod.None; } }
 
         public override bool Equals(object obj)
         {

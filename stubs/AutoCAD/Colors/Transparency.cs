@@ -30,15 +30,5 @@ namespace Autodesk.AutoCAD.Colors
 
         public TransparencyMethod TransparencyMethod { get { return method; } }
         public byte Alpha { get { return alpha; } }
-        public bool IsByAlpha { get { return method == TransparencyMethod.ByAlpha; } }
-        public bool IsByLayer { get { return method == TransparencyMethod.ByLayer; } }
-        public bool IsByBlock { get { return method == TransparencyMethod.ByBlock; } }
-        public bool IsClear { get { return method == TransparencyMethod.ByAlpha && alpha == 0; } }
-        public bool IsSolid { get { return method == TransparencyMethod.ByAlpha && alpha == 255; } }
-
-        public override string ToString()
-        {
-            return method == TransparencyMethod.ByAlpha ? alpha.ToString() : method.ToString();
-        }
     }
 }

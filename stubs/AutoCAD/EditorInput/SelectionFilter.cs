@@ -57,7 +57,7 @@ namespace Autodesk.AutoCAD.EditorInput
             bool result = true;
             while (pos < values.Length)
             {
-                if (IsOperator(values[pos]) && Op(values[pos]).EndsWith(">")) break;
+                if (IsGroupEnd(values[pos])) break;
                 bool item = ParseItem(ref pos, entity);
                 result = result && item;
             }
@@ -73,12 +73,12 @@ namespace Autodesk.AutoCAD.EditorInput
                 return entity == null || Test(entity, tv, null);
             }
             string op = Op(tv);
-            if (op.StartsWith("<"))
+            if (op.StartsWith("<") && Groupings.Contains(op.Substring(1)))
             {
                 string kind = op.Substring(1);
                 pos++;
                 List<bool> items = new List<bool>();
-                while (pos < values.Length && !(IsOperator(values[pos]) && Op(values[pos]).EndsWith(">")))
+                while (pos < values.Length && !IsGroupEnd(values[pos]))
                     items.Add(ParseItem(ref pos, entity));
                 if (pos >= values.Length || Op(values[pos]) != kind + ">") throw new FormatException("unbalanced " + op);
                 pos++;
@@ -107,6 +107,15 @@ namespace Autodesk.AutoCAD.EditorInput
         private static bool IsOperator(TypedValue tv)
         {
             return tv.TypeCode == -4;
+        }
+
+        // Only these are groupings; a relational test such as "<,<,*" or ">" also begins or ends
+        // with an angle bracket.
+        private static readonly List<string> Groupings = new List<string> { "AND", "OR", "XOR", "NOT" };
+
+        private static bool IsGroupEnd(TypedValue tv)
+        {
+            return IsOperator(tv) && Op(tv).EndsWith(">") && Groupings.Contains(Op(tv).Substring(0, Op(tv).Length - 1));
         }
 
         private static string Op(TypedValue tv)

@@ -5,7 +5,7 @@ namespace Autodesk.AutoCAD.Geometry
 {
     /// <summary>
     /// Circular arc: center, normal, radius, and the angles (counter-clockwise about the normal,
-    /// measured from the reference vector) where it starts and ends. The parameter is the angle.
+    /// measured from the reference vector) where it starts and ends.
     /// </summary>
     public class CircularArc3d : Curve3d
     {
@@ -15,24 +15,6 @@ namespace Autodesk.AutoCAD.Geometry
         private readonly double radius;
         private readonly double startAngle;
         private readonly double endAngle;
-
-        public CircularArc3d(Point3d center, Vector3d normal, Vector3d referenceVector, double radius, double startAngle, double endAngle)
-        {
-            Vector3d n = normal.GetNormal();
-            // The reference vector is taken in the arc's plane.
-            Vector3d r = referenceVector - n * referenceVector.DotProduct(n);
-            r = r.IsZeroLength() ? n.GetPerpendicularVector() : r.GetNormal();
-            cx = center.X; cy = center.Y; cz = center.Z;
-            nx = n.X; ny = n.Y; nz = n.Z;
-            rx = r.X; ry = r.Y; rz = r.Z;
-            this.radius = radius;
-            this.startAngle = startAngle;
-            this.endAngle = endAngle;
-        }
-
-        /// <summary>Full circle.</summary>
-        public CircularArc3d(Point3d center, Vector3d normal, double radius)
-            : this(center, normal, normal.GetPerpendicularVector(), radius, 0, 2 * Math.PI) { }
 
         /// <summary>Arc from the first point through the second to the third.</summary>
         public CircularArc3d(Point3d startPoint, Point3d pointOnArc, Point3d endPoint)
@@ -55,10 +37,8 @@ namespace Autodesk.AutoCAD.Geometry
 
         public Point3d Center { get { return new Point3d(cx, cy, cz); } }
         public Vector3d Normal { get { return new Vector3d(nx, ny, nz); } }
-        public Vector3d ReferenceVector { get { return new Vector3d(rx, ry, rz); } }
+        private Vector3d ReferenceVector { get { return new Vector3d(rx, ry, rz); } }
         public double Radius { get { return radius; } }
-        public double StartAngle { get { return startAngle; } }
-        public double EndAngle { get { return endAngle; } }
 
         private double Sweep
         {
@@ -70,9 +50,7 @@ namespace Autodesk.AutoCAD.Geometry
             }
         }
 
-        public double Length { get { return radius * Sweep; } }
-
-        public Point3d EvaluatePoint(double angle)
+        private Point3d EvaluatePoint(double angle)
         {
             Vector3d x = ReferenceVector, y = Normal.CrossProduct(x);
             return Center + x * (radius * Math.Cos(angle)) + y * (radius * Math.Sin(angle));
@@ -92,13 +70,13 @@ namespace Autodesk.AutoCAD.Geometry
                 while (a < 0) a += 2 * Math.PI;
                 while (a >= 2 * Math.PI) a -= 2 * Math.PI;
                 if (a <= sweep)
-                    return new PointOnCurve3d(this, startAngle + a, EvaluatePoint(startAngle + a));
+                    return new PointOnCurve3d(EvaluatePoint(startAngle + a));
             }
             // Off the arc's span (or over the center): the nearer end.
             Point3d s = StartPoint, e = EndPoint;
             return s.DistanceTo(point) <= e.DistanceTo(point)
-                ? new PointOnCurve3d(this, startAngle, s)
-                : new PointOnCurve3d(this, startAngle + sweep, e);
+                ? new PointOnCurve3d(s)
+                : new PointOnCurve3d(e);
         }
     }
 }

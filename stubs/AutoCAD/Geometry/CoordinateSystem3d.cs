@@ -19,6 +19,5 @@ namespace Autodesk.AutoCAD.Geometry
         public Point3d Origin { get { return new Point3d(originX, originY, originZ); } }
         public Vector3d Xaxis { get { return new Vector3d(xAxisX, xAxisY, xAxisZ); } }
         public Vector3d Yaxis { get { return new Vector3d(yAxisX, yAxisY, yAxisZ); } }
-        public Vector3d Zaxis { get { return Xaxis.CrossProduct(Yaxis).GetNormal(); } }
     }
 }

@@ -17,31 +17,18 @@ namespace Autodesk.AutoCAD.Geometry
         {
             return GetClosestPointTo(point).Point.DistanceTo(point) <= tolerance.EqualPoint;
         }
-
-        public double GetDistanceTo(Point3d point)
-        {
-            return GetClosestPointTo(point).Point.DistanceTo(point);
-        }
     }
 
-    /// <summary>A point on a curve with its parameter.</summary>
+    /// <summary>A point on a curve.</summary>
     public class PointOnCurve3d
     {
-        private readonly Curve3d curve;
-        private readonly double parameter;
         private readonly double x, y, z;
 
-        public PointOnCurve3d(Curve3d curve, double parameter, Point3d point)
+        public PointOnCurve3d(Point3d point)
         {
-            this.curve = curve;
-            this.parameter = parameter;
             x = point.X; y = point.Y; z = point.Z;
         }
 
-        public Curve3d Curve { get { return curve; } }
-        public double Parameter { get { return parameter; } }
         public Point3d Point { get { return new Point3d(x, y, z); } }
-        public Point3d GetPoint() { return Point; }
-        public double GetParameter() { return parameter; }
     }
 }

@@ -25,11 +25,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public Point3d MinPoint { get { return new Point3d(minX, minY, minZ); } }
         public Point3d MaxPoint { get { return new Point3d(maxX, maxY, maxZ); } }
 
-        public void Set(Point3d min, Point3d max)
-        {
-            this = new Extents3d(min, max);
-        }
-
         public void AddPoint(Point3d p)
         {
             if (!isSet)
@@ -59,12 +54,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
                 var corner = new Point3d((i & 1) == 0 ? lo.X : hi.X, (i & 2) == 0 ? lo.Y : hi.Y, (i & 4) == 0 ? lo.Z : hi.Z);
                 AddPoint(m * corner);
             }
-        }
-
-        public void ExpandBy(Vector3d v)
-        {
-            AddPoint(MinPoint + v);
-            AddPoint(MaxPoint + v);
         }
 
         public bool IsEqualTo(Extents3d e) { return IsEqualTo(e, Tolerance.Global); }

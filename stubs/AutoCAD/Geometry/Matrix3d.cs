@@ -24,16 +24,6 @@ namespace Autodesk.AutoCAD.Geometry
             d30 = m[3, 0]; d31 = m[3, 1]; d32 = m[3, 2]; d33 = m[3, 3] - 1;
         }
 
-        /// <summary>Matrix from 16 values, row by row.</summary>
-        public Matrix3d(double[] data) : this(ToGrid(data)) { }
-
-        private static double[,] ToGrid(double[] data)
-        {
-            var m = new double[4, 4];
-            for (int i = 0; i < 16; i++) m[i / 4, i % 4] = data[i];
-            return m;
-        }
-
         private double[,] Grid()
         {
             return new double[4, 4]
@@ -44,22 +34,6 @@ namespace Autodesk.AutoCAD.Geometry
                 { d30, d31, d32, d33 + 1 },
             };
         }
-
-        public double this[int row, int column] { get { return Grid()[row, column]; } }
-
-        public double[] ToArray()
-        {
-            var g = Grid();
-            var a = new double[16];
-            for (int i = 0; i < 16; i++) a[i] = g[i / 4, i % 4];
-            return a;
-        }
-
-        public static Matrix3d Identity { get { return new Matrix3d(); } }
-
-        public bool IsIdentity { get { return IsEqualTo(Identity); } }
-
-        public Vector3d Translation { get { return new Vector3d(d03, d13, d23); } }
 
         public CoordinateSystem3d CoordinateSystem3d
         {
@@ -117,12 +91,6 @@ namespace Autodesk.AutoCAD.Geometry
             return new Matrix3d(s);
         }
 
-        /// <summary>Point reflection through the given point.</summary>
-        public static Matrix3d Mirroring(Point3d point)
-        {
-            return Scaling(-1, point);
-        }
-
         /// <summary>Matrix taking the "from" coordinate system onto the "to" coordinate system.</summary>
         public static Matrix3d AlignCoordinateSystem(Point3d fromOrigin, Vector3d fromXAxis, Vector3d fromYAxis, Vector3d fromZAxis,
             Point3d toOrigin, Vector3d toXAxis, Vector3d toYAxis, Vector3d toZAxis)
@@ -142,11 +110,6 @@ namespace Autodesk.AutoCAD.Geometry
             Vector3d x = z.GetPerpendicularVector();
             Vector3d y = z.CrossProduct(x).GetNormal();
             return FromColumns(x, y, z, new Vector3d(0, 0, 0));
-        }
-
-        public static Matrix3d WorldToPlane(Vector3d normal)
-        {
-            return PlaneToWorld(normal).Inverse();
         }
 
         public Matrix3d Inverse()
@@ -182,32 +145,8 @@ namespace Autodesk.AutoCAD.Geometry
             return new Matrix3d(inv);
         }
 
-        public Matrix3d Transpose()
-        {
-            var g = Grid();
-            var t = new double[4, 4];
-            for (int i = 0; i < 4; i++)
-                for (int j = 0; j < 4; j++) t[i, j] = g[j, i];
-            return new Matrix3d(t);
-        }
-
         /// <summary>this * m: m is applied first, then this.</summary>
         public Matrix3d PostMultiplyBy(Matrix3d m) { return this * m; }
-
-        /// <summary>m * this: this is applied first, then m.</summary>
-        public Matrix3d PreMultiplyBy(Matrix3d m) { return m * this; }
-
-        /// <summary>Determinant of the 3x3 part (negative for a mirroring).</summary>
-        public double Determinant
-        {
-            get
-            {
-                var g = Grid();
-                return g[0, 0] * (g[1, 1] * g[2, 2] - g[1, 2] * g[2, 1])
-                     - g[0, 1] * (g[1, 0] * g[2, 2] - g[1, 2] * g[2, 0])
-                     + g[0, 2] * (g[1, 0] * g[2, 1] - g[1, 1] * g[2, 0]);
-            }
-        }
 
         public static Matrix3d operator *(Matrix3d a, Matrix3d b)
         {

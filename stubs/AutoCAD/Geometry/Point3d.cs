@@ -15,8 +15,6 @@ namespace Autodesk.AutoCAD.Geometry
             this.x = x; this.y = y; this.z = z;
         }
 
-        public Point3d(double[] xyz) : this(xyz[0], xyz[1], xyz.Length > 2 ? xyz[2] : 0) { }
-
         public double X { get { return x; } }
         public double Y { get { return y; } }
         public double Z { get { return z; } }
@@ -30,27 +28,11 @@ namespace Autodesk.AutoCAD.Geometry
 
         public double DistanceTo(Point3d p) { return GetVectorTo(p).Length; }
 
-        public Point3d Add(Vector3d v) { return this + v; }
-        public Point3d Subtract(Vector3d v) { return this - v; }
-        public Point3d MultiplyBy(double f) { return new Point3d(x * f, y * f, z * f); }
-        public Point3d DivideBy(double f) { return new Point3d(x / f, y / f, z / f); }
 
         public Point3d TransformBy(Matrix3d m) { return m * this; }
 
-        public Point3d RotateBy(double angle, Vector3d axis, Point3d center)
-        {
-            return Matrix3d.Rotation(angle, axis, center) * this;
-        }
-
-        public Point3d ScaleBy(double factor, Point3d center)
-        {
-            return Matrix3d.Scaling(factor, center) * this;
-        }
-
         public bool IsEqualTo(Point3d p) { return IsEqualTo(p, Tolerance.Global); }
         public bool IsEqualTo(Point3d p, Tolerance tolerance) { return DistanceTo(p) <= tolerance.EqualPoint; }
-
-        public double[] ToArray() { return new[] { x, y, z }; }
 
         public static Point3d operator +(Point3d p, Vector3d v) { return new Point3d(p.x + v.X, p.y + v.Y, p.z + v.Z); }
         public static Point3d operator -(Point3d p, Vector3d v) { return new Point3d(p.x - v.X, p.y - v.Y, p.z - v.Z); }
@@ -65,11 +47,6 @@ namespace Autodesk.AutoCAD.Geometry
         public override string ToString()
         {
             return string.Format(CultureInfo.InvariantCulture, "({0},{1},{2})", x, y, z);
-        }
-
-        public string ToString(IFormatProvider provider)
-        {
-            return string.Format(provider, "({0},{1},{2})", x, y, z);
         }
     }
 }

@@ -22,20 +22,6 @@ namespace Autodesk.AutoCAD.Geometry
         public double Y { get { return y; } }
         public double Z { get { return z; } }
 
-        public static Scale3d Identity { get { return new Scale3d(1, 1, 1); } }
-
-        /// <summary>Matrix scaling by these factors about the given point.</summary>
-        public Matrix3d GetMatrix(Point3d center)
-        {
-            return new Matrix3d(new double[]
-            {
-                x, 0, 0, center.X * (1 - x),
-                0, y, 0, center.Y * (1 - y),
-                0, 0, z, center.Z * (1 - z),
-                0, 0, 0, 1,
-            });
-        }
-
         public bool IsEqualTo(Scale3d s) { return IsEqualTo(s, Tolerance.Global); }
         public bool IsEqualTo(Scale3d s, Tolerance tolerance)
         {
@@ -43,7 +29,6 @@ namespace Autodesk.AutoCAD.Geometry
                 && Math.Abs(z - s.z) <= tolerance.EqualVector;
         }
 
-        public static Scale3d operator *(Scale3d s, double f) { return new Scale3d(s.x * f, s.y * f, s.z * f); }
         public static bool operator ==(Scale3d a, Scale3d b) { return a.IsEqualTo(b); }
         public static bool operator !=(Scale3d a, Scale3d b) { return !a.IsEqualTo(b); }
         public bool Equals(Scale3d other) { return IsEqualTo(other); }

@@ -15,13 +15,9 @@ namespace Autodesk.AutoCAD.Geometry
             this.x = x; this.y = y; this.z = z;
         }
 
-        public Vector3d(double[] xyz) : this(xyz[0], xyz[1], xyz[2]) { }
-
         public double X { get { return x; } }
         public double Y { get { return y; } }
         public double Z { get { return z; } }
-
-        public double this[int i] { get { return i == 0 ? x : i == 1 ? y : i == 2 ? z : throw new IndexOutOfRangeException(); } }
 
         public static Vector3d XAxis { get { return new Vector3d(1, 0, 0); } }
         public static Vector3d YAxis { get { return new Vector3d(0, 1, 0); } }
@@ -36,16 +32,7 @@ namespace Autodesk.AutoCAD.Geometry
             return len == 0 ? this : new Vector3d(x / len, y / len, z / len);
         }
 
-        public Vector3d GetNormal(Tolerance tolerance)
-        {
-            return GetNormal();
-        }
-
         public Vector3d Negate() { return new Vector3d(-x, -y, -z); }
-        public Vector3d MultiplyBy(double f) { return new Vector3d(x * f, y * f, z * f); }
-        public Vector3d DivideBy(double f) { return new Vector3d(x / f, y / f, z / f); }
-        public Vector3d Add(Vector3d v) { return this + v; }
-        public Vector3d Subtract(Vector3d v) { return this - v; }
 
         public double DotProduct(Vector3d v) { return x * v.x + y * v.y + z * v.z; }
 
@@ -82,38 +69,11 @@ namespace Autodesk.AutoCAD.Geometry
 
         public Vector3d TransformBy(Matrix3d m) { return m * this; }
 
-        public Vector3d RotateBy(double angle, Vector3d axis)
-        {
-            return Matrix3d.Rotation(angle, axis, Point3d.Origin) * this;
-        }
-
         public bool IsZeroLength() { return IsZeroLength(Tolerance.Global); }
         public bool IsZeroLength(Tolerance tolerance) { return Length <= tolerance.EqualVector; }
 
         public bool IsEqualTo(Vector3d v) { return IsEqualTo(v, Tolerance.Global); }
         public bool IsEqualTo(Vector3d v, Tolerance tolerance) { return (this - v).Length <= tolerance.EqualVector; }
-
-        public bool IsParallelTo(Vector3d v) { return IsParallelTo(v, Tolerance.Global); }
-        public bool IsParallelTo(Vector3d v, Tolerance tolerance)
-        {
-            if (IsZeroLength(tolerance) || v.IsZeroLength(tolerance)) return false;
-            return GetNormal().CrossProduct(v.GetNormal()).Length <= tolerance.EqualVector;
-        }
-
-        public bool IsCodirectionalTo(Vector3d v) { return IsCodirectionalTo(v, Tolerance.Global); }
-        public bool IsCodirectionalTo(Vector3d v, Tolerance tolerance)
-        {
-            return IsParallelTo(v, tolerance) && DotProduct(v) > 0;
-        }
-
-        public bool IsPerpendicularTo(Vector3d v) { return IsPerpendicularTo(v, Tolerance.Global); }
-        public bool IsPerpendicularTo(Vector3d v, Tolerance tolerance)
-        {
-            if (IsZeroLength(tolerance) || v.IsZeroLength(tolerance)) return false;
-            return Math.Abs(GetNormal().DotProduct(v.GetNormal())) <= tolerance.EqualVector;
-        }
-
-        public double[] ToArray() { return new[] { x, y, z }; }
 
         public static Vector3d operator +(Vector3d a, Vector3d b) { return new Vector3d(a.x + b.x, a.y + b.y, a.z + b.z); }
         public static Vector3d operator -(Vector3d a, Vector3d b) { return new Vector3d(a.x - b.x, a.y - b.y, a.z - b.z); }

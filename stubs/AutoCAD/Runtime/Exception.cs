@@ -6,44 +6,30 @@ namespace Autodesk.AutoCAD.Runtime
     public enum ErrorStatus
     {
         OK,
-        NotImplementedYet,
-        NotApplicable,
-        InvalidInput,
-        InvalidIndex,
-        InvalidKey,
-        KeyNotFound,
-        NullObjectId,
-        InvalidExtents,
-        NotInDatabase,
-        NoDatabase,
-        DuplicateKey,
-        OutOfRange,
-        InvalidDxfCode,
-        WasErased,
-        WasOpenForRead,
-        WasOpenForWrite,
-        NotOpenForWrite,
-        NotApplicableToThisEntity,
         DuplicateRecordName,
-        InvalidSymbolTableName,
-        FileNotFound,
-        CannotBeErasedByCaller,
-        FileAccessErr,
         DwgNeedsRecovery,
-        LockViolation,
-        NoActiveTransactions,
+        FileAccessErr,
+        FileNotFound,
+        InvalidExtents,
+        InvalidIndex,
+        InvalidInput,
+        InvalidKey,
         InvalidLayer,
-        NullPtr,
+        InvalidSymbolTableName,
+        KeyNotFound,
+        NoActiveTransactions,
+        NoDatabase,
+        NotApplicable,
+        NotInDatabase,
+        NullObjectId,
+        OutOfRange,
+        WasErased,
         WrongObjectType,
-        InvalidContext,
-        NotTopTransaction,
     }
 
     /// <summary>Error raised by the API, carrying its ErrorStatus.</summary>
     public class Exception : System.Exception
     {
-        public Exception() : this(ErrorStatus.NotApplicable) { }
-
         public Exception(ErrorStatus errorStatus) : base(errorStatus.ToString())
         {
             ErrorStatus = errorStatus;

@@ -62,14 +62,6 @@ namespace Autodesk.AutoCAD.Runtime
 
         public string DxfName { get { return dxfName; } }
 
-        /// <summary>The .NET type this class stands for.</summary>
-        public Type ManagedType { get { return type; } }
-
-        public RXClass MyParent
-        {
-            get { return type.BaseType == null ? null : GetClass(type.BaseType); }
-        }
-
         public bool IsDerivedFrom(RXClass other)
         {
             return other != null && other.type.IsAssignableFrom(type);

@@ -76,7 +76,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
             get { return EntityDatabase.RecordName(blockTableRecord) ?? ""; }
         }
 
-        /// <summary>Block coordinates to world: scale, rotate about the normal, move to the position.</summary>
+        /// <summary>Block coordinates to world: from the block's origin, scale, rotate about Z, move to the position.</summary>
         public Matrix3d BlockTransform
         {
             get
@@ -84,17 +84,13 @@ namespace Autodesk.AutoCAD.DatabaseServices
                 Point3d origin = Point3d.Origin;
                 BlockTableRecord btr = EntityDatabase.Get(blockTableRecord) as BlockTableRecord;
                 if (btr != null) origin = btr.Origin;
-                Matrix3d scale = new Matrix3d(new double[]
-                {
-                    scaleFactors.X, 0, 0, 0,
-                    0, scaleFactors.Y, 0, 0,
-                    0, 0, scaleFactors.Z, 0,
-                    0, 0, 0, 1,
-                });
-                return Matrix3d.Displacement(position.GetAsVector())
-                    * Matrix3d.Rotation(rotation, Vector3d.ZAxis, Point3d.Origin)
-                    * scale
-                    * Matrix3d.Displacement(Point3d.Origin - origin);
+                double c = Math.Cos(rotation), s = Math.Sin(rotation);
+                return Matrix3d.AlignCoordinateSystem(
+                    origin, Vector3d.XAxis, Vector3d.YAxis, Vector3d.ZAxis,
+                    position,
+                    new Vector3d(c, s, 0) * scaleFactors.X,
+                    new Vector3d(-s, c, 0) * scaleFactors.Y,
+                    Vector3d.ZAxis * scaleFactors.Z);
             }
         }
 
