@@ -379,7 +379,7 @@ AttachmentPoint Attachment, double Width, double Height, double Rotation,double 
                 {
                     if (doc.Database != null)
                     //если это чертеж
-                    if (doc.Name != null && Path.GetDirectoryName(doc.Name) == Globals.project_path + "\\Dwg")
+                    if (doc.Name != null && Path.GetDirectoryName(doc.Name) == Path.GetFullPath(Globals.project_path + "\\Dwg"))
                     {
                         using (DocumentLock docLock = doc.LockDocument())
                         {
@@ -427,7 +427,7 @@ AttachmentPoint Attachment, double Width, double Height, double Rotation,double 
             {
                 foreach (Autodesk.AutoCAD.ApplicationServices.Document doc in dm)
                 {
-                    if (Path.GetDirectoryName(doc.Name) == Globals.project_path + "\\Dwg")
+                    if (Path.GetDirectoryName(doc.Name) == Path.GetFullPath(Globals.project_path + "\\Dwg"))
                     {
                         
                         {

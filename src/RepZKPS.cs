@@ -33,6 +33,11 @@ namespace TelroVex
         {
             FormType = Form;
             SearchList = Search;
+            // The zone table's scope is fixed to the project's drawings: the documents window hides
+            // its selection grid and hands the list over unfilled, so it is filled here.
+            SearchList.Clear();
+            foreach (string dwg in Globals.DwgList)
+                SearchList.Add(new SearchResultRecord { Name = Path.GetFileNameWithoutExtension(dwg), DwgID = Globals.project_path + "\\Dwg\\" + dwg, Handle = "", Type = "file" });
             IsFull = Full;
             FormatType = Format;
 

@@ -26,7 +26,7 @@ namespace TelroVex
             // match creation order, which the pruning sort below relies on.
             string backup_file_name = dt.Year.ToString("D4")+"-"+ dt.Month.ToString("D2")+ "-" + dt.Day.ToString("D2") + " " + dt.Hour.ToString("D2") + "_" + dt.Minute.ToString("D2") + "_" + dt.Second.ToString("D2");
             string backup_file = Globals.project_path + @"\Backups\"+ backup_file_name + ".zip";
-            string ExcludePath = Globals.project_path + @"\Backups";
+            string ExcludePath = Path.GetFullPath(Globals.project_path + @"\Backups");
             //удаляем bak-файлы в каталоге Dwg перед архивацией
             var bakFiles = System.IO.Directory.GetFiles(Globals.project_path + @"\Dwg\", "*.bak");
             foreach (var bakFile in bakFiles)
@@ -42,8 +42,8 @@ namespace TelroVex
                 // The relative path keeps its leading backslash, so appending it to target
                 // rebuilds the same tree under temp.
                 string relapath = file.Replace(Globals.project_path, "");
-                if (relapath.Contains("\\")) {
-                    Directory.CreateDirectory(target + relapath.Substring(0, relapath.LastIndexOf("\\")));
+                if (relapath.Contains(Path.DirectorySeparatorChar)) {
+                    Directory.CreateDirectory(target + relapath.Substring(0, relapath.LastIndexOf(Path.DirectorySeparatorChar)));
                 }
                 System.IO.File.Copy(file,target+relapath, true);
             }
@@ -56,7 +56,7 @@ namespace TelroVex
             {
                 foreach (string file in files)
                 {
-                    string entryName = file.Replace(Globals.project_path + @"\Backups\temp\", "");
+                    string entryName = file.Substring(target.Length + 1);
                     // A file that cannot be added is reported and skipped, and the remaining
                     // entries are still written.
                     try

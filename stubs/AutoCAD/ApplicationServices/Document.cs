@@ -54,6 +54,7 @@ namespace Autodesk.AutoCAD.ApplicationServices
             database.ObjectAppended += (s, e) => modified = true;
             database.ObjectModified += (s, e) => modified = true;
             database.ObjectErased += (s, e) => modified = true;
+            database.SavedToFile += (s, e) => modified = false;
         }
 
         /// <summary>The drawing's file name as it was opened (DrawingN.dwg for a new drawing).</summary>

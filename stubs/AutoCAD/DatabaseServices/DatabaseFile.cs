@@ -154,7 +154,11 @@ namespace Autodesk.AutoCAD.DatabaseServices
             File.Move(temp, path);
             fileVersion = version;
             filename = fileName;
+            if (SavedToFile != null) SavedToFile(this, EventArgs.Empty);
         }
+
+        /// <summary>Raised after the drawing is written (its document is then no longer modified).</summary>
+        internal event EventHandler SavedToFile;
 
         /// <summary>Writes the drawing back to the file it was read from (or last saved as).</summary>
         public void Save()

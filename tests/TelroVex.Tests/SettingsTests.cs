@@ -1,0 +1,101 @@
+using System.IO;
+using System.Net;
+using System.Windows.Forms;
+using System.Xml;
+using Xunit;
+using AcadApp = Autodesk.AutoCAD.ApplicationServices.Core.Application;
+
+namespace TelroVex.Tests
+{
+    // J10 and the settings file: what the options window and the sign-in keep in Settings.xml.
+    public class SettingsTests
+    {
+        public SettingsTests()
+        {
+            ProgramHost.Start();
+        }
+
+        [Fact]
+        public void ProgramOptions_SavesAChangedSettingAndSetsTheBackupTimer()
+        {
+            string settings = File.ReadAllText(Globals.ProjectSettings);
+            int interval = Globals.aTimer.Interval, count = Globals.BackupCount;
+            try
+            {
+                ProgramHost.Run("tordezo-program-options");
+                FrmProjectSettings f = ProgramHost.Form<FrmProjectSettings>();
+                Assert.NotNull(f);
+                CustomClass general = ProjectTests.Field<CustomClass>(f, "PropGeneral");
+                general.GetPropertyByID("backup_interval").Value = 7;
+                general.GetPropertyByID("backup_count").Value = 3;
+                ProgramHost.WithDialogsClosed(() => ProjectTests.Field<Button>(f, "btnSave").PerformClick());
+
+                XmlDocument saved = Load(Globals.ProjectSettings);
+                Assert.Equal("7", saved.SelectSingleNode("//common/backup_interval").InnerText);
+                Assert.Equal("3", saved.SelectSingleNode("//common/backup_count").InnerText);
+                Assert.Equal(7 * 60000, Globals.aTimer.Interval);
+                Assert.Equal(3, Globals.BackupCount);
+                Assert.Null(ProgramHost.Form<FrmProjectSettings>());
+            }
+            finally
+            {
+                File.WriteAllText(Globals.ProjectSettings, settings);
+                Globals.xmlSettings.Load(Globals.ProjectSettings);
+                Globals.aTimer.Interval = interval;
+                Globals.BackupCount = count;
+                ProgramHost.CloseForms();
+            }
+        }
+
+        [Fact]
+        public void SavedSignIn_IsReadBackByInitializeWithoutCallingTheServer()
+        {
+            IWebProxy proxy = WebRequest.DefaultWebProxy;
+            try
+            {
+                // Any web request goes to a closed port of this machine.
+                WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:9");
+                Globals.login = "user@mail.test";
+                Globals.password = "pa$$ word";
+                Globals.Save_Settings();
+                string user = Load(Globals.ProjectSettings).SelectSingleNode("//aut/@user").Value;
+                Assert.NotEqual("", user);
+                Assert.DoesNotContain("user@mail.test", user);
+
+                Globals.login = Globals.password = "";
+                Reload();
+                Assert.Equal("user@mail.test", Globals.login);
+                Assert.Equal("pa$$ word", Globals.password);
+                Assert.False(Globals.Connection_successful);
+                Assert.Equal("", Globals.hash_code);
+                Assert.Equal("", Globals.FIO);
+            }
+            finally
+            {
+                Globals.login = Globals.password = "";
+                Globals.Save_Settings();
+                WebRequest.DefaultWebProxy = proxy;
+                ProgramHost.CloseForms();
+                ProjectTests.RestoreDemo();
+            }
+            Assert.Equal("", Load(Globals.ProjectSettings).SelectSingleNode("//aut/@user").Value);
+        }
+
+        /// <summary>Unloads and loads the plug-in again, as the host does.</summary>
+        internal static void Reload()
+        {
+            ProgramHost.Commands.Terminate();
+            ProgramHost.WithDialogsClosed(() => ProgramHost.Commands.Initialize());
+            // Terminate leaves the COLORTHEME handler subscribed; keep it once.
+            AcadApp.SystemVariableChanged -= ProgramHost.Commands.VariableChanged;
+            ProgramHost.CloseForms();
+        }
+
+        private static XmlDocument Load(string path)
+        {
+            XmlDocument doc = new XmlDocument();
+            doc.Load(path);
+            return doc;
+        }
+    }
+}
