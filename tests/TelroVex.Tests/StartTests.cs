@@ -14,7 +14,8 @@ namespace TelroVex.Tests
             Assert.Contains("Start TelroVex...", ProgramHost.Output.ToString());
             Assert.Equal(ProgramHost.ProjectPath, Globals.project_path);
             Assert.Contains("Plan1.dwg", Globals.DwgList);
-            Assert.True(Globals.xmlEquipment.SelectNodes("//equipment|//ugo|//item").Count > 0 || Globals.xmlEquipment.DocumentElement.HasChildNodes);
+            Assert.NotNull(Globals.xmlEquipment.SelectSingleNode("//equipment[@id='2100000001']"));
+            Assert.Contains(Globals.UgoList, u => u.PositName == "ППК1");
         }
 
         [Fact]
