@@ -732,7 +732,7 @@ namespace TelroVex
 
                         if (File.Exists(Globals.install_path + "\\Images\\" + name + ".png"))
                         {
-                            Image img = Image.FromFile(Globals.install_path + "\\Images\\" + name + ".png");
+                            Image img = Image.FromStream(File.OpenRead(Globals.install_path + "\\Images\\" + name + ".png"));
                             if (img.Height != img.Width)
                             {
                                 int n_size = 0;
@@ -842,7 +842,7 @@ namespace TelroVex
 
                             if (File.Exists(Globals.install_path + "\\Images\\" + name + ".png"))
                             {
-                                Image img = Image.FromFile(Globals.install_path + "\\Images\\" + name + ".png");
+                                Image img = Image.FromStream(File.OpenRead(Globals.install_path + "\\Images\\" + name + ".png"));
                                 if (img.Height != img.Width)
                                 {
                                     int n_size = 0;

@@ -1331,7 +1331,7 @@ namespace TelroVex
 								CustomProperty propertyByID22 = myProperties.GetPropertyByID("break_name");
 								if (propertyByID22 != null)
 								{
-									propertyByID22.Value = new CItemWithValue(nextNumber, Item.Value + nextNumber, Item.Value);
+									propertyByID22.Value = new CItemWithValue(Item.Value + nextNumber, Item.Value, nextNumber);
 								}
 								BreakRecord breakRecord2 = Globals.BreakList.Find((BreakRecord item) => item.BreakName == Item.Value + nextNumber);
 								string value7 = "0";

@@ -170,7 +170,7 @@ namespace TelroVex
                 if (Globals._ImageListUgo.TryGetValue(tag + "-0", out my_img))
                     UGOImage.Image = my_img;
                 else if (System.IO.File.Exists(Globals.install_path + @"\Images\" + IsoImg + ".png"))
-                    UGOImage.Image = System.Drawing.Image.FromFile(Globals.install_path + @"\Images\" + IsoImg + ".png");
+                    UGOImage.Image = System.Drawing.Image.FromStream(File.OpenRead(Globals.install_path + @"\Images\" + IsoImg + ".png"));
 
 
                 // Insertion stays disabled unless the block drawing exists under the install

@@ -103,7 +103,7 @@ namespace TelroVex
                         // The file is a fallback. If it is missing, the previous picture stays.
                         if (File.Exists(Globals.install_path + "\\Images\\" + name))
                         {
-                            UGOImage.Image = Image.FromFile(Globals.install_path + "\\Images\\" + name);
+                            UGOImage.Image = Image.FromStream(File.OpenRead(Globals.install_path + "\\Images\\" + name));
                         }
                     }
                 }
@@ -122,7 +122,7 @@ namespace TelroVex
                 {
                     if (File.Exists(Globals.install_path + "\\Images\\" + name))
                     {
-                        UGOImage.Image = Image.FromFile(Globals.install_path + "\\Images\\" + name);
+                        UGOImage.Image = Image.FromStream(File.OpenRead(Globals.install_path + "\\Images\\" + name));
                     }
                 }
             }

@@ -640,7 +640,9 @@ namespace TelroVex
                 n++;
             }
 
-            PdfDocumentRenderer renderer = new PdfDocumentRenderer();
+            // MigraDocCore's renderer writes WinAnsi text (no Cyrillic) unless asked for Unicode,
+            // which the MigraDoc this was written for always writes.
+            PdfDocumentRenderer renderer = new PdfDocumentRenderer(true);
             renderer.Document = document;
             renderer.RenderDocument();
             renderer.PdfDocument.Save(filename);
@@ -768,7 +770,9 @@ namespace TelroVex
                 n++;
             }
 
-            PdfDocumentRenderer renderer = new PdfDocumentRenderer();
+            // MigraDocCore's renderer writes WinAnsi text (no Cyrillic) unless asked for Unicode,
+            // which the MigraDoc this was written for always writes.
+            PdfDocumentRenderer renderer = new PdfDocumentRenderer(true);
             renderer.Document = document;
             renderer.RenderDocument();
             renderer.PdfDocument.Save(filename);
@@ -1086,7 +1090,9 @@ namespace TelroVex
 
 
 
-            PdfDocumentRenderer renderer = new PdfDocumentRenderer();
+            // MigraDocCore's renderer writes WinAnsi text (no Cyrillic) unless asked for Unicode,
+            // which the MigraDoc this was written for always writes.
+            PdfDocumentRenderer renderer = new PdfDocumentRenderer(true);
             renderer.Document = document;
             renderer.RenderDocument();
             renderer.PdfDocument.Save(filename);

@@ -670,7 +670,7 @@ namespace TelroVex
                                 {
                                     if (File.Exists(Globals.install_path + @"\Images\" + Url_img))
                                     {
-                                        System.Drawing.Image img_ugo = System.Drawing.Image.FromFile(Globals.install_path + @"\Images\" + Url_img);
+                                        System.Drawing.Image img_ugo = System.Drawing.Image.FromStream(File.OpenRead(Globals.install_path + @"\Images\" + Url_img));
                                         Globals._ImageListUgo.Add(img_index, img_ugo);
                                     }
                                 }
@@ -690,7 +690,7 @@ namespace TelroVex
                                 {
                                     if (File.Exists(Globals.install_path + @"\Images\" + Url_img))
                                     {
-                                        System.Drawing.Image img_ugo = System.Drawing.Image.FromFile(Globals.install_path + @"\Images\" + Url_img);
+                                        System.Drawing.Image img_ugo = System.Drawing.Image.FromStream(File.OpenRead(Globals.install_path + @"\Images\" + Url_img));
                                         Globals._ImageListUgo.Add(img_index, img_ugo);
                                     }
                                 }

@@ -26,10 +26,6 @@ namespace TelroVex.Tests
             InsertBLocks f = ProgramHost.Form<InsertBLocks>();
             DataGridView list = Field<DataGridView>(f, "ListDevices");
             DataGridViewRow row = list.Rows.Cast<DataGridViewRow>().First(r => ((XmlNode)r.Cells[0].Tag).Attributes["id"].Value == id);
-            // Image.FromFile does not take the backslash path under Mono: the picture is put in the program's cache.
-            foreach (XmlNode item in list.Rows.Cast<DataGridViewRow>().Select(r => (XmlNode)r.Cells[0].Tag))
-                if (!Globals._ImageListUgo.ContainsKey(item.Attributes["tag"].Value + "-0"))
-                    Globals._ImageListUgo[item.Attributes["tag"].Value + "-0"] = new System.Drawing.Bitmap(1, 1);
             list.Focus();
             list.ClearSelection();
             row.Selected = true;

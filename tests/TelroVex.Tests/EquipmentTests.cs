@@ -25,26 +25,9 @@ namespace TelroVex.Tests
         private static string Attr(string xml, string name) => XmlUtils.GetAttributValue(Load(xml).DocumentElement, name, "");
         private static XmlDocument Load(string xml) { XmlDocument d = new XmlDocument(); d.LoadXml(xml); return d; }
 
-        /// <summary>
-        /// Mono's Image.FromFile hands the path to libgdiplus, which MONO_IOMAP does not reach: the
-        /// program's install_path + @"\Images\x.png" is there a file name with backslashes. Such a
-        /// name gets a copy of the picture, so the insert form shows it as on Windows.
-        /// </summary>
-        private static void PicturesForGdiPlus()
-        {
-            ProgramHost.Start();
-            foreach (string file in System.IO.Directory.GetFiles(System.IO.Path.Combine(ProgramHost.InstallPath, "Images"), "*.png"))
-            {
-                string name = ProgramHost.InstallPath + "\\Images\\" + System.IO.Path.GetFileName(file);
-                // MONO_IOMAP would map the name back to the file itself, so cp writes it.
-                System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("cp", "-n \"" + file + "\" \"" + name + "\"") { UseShellExecute = false }).WaitForExit();
-            }
-        }
-
         /// <summary>Opens the insert form (tordezo-equipment-insert) with catalogue device <paramref name="id"/> selected.</summary>
         private static InsertBLocks OpenInsert(string id)
         {
-            PicturesForGdiPlus();
             ProgramHost.Run("tordezo-equipment-insert");
             InsertBLocks f = ProgramHost.Form<InsertBLocks>();
             DataGridView list = Field<DataGridView>(f, "ListDevices");
@@ -393,6 +376,90 @@ namespace TelroVex.Tests
             Assert.Contains(list.Rows.Cast<DataGridViewRow>(), r => ((Items_list_handle)r.Cells[0].Tag).Handle == u.Handle);
             Assert.All(list.Rows.Cast<DataGridViewRow>(), r => Assert.Equal("ИП 101-1", r.Cells[0].Value));
             ProgramHost.CloseForms();
+        }
+
+        [Fact]
+        public void EquipmentInsert_Breaks_ComeInNamedPairs()
+        {
+            InsertBLocks f = OpenInsert("2100000005");
+            List<BreakRecord> before = Globals.BreakList.ToList();
+            CustomProperty name = Field<CustomClass>(f, "myProperties").GetPropertyByID("break_name");
+            string first = name.Value.ToString();
+            // A click places breaks until the name is used twice: the third point is not taken.
+            Place(f, "20000,14000", "20100,14000", "20200,14000");
+            List<BreakRecord> pair = Globals.BreakList.Except(before).ToList();
+            Assert.Equal(new[] { first, first }, pair.Select(b => b.BreakName));
+            // The form then offers the next name, and the next click places that pair.
+            string second = name.Value.ToString();
+            Assert.NotEqual(first, second);
+            Assert.Matches("^Р[0-9]+$", second);
+            Place(f, "20000,14500", "20100,14500");
+            ProgramHost.CloseForms();
+            Assert.Equal(new[] { first, first, second, second }, Globals.BreakList.Except(before).Select(b => b.BreakName));
+            BreakRecord last = Globals.BreakList.Last();
+            Assert.Equal(second, Read(new UgoRecord { Handle = last.Handle }, (br, tr) => Attr((string)BaseUtils.GetXrecordByObject(tr, br, Globals.KeyBreak).AsArray()[0].Value, "position_name")));
+        }
+
+        [Fact]
+        public void Properties_EmptiedZkps_TakesTheDeviceOutOfItsZone()
+        {
+            ZKPSRecord zone = Globals.ZKPSList.Single(z => z.Name == "ЗКСПС 1");
+            InsertBLocks ins = OpenInsert(Smoke);
+            Field<CustomClass>(ins, "myProperties").GetPropertyByID("zkps").Value = "ЗКСПС 1";
+            UgoRecord u = Place(ins, "20000,15000")[0];
+            ProgramHost.CloseForms();
+            Assert.Contains(u.Handle, zone.UgoHandle.Split(';'));
+
+            ProgramHost.Run("tordezo-properties", Hex(u));
+            FrmUgoEdit f = ProgramHost.Form<FrmUgoEdit>();
+            PropertyGrid grid = Field<PropertyGrid>(f, "propertyGrid1");
+            GridItem root = grid.SelectedGridItem;
+            while (root.Parent != null) root = root.Parent;
+            GridItem item = root.GridItems.Cast<GridItem>().SelectMany(c => c.GridItems.Cast<GridItem>()).First(g => g.Label == "ЗКСПС");
+            object old = item.Value;
+            item.PropertyDescriptor.SetValue(grid.SelectedObject, "");
+            Call(f, "PropertyGrid1_PropertyValueChanged", grid, new PropertyValueChangedEventArgs(item, old));
+            ProgramHost.WithDialogsClosed(() => Field<Button>(f, "btnSave").PerformClick());
+
+            Assert.DoesNotContain(u.Handle, zone.UgoHandle.Split(';'));
+            Assert.Equal("", Attr(Xrec(u), "zkps"));
+        }
+
+        [Fact]
+        public void BlocksClear_OnThePanel_GivesItsLineAFreeNameAndFreesTheDevicesOnIt()
+        {
+            UgoRecord panel = Insert(Panel, "20000,16000")[0];
+            UgoRecord u = Insert(Smoke, "20100,16000")[0];
+            DrawLine("20000,16000", "20100,16000");
+            CabelRecord line = Globals.LineList.Single(l => l.StartPoint == new Point3d(20100, 16000, 0) || l.EndPoint == new Point3d(20100, 16000, 0));
+            string before = line.lsName;
+            Assert.Equal(panel.Handle, Rec(u).ParentHandle);
+
+            ProgramHost.Run("tordezo-blocks-clear", Hex(panel));
+
+            Assert.NotEqual(before, line.lsName);
+            Assert.Equal("", line.Path);
+            Assert.Equal("", Load("<p>" + Rec(panel).Ports + "</p>").SelectSingleNode("//port").Attributes["line_name"].Value);
+            Assert.Equal(line.lsName, Load("<p>" + Rec(u).Ports + "</p>").SelectSingleNode("//port").Attributes["line_name"].Value);
+            Assert.Equal("", Rec(u).ParentHandle);
+            Assert.Equal("ИП" + Rec(u).PositNumber, Rec(u).PositName);
+        }
+
+        [Fact]
+        public void EquipmentInsert_Riser_IsRecordedUnderItsNameWithTheRiserDocCode()
+        {
+            InsertBLocks f = OpenInsert("2100000004");
+            string name = Field<CustomClass>(f, "myProperties").GetPropertyByID("riser_name").Value.ToString();
+            List<RiserRecord> before = Globals.RiserList.ToList();
+            Place(f, "20000,17000");
+            ProgramHost.CloseForms();
+
+            RiserRecord riser = Globals.RiserList.Except(before).Single();
+            Assert.Equal(name, riser.RiserName);
+            string xml = Read(new UgoRecord { Handle = riser.Handle }, (br, tr) => (string)BaseUtils.GetXrecordByObject(tr, br, Globals.KeyRiser).AsArray()[0].Value);
+            Assert.Equal(name, Attr(xml, "position_name"));
+            Assert.Equal("10001", Attr(xml, "doc_code"));
+            Assert.Equal(name, Label(new UgoRecord { Handle = riser.Handle }));
         }
     }
 }
