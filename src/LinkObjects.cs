@@ -197,7 +197,8 @@ namespace TelroVex
                                                             // The dialog receives the symbol XML and the symbol
                                                             // insertion point, and line selection continues from
                                                             // there.
-                                                            sob = UGO_Xml;
+                                                            XmlUtils.SetAttributValue(UGO_node, "master_types", masterType);
+                                                            sob = UGO_node.OuterXml;
                                                             form1.Xml_UGO = sob;
                                                             Autodesk.AutoCAD.ApplicationServices.Application.ShowModelessDialog(form1);
                                                         }

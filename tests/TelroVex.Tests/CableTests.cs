@@ -94,6 +94,18 @@ namespace TelroVex.Tests
         }
 
         [Fact]
+        public void CableInsert_AtAPanel_NamesTheLinesAfterThePanelsPorts()
+        {
+            // The panel is master of its alarm loops: its lines are numbered from its own number.
+            InsertDevices("2100000002", "100,700");
+            string n = Globals.UgoList.Last().PositNumber;
+            ProgramHost.Run("tordezo-cable-insert", "100,700");
+            ComboBox marks = Field<ComboBox>(ProgramHost.Form<FrmLineCreate>(), "cmbMarking");
+            ProgramHost.CloseForms();
+            Assert.Equal(new[] { "ШС" + n + ".1", "ШС" + n + ".2" }, marks.Items.Cast<object>().Select(i => i.ToString()));
+        }
+
+        [Fact]
         public void CableInsert_AtTheLooseEndOfOneLine_ContinuesItWithoutAsking()
         {
             InsertDevices("2100000002", "100,1500");
