@@ -248,11 +248,11 @@ namespace TelroVex.Tests
                     tr.GetObject(id, OpenMode.ForWrite).Erase();
                 tr.Commit();
             }
-            Globals.UgoList.RemoveRange(ugo, Math.Max(0, Globals.UgoList.Count - ugo));
+            Globals.UgoList.RemoveRange(Math.Min(ugo, Globals.UgoList.Count), Math.Max(0, Globals.UgoList.Count - ugo));
             Globals.LineList.RemoveRange(Math.Min(line, Globals.LineList.Count), Math.Max(0, Globals.LineList.Count - line));
-            Globals.BoxList.RemoveRange(box, Math.Max(0, Globals.BoxList.Count - box));
+            Globals.BoxList.RemoveRange(Math.Min(box, Globals.BoxList.Count), Math.Max(0, Globals.BoxList.Count - box));
             Globals.AreaList.RemoveRange(Math.Min(area, Globals.AreaList.Count), Math.Max(0, Globals.AreaList.Count - area));
-            Globals.SectionList.RemoveRange(section, Math.Max(0, Globals.SectionList.Count - section));
+            Globals.SectionList.RemoveRange(Math.Min(section, Globals.SectionList.Count), Math.Max(0, Globals.SectionList.Count - section));
             foreach (string key in Globals.Leaders.Keys.Where(k => !leaders.Contains(k)).ToList()) Globals.Leaders.Remove(key);
             foreach (UgoRecord key in Globals.RangeUgoList.Keys.Where(k => !Globals.UgoList.Contains(k)).ToList()) Globals.RangeUgoList.Remove(key);
         }
