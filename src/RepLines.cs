@@ -837,7 +837,7 @@ namespace TelroVex
                     bmp = Icon; br.PreviewIcon = Icon;
                     if (bmp != null)
                     {
-                        bmp.Save(Globals.project_path + "\\Docs\\" + BlockName + ".png", System.Drawing.Imaging.ImageFormat.Png);
+                        using (FileStream png = File.Create(Globals.project_path + "\\Docs\\" + BlockName + ".png")) bmp.Save(png, System.Drawing.Imaging.ImageFormat.Png);
                         bmp = null;
                     }
                 }
@@ -961,7 +961,7 @@ namespace TelroVex
                         bmp = Icon; btrNew.PreviewIcon = Icon;
                         if (bmp != null)
                         {
-                            bmp.Save(Globals.project_path + "\\Docs\\" + BlockName + ".png", System.Drawing.Imaging.ImageFormat.Png);
+                            using (FileStream png = File.Create(Globals.project_path + "\\Docs\\" + BlockName + ".png")) bmp.Save(png, System.Drawing.Imaging.ImageFormat.Png);
                             bmp = null;
                         }
 

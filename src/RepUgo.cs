@@ -911,8 +911,8 @@ namespace TelroVex
                 BlockTableExists.PreviewIcon = image;
                 if (image != null)
                 {
-                    image.Save(Globals.project_path + "\\Docs\\" + BlockName + "-UGOList.png",
-                        System.Drawing.Imaging.ImageFormat.Png);
+                    using (FileStream png = File.Create(Globals.project_path + "\\Docs\\" + BlockName + "-UGOList.png"))
+                        image.Save(png, System.Drawing.Imaging.ImageFormat.Png);
                 }
             }
             catch (System.Exception)

@@ -384,7 +384,7 @@ namespace TelroVex
             btr.PreviewIcon = Icon;
             if (Icon != null)
             {
-                Icon.Save(Globals.project_path + "\\Docs\\" + BlockName + ".png", System.Drawing.Imaging.ImageFormat.Png);
+                using (FileStream png = File.Create(Globals.project_path + "\\Docs\\" + BlockName + ".png")) Icon.Save(png, System.Drawing.Imaging.ImageFormat.Png);
             }
             return BlockName;
         }
