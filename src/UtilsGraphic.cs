@@ -11,58 +11,15 @@ namespace TelroVex
     class UtilsGraphic
     {
         /// <summary>
-        /// RGB of an AutoCAD colour index (ACI). 1–9 are the standard colours, 10–249 run through
-        /// 24 hues in groups of ten (even: full colour, odd: half-saturated, at five brightness
-        /// steps), 250–255 are greys. 0 (ByBlock) gives black.
+        /// RGB of an AutoCAD colour index (ACI), as the host's colour gives it.
         /// </summary>
         public static StructRGB ColorByte_To_RGB(byte ColorIndex)
         {
+            Autodesk.AutoCAD.Colors.Color color = Autodesk.AutoCAD.Colors.Color.FromColorIndex(Autodesk.AutoCAD.Colors.ColorMethod.ByAci, ColorIndex);
             StructRGB rgb = new StructRGB();
-            int[][] standard =
-            {
-                new[] { 0, 0, 0 }, new[] { 255, 0, 0 }, new[] { 255, 255, 0 }, new[] { 0, 255, 0 },
-                new[] { 0, 255, 255 }, new[] { 0, 0, 255 }, new[] { 255, 0, 255 }, new[] { 255, 255, 255 },
-                new[] { 128, 128, 128 }, new[] { 192, 192, 192 }
-            };
-            int[] greys = { 51, 80, 105, 130, 190, 255 };
-
-            if (ColorIndex < 10)
-            {
-                rgb.Red = (byte)standard[ColorIndex][0];
-                rgb.Green = (byte)standard[ColorIndex][1];
-                rgb.Blue = (byte)standard[ColorIndex][2];
-                return rgb;
-            }
-            if (ColorIndex >= 250)
-            {
-                rgb.Red = rgb.Green = rgb.Blue = (byte)greys[ColorIndex - 250];
-                return rgb;
-            }
-
-            double[] values = { 255, 204, 153, 127, 76 };
-            double hue = (ColorIndex / 10 - 1) * 15.0; // 0..345 градусов
-            int step = ColorIndex % 10;
-            double max = values[step / 2];
-            double min = (step % 2 == 1) ? max / 2 : 0;
-
-            double sector = hue / 60.0;
-            int i = (int)Math.Floor(sector);
-            double f = sector - i;
-            double rising = min + (max - min) * f;
-            double falling = max - (max - min) * f;
-            double r, g, b;
-            switch (i)
-            {
-                case 0: r = max; g = rising; b = min; break;
-                case 1: r = falling; g = max; b = min; break;
-                case 2: r = min; g = max; b = rising; break;
-                case 3: r = min; g = falling; b = max; break;
-                case 4: r = rising; g = min; b = max; break;
-                default: r = max; g = min; b = falling; break;
-            }
-            rgb.Red = (byte)r;
-            rgb.Green = (byte)g;
-            rgb.Blue = (byte)b;
+            rgb.Red = color.Red;
+            rgb.Green = color.Green;
+            rgb.Blue = color.Blue;
             return rgb;
         }
 
