@@ -6,6 +6,7 @@ using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
 using Xunit;
+using static TelroVex.Tests.ProgramHost;
 
 namespace TelroVex.Tests
 {
@@ -14,8 +15,6 @@ namespace TelroVex.Tests
     {
         private readonly DrawingSnapshot snapshot = new DrawingSnapshot();
         public void Dispose() => snapshot.Restore();
-
-        private static T Field<T>(object o, string name) => CableTests.Field<T>(o, name);
 
         /// <summary>Types a name in FrmAreaCreate, picks the way ("Рамка" 0, "Замкнутая полилиния" 1) and the points.</summary>
         private static void CreateArea(string name, int selectType, params string[] points)

@@ -7,6 +7,7 @@ using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
 using Xunit;
+using static TelroVex.Tests.ProgramHost;
 
 namespace TelroVex.Tests
 {
@@ -15,9 +16,6 @@ namespace TelroVex.Tests
     {
         private readonly DrawingSnapshot snapshot = new DrawingSnapshot();
         public void Dispose() => snapshot.Restore();
-
-        internal static T Field<T>(object o, string name) =>
-            (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).GetValue(o);
 
         /// <summary>Places catalogue device <paramref name="id"/> at the points through the insert form.</summary>
         internal static void InsertDevices(string id, params string[] points)

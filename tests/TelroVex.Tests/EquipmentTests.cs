@@ -8,6 +8,7 @@ using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
 using Xunit;
+using static TelroVex.Tests.ProgramHost;
 
 namespace TelroVex.Tests
 {
@@ -18,8 +19,6 @@ namespace TelroVex.Tests
     {
         private const string Smoke = "2100000001", Panel = "2100000002", Heat = "2100000006", RadioSlave = "2100000007", RadioMaster = "2100000008";
 
-        private static T Field<T>(object o, string name) => (T)o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(o);
-        private static void Call(object o, string name, params object[] args) => o.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).Invoke(o, args);
         private static string Hex(UgoRecord u) => long.Parse(u.Handle).ToString("X");
         private static UgoRecord Rec(UgoRecord u) => Globals.UgoList.Find(x => x.Handle == u.Handle);
         private static string Attr(string xml, string name) => XmlUtils.GetAttributValue(Load(xml).DocumentElement, name, "");

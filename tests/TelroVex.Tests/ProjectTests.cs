@@ -9,6 +9,7 @@ using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
 using Xunit;
+using static TelroVex.Tests.ProgramHost;
 using AcadApp = Autodesk.AutoCAD.ApplicationServices.Core.Application;
 
 namespace TelroVex.Tests
@@ -21,9 +22,6 @@ namespace TelroVex.Tests
         {
             ProgramHost.Start();
         }
-
-        internal static T Field<T>(object o, string name) =>
-            (T)o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(o);
 
         /// <summary>
         /// Runs the action; a modal form that <paramref name="answer"/> takes (returns true) is

@@ -25,10 +25,10 @@ namespace TelroVex.Tests
                 ProgramHost.Run("tordezo-program-options");
                 FrmProjectSettings f = ProgramHost.Form<FrmProjectSettings>();
                 Assert.NotNull(f);
-                CustomClass general = ProjectTests.Field<CustomClass>(f, "PropGeneral");
+                CustomClass general = ProgramHost.Field<CustomClass>(f, "PropGeneral");
                 general.GetPropertyByID("backup_interval").Value = 7;
                 general.GetPropertyByID("backup_count").Value = 3;
-                ProgramHost.WithDialogsClosed(() => ProjectTests.Field<Button>(f, "btnSave").PerformClick());
+                ProgramHost.WithDialogsClosed(() => ProgramHost.Field<Button>(f, "btnSave").PerformClick());
 
                 XmlDocument saved = Load(Globals.ProjectSettings);
                 Assert.Equal("7", saved.SelectSingleNode("//common/backup_interval").InnerText);
