@@ -129,10 +129,22 @@ namespace TelroVex
         public override Type ComponentType { get { return typeof(CustomClass); } }
         public override object GetValue(object component) { return m_Property.Value; }
         public override bool IsReadOnly { get { return m_Property.ReadOnly; } }
-        public override Type PropertyType { get { return m_Property.Type ?? typeof(string); } }
+        /// <summary>
+        /// A list's value is its item, as .NET's grid sets it: Mono's grid converts the picked
+        /// text only for a property whose type is not string.
+        /// </summary>
+        public override Type PropertyType { get { return m_Property.Converter is ObjectStringConverter ? typeof(CItemWithValue) : m_Property.Type ?? typeof(string); } }
         public override void ResetValue(object component) { }
         public override void SetValue(object component, object value)
         {
+            // Mono's grid hands a string property the typed text as it is, where .NET's grid runs
+            // the converter on it first: the property's own converter checks it here and says why
+            // it refuses it. (Mono's grid sets the property only when it keeps the text it gave.)
+            if (value is string text && m_Property.Converter != null)
+            {
+                try { m_Property.Converter.ConvertFromString(text); }
+                catch (ArgumentException e) { System.Windows.Forms.MessageBox.Show(e.Message, DisplayName); return; }
+            }
             m_Property.Value = value;
             OnValueChanged(component, EventArgs.Empty);
         }

@@ -339,6 +339,7 @@ namespace TelroVex
                                     {
                                         rec.AreaName = SaveName;
                                         rec.DwgID = BaseUtils.GetDwgID(MdiActiveDocument.Name);
+                                        rec.Handle = plNew.ObjectId.Handle.Value.ToString();
                                         Globals.AreaList.Add(rec);
                                     }
                                     finally

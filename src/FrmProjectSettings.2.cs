@@ -303,8 +303,8 @@ namespace TelroVex
         DataGridViewButtonCell colorBox = (DataGridViewButtonCell)dgvLayers.Rows[RowIndex].Cells["ColorBox"];
 
         // Fore, back and both selection colours are all set to one colour so the button reads as a
-        // solid swatch, even when it is selected.
-        colorBox.FlatStyle = FlatStyle.Popup;
+        // solid swatch, even when it is selected. Flat, not Popup: Mono's button cell refuses Popup.
+        colorBox.FlatStyle = FlatStyle.Flat;
         colorBox.Style.BackColor = Color.FromArgb(rgb.Red, rgb.Green, rgb.Blue);
         colorBox.Style.ForeColor = Color.FromArgb(rgb.Red, rgb.Green, rgb.Blue);
         colorBox.Style.SelectionBackColor = Color.FromArgb(rgb.Red, rgb.Green, rgb.Blue);

@@ -17,7 +17,7 @@ namespace TelroVex.Properties
         }
 
         [UserScopedSetting]
-        [DefaultSettingValue("0, 0")]
+        [DefaultSettingValue("1024, 650")]
         public Size InsertBlocksSize
         {
             get { return (Size)this["InsertBlocksSize"]; }

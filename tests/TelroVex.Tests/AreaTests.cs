@@ -17,7 +17,7 @@ namespace TelroVex.Tests
         public void Dispose() => snapshot.Restore();
 
         /// <summary>Types a name in FrmAreaCreate, picks the way ("Рамка" 0, "Замкнутая полилиния" 1) and the points.</summary>
-        private static void CreateArea(string name, int selectType, params string[] points)
+        internal static void CreateArea(string name, int selectType, params string[] points)
         {
             ProgramHost.Run("tordezo-area");
             FrmAreaCreate f = ProgramHost.Form<FrmAreaCreate>();
@@ -68,6 +68,9 @@ namespace TelroVex.Tests
             Assert.True(outline.Closed);
             Assert.Equal(5, outline.NumberOfVertices);
             Assert.Contains(Globals.AreaList, a => a.AreaName == "Холл");
+            // tordezo-properties on the outline lists the area (found by its handle)
+            ProgramHost.Run("tordezo-properties", outline.Handle.Value.ToString("X"));
+            Assert.Equal("Холл", Field<ListView>(ProgramHost.Form<FrmUgoEdit>(), "ListViewDevices").Items[0].Text);
         }
 
         [Fact]

@@ -24,6 +24,15 @@ namespace TelroVex.Tests
         private static string Attr(string xml, string name) => XmlUtils.GetAttributValue(Load(xml).DocumentElement, name, "");
         private static XmlDocument Load(string xml) { XmlDocument d = new XmlDocument(); d.LoadXml(xml); return d; }
 
+        [Fact]
+        public void EquipmentInsert_OnAFreshProfile_OpensAtItsDesignedSize()
+        {
+            Properties.Settings.Default.Reset();
+            ProgramHost.Run("tordezo-equipment-insert");
+            try { Assert.Equal(new System.Drawing.Size(1024, 650), ProgramHost.Form<InsertBLocks>().Size); }
+            finally { ProgramHost.CloseForms(); }
+        }
+
         /// <summary>Opens the insert form (tordezo-equipment-insert) with catalogue device <paramref name="id"/> selected.</summary>
         private static InsertBLocks OpenInsert(string id)
         {
@@ -111,13 +120,7 @@ namespace TelroVex.Tests
             Assert.Equal(u.PositName, Field<ListView>(f, "ListViewDevices").Items[0].Text);
 
             // The user types 4.5 into "Высота установки, м" of the property grid, then saves.
-            PropertyGrid grid = Field<PropertyGrid>(f, "propertyGrid1");
-            GridItem root = grid.SelectedGridItem;
-            while (root.Parent != null) root = root.Parent;
-            GridItem item = root.GridItems.Cast<GridItem>().SelectMany(c => c.GridItems.Cast<GridItem>()).First(g => g.Label == "Высота установки, м");
-            object old = item.Value;
-            item.PropertyDescriptor.SetValue(grid.SelectedObject, "4.5");
-            Call(f, "PropertyGrid1_PropertyValueChanged", grid, new PropertyValueChangedEventArgs(item, old));
+            GridText(Field<PropertyGrid>(f, "propertyGrid1"), "mounting_height", "4.5");
             ProgramHost.WithDialogsClosed(() => Field<Button>(f, "btnSave").PerformClick());
 
             Assert.Null(ProgramHost.Form<FrmUgoEdit>());
@@ -411,13 +414,7 @@ namespace TelroVex.Tests
 
             ProgramHost.Run("tordezo-properties", Hex(u));
             FrmUgoEdit f = ProgramHost.Form<FrmUgoEdit>();
-            PropertyGrid grid = Field<PropertyGrid>(f, "propertyGrid1");
-            GridItem root = grid.SelectedGridItem;
-            while (root.Parent != null) root = root.Parent;
-            GridItem item = root.GridItems.Cast<GridItem>().SelectMany(c => c.GridItems.Cast<GridItem>()).First(g => g.Label == "ЗКСПС");
-            object old = item.Value;
-            item.PropertyDescriptor.SetValue(grid.SelectedObject, "");
-            Call(f, "PropertyGrid1_PropertyValueChanged", grid, new PropertyValueChangedEventArgs(item, old));
+            GridText(Field<PropertyGrid>(f, "propertyGrid1"), "zkps", "");
             ProgramHost.WithDialogsClosed(() => Field<Button>(f, "btnSave").PerformClick());
 
             Assert.DoesNotContain(u.Handle, zone.UgoHandle.Split(';'));

@@ -1,4 +1,6 @@
+using System.Drawing;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Windows.Forms;
 using System.Xml;
@@ -16,7 +18,7 @@ namespace TelroVex.Tests
         }
 
         [Fact]
-        public void ProgramOptions_SavesAChangedSettingAndSetsTheBackupTimer()
+        public void ProgramOptions_RefusesTextAsANumber_SavesAChangedSettingAndSetsTheBackupTimer()
         {
             string settings = File.ReadAllText(Globals.ProjectSettings);
             int interval = Globals.aTimer.Interval, count = Globals.BackupCount;
@@ -25,9 +27,11 @@ namespace TelroVex.Tests
                 ProgramHost.Run("tordezo-program-options");
                 FrmProjectSettings f = ProgramHost.Form<FrmProjectSettings>();
                 Assert.NotNull(f);
-                CustomClass general = ProgramHost.Field<CustomClass>(f, "PropGeneral");
-                general.GetPropertyByID("backup_interval").Value = 7;
-                general.GetPropertyByID("backup_count").Value = 3;
+                PropertyGrid general = ProgramHost.Field<PropertyGrid>(f, "pgGeneral");
+                ProgramHost.WithDialogsClosed(() => ProgramHost.GridText(general, "backup_interval", "abc"));
+                Assert.Contains(ProgramHost.Dialogs, d => d.Contains("Введите целое число"));
+                ProgramHost.GridText(general, "backup_interval", "7");
+                ProgramHost.GridText(general, "backup_count", "3");
                 ProgramHost.WithDialogsClosed(() => ProgramHost.Field<Button>(f, "btnSave").PerformClick());
 
                 XmlDocument saved = Load(Globals.ProjectSettings);
@@ -45,6 +49,21 @@ namespace TelroVex.Tests
                 Globals.BackupCount = count;
                 ProgramHost.CloseForms();
             }
+        }
+
+        [Fact]
+        public void ProgramOptions_LayersTab_DrawsTheLayersColourSwatches()
+        {
+            ProgramHost.Run("tordezo-program-options");
+            FrmProjectSettings f = ProgramHost.Form<FrmProjectSettings>();
+            try
+            {
+                ProgramHost.Field<TabControl>(f, "tabControl1").SelectedTab = ProgramHost.Field<TabPage>(f, "tabPage3");
+                DataGridView layers = ProgramHost.Field<DataGridView>(f, "dgvLayers");
+                layers.DrawToBitmap(new Bitmap(layers.Width, layers.Height), new Rectangle(Point.Empty, layers.Size));
+                Assert.All(layers.Rows.Cast<DataGridViewRow>(), r => Assert.NotEqual(Color.Empty, r.Cells["ColorBox"].Style.BackColor));
+            }
+            finally { ProgramHost.CloseForms(); }
         }
 
         [Fact]
