@@ -52,7 +52,7 @@ namespace TelroVex.Tests
         }
 
         [Fact]
-        public void ProgramOptions_LayersTab_DrawsTheLayersColourSwatches()
+        public void ProgramOptions_LayersTab_PaintsWithEachSwatchStyledInItsLayersColour()
         {
             ProgramHost.Run("tordezo-program-options");
             FrmProjectSettings f = ProgramHost.Form<FrmProjectSettings>();
