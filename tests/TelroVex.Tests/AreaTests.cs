@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using System.Xml;
@@ -153,9 +154,14 @@ namespace TelroVex.Tests
                 ProgramHost.Run("tordezo-static-range-add");
                 Assert.True(Globals.IsSZones);
                 Assert.EndsWith("on", ProgramHost.Output.ToString().TrimEnd());
+                // the detectors' dynamic property shows their zone, and the saved drawing keeps it
+                Assert.All(ZoneVis(), v => Assert.Equal("vis_circle", v));
+                ProgramHost.Run("tordezo-project-save");
+                Assert.Contains("<i v=\"vis_circle\" />", File.ReadAllText(ProgramHost.DrawingPath));
                 ProgramHost.Run("tordezo-zones");
                 Assert.False(Globals.IsSZones);
                 Assert.EndsWith("off", ProgramHost.Output.ToString().TrimEnd());
+                Assert.All(ZoneVis(), v => Assert.Equal("vis_off", v));
                 ProgramHost.Run("tordezo-dynamic-range-add");
                 Assert.True(Globals.IsDZones);
                 ProgramHost.Run("tordezo-dynamic-range-remove");
@@ -169,6 +175,19 @@ namespace TelroVex.Tests
             finally
             {
                 Globals.IsSZones = s0; Globals.IsDZones = d0; Globals.IsZones = z0;
+            }
+        }
+
+        /// <summary>zone_vis of the drawing's detectors that show zones (at least the demo's).</summary>
+        private static string[] ZoneVis()
+        {
+            Database db = ProgramHost.Document.Database;
+            using (Transaction tr = db.TransactionManager.StartTransaction())
+            {
+                string[] values = Globals.RangeUgoList.Keys.Select(u => (BlockReference)tr.GetObject(BaseUtils.GetObjectIDByHandle(db, u.Handle), OpenMode.ForRead))
+                    .Select(br => br.DynamicBlockReferencePropertyCollection.Cast<DynamicBlockReferenceProperty>().Single(p => p.PropertyName == "zone_vis").Value.ToString()).ToArray();
+                Assert.NotEmpty(values);
+                return values;
             }
         }
 

@@ -103,6 +103,23 @@ namespace TelroVex.Tests
         }
 
         [Fact]
+        public void CableCatalogue_ShowsTheChosenCablesProperties()
+        {
+            ProgramHost.Start();
+            // the picker that the cable column of tordezo-cable-edit opens
+            InsertBLocks f = new InsertBLocks("Cabel", "");
+            f.Show();
+            DataGridView list = Field<DataGridView>(f, "ListDevices");
+            list.Focus();
+            list.ClearSelection();
+            list.Rows.Cast<DataGridViewRow>().First(r => ((XmlNode)r.Cells[0].Tag).Attributes["id"].Value == "2200000001").Selected = true;
+            List<string> info = Field<DataGridView>(f, "Info_data").Rows.Cast<DataGridViewRow>().Select(r => r.Cells[0].Value + "=" + r.Cells[1].Value).ToList();
+            f.Close();
+            Assert.Contains("Производитель=КПСнг(А)-FRLS", info);
+            Assert.Contains("Сечение жилы, мм²=0,75", info);
+        }
+
+        [Fact]
         public void Properties_ChangedMountingHeight_IsWrittenToRecordAndDrawing()
         {
             UgoRecord u = Insert(Smoke, "20000,2000")[0];

@@ -596,7 +596,15 @@ namespace TelroVex.Tests
                 FrmErrorList list = ProgramHost.Form<FrmErrorList>();
                 Assert.NotNull(list);
                 Assert.Contains(list.ErrorList, e => e.Handle == handle && e.DwgName == ProgramHost.DrawingPath);
-                Assert.True(Field<DataGridView>(list, "dgvErrorList").RowCount > 0);
+                DataGridView grid = Field<DataGridView>(list, "dgvErrorList");
+                Assert.True(grid.RowCount > 0);
+                // Find (as a double-click) zooms to the device: the placeholder symbol has extents
+                grid.Rows.Cast<DataGridViewRow>().First(r => r.Cells[4].Value.ToString() == handle).Selected = true;
+                int written = ProgramHost.Output.ToString().Length;
+                Field<Button>(list, "btnFind").PerformClick();
+                Assert.DoesNotContain("error", ProgramHost.Output.ToString().Substring(written));
+                Point2d center = ProgramHost.Document.Editor.GetCurrentView().CenterPoint;
+                Assert.True(center.GetDistanceTo(new Point2d(90, 90)) < 1, center.ToString());
             }
             finally
             {
@@ -666,7 +674,6 @@ namespace TelroVex.Tests
         public void Cui_LoadsTheMenuAndReloadsItOnAColourThemeChange()
         {
             string cuix = Globals.install_path + "\\bin\\TelroVex.cuix";
-            File.WriteAllText(cuix, "");
             try
             {
                 ProgramHost.Run("Tordezo-CUI");
@@ -680,7 +687,6 @@ namespace TelroVex.Tests
             finally
             {
                 AcadApp.SetSystemVariable("COLORTHEME", 0);
-                File.Delete(cuix);
             }
         }
 

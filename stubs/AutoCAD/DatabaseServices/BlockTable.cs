@@ -25,6 +25,10 @@ namespace Autodesk.AutoCAD.DatabaseServices
         private bool isFromExternalReference;
         private bool isUnloaded;
         private bool isDynamicBlock;
+        // A dynamic block's properties as a new reference of it takes them: names, default values, types.
+        private List<string> dynamicNames = new List<string>();
+        private List<string> dynamicValues = new List<string>();
+        private List<string> dynamicTypes = new List<string>();
         private ObjectId layoutId;
         private ObjectId drawOrderTableId;
         private byte[] previewIcon;
@@ -95,6 +99,24 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public bool IsUnloaded { get { return isUnloaded; } internal set { isUnloaded = value; } }
 
         public bool IsDynamicBlock { get { return isDynamicBlock; } }
+
+        /// <summary>Takes the dynamic properties of another definition (Insert of a dynamic block's drawing).</summary>
+        internal void CopyDynamicFrom(BlockTableRecord other)
+        {
+            isDynamicBlock = other.isDynamicBlock;
+            dynamicNames = new List<string>(other.dynamicNames);
+            dynamicValues = new List<string>(other.dynamicValues);
+            dynamicTypes = new List<string>(other.dynamicTypes);
+        }
+
+        /// <summary>A new reference's dynamic properties: this definition's, at their default values.</summary>
+        internal void FillDynamic(List<string> names, List<string> values, List<string> types, List<bool> readOnly)
+        {
+            names.AddRange(dynamicNames);
+            values.AddRange(dynamicValues);
+            types.AddRange(dynamicTypes);
+            foreach (string n in dynamicNames) readOnly.Add(false);
+        }
 
         /// <summary>Adds an entity at the end of this block (and so to the database).</summary>
         public ObjectId AppendEntity(Entity entity)

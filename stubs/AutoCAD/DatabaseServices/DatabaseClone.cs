@@ -45,6 +45,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
             cloner.PreMap(srcMs.ObjectId, target.ObjectId);
             foreach (ObjectId id in srcMs) cloner.Map(id);
             cloner.Finish();
+            target.CopyDynamicFrom(srcMs);
             return target.ObjectId;
         }
 

@@ -124,6 +124,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
         internal override void OnAddedToDatabase()
         {
             base.OnAddedToDatabase();
+            BlockTableRecord btr = EntityDatabase.Get(blockTableRecord) as BlockTableRecord;
+            if (dynamicNames.Count == 0 && btr != null && btr.IsDynamicBlock) btr.FillDynamic(dynamicNames, dynamicValues, dynamicTypes, dynamicReadOnly);
             if (pendingAttributes == null) return;
             List<AttributeReference> pending = pendingAttributes;
             pendingAttributes = null;
@@ -166,6 +168,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
         {
             if (dynamicReadOnly[i]) throw new Autodesk.AutoCAD.Runtime.Exception(Autodesk.AutoCAD.Runtime.ErrorStatus.NotApplicable);
             if (value == null) throw new Autodesk.AutoCAD.Runtime.Exception(Autodesk.AutoCAD.Runtime.ErrorStatus.InvalidInput);
+            // Setting a property changes the reference, opened for read or not, as in the host.
+            if (Database != null && openMode != OpenMode.ForWrite) SetOpenMode(OpenMode.ForWrite);
             string type = dynamicTypes[i];
             try
             {
