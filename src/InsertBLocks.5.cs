@@ -35,20 +35,21 @@ namespace TelroVex
                     if (tabControl1.SelectedIndex == 0)
                     {
                         // The XmlNode for a row is kept in the Tag of its first cell, so only
-                        // column 0 is read.
-                        if (ListDevices.SelectedCells.Count > 0)
+                        // column 0 is read. SelectedRows is checked because Mono raises
+                        // SelectionChanged on a click while the row's cells are selected but not the row.
+                        if (ListDevices.SelectedRows.Count > 0)
                             LastUgoData = (XmlNode)ListDevices[0, ListDevices.SelectedRows[0].Index].Tag;
                         else err = true;
                     }
                     else if (tabControl1.SelectedIndex == 1)
                     {
-                        if (ListFavoriteDevices.SelectedCells.Count > 0)
+                        if (ListFavoriteDevices.SelectedRows.Count > 0)
                             LastUgoData = (XmlNode)ListFavoriteDevices[0, ListFavoriteDevices.SelectedRows[0].Index].Tag;
                         else err = true;
                     }
                     else if (tabControl1.SelectedIndex == 2)
                     {
-                        if (ListLastDevices.SelectedCells.Count > 0)
+                        if (ListLastDevices.SelectedRows.Count > 0)
                             LastUgoData = (XmlNode)ListLastDevices[0, ListLastDevices.SelectedRows[0].Index].Tag;
                         else err = true;
                     }
@@ -69,17 +70,17 @@ namespace TelroVex
                         return;
                     }
                 }
-                else if (splitContainer1.ActiveControl == ListFavoriteDevices && ListFavoriteDevices.SelectedCells.Count > 0)
+                else if (splitContainer1.ActiveControl == ListFavoriteDevices && ListFavoriteDevices.SelectedRows.Count > 0)
                 {
                     LastUgoData = (XmlNode)ListFavoriteDevices[0, ListFavoriteDevices.SelectedRows[0].Index].Tag;
                 }
-                else if (splitContainer1.ActiveControl == ListLastDevices && ListLastDevices.SelectedCells.Count > 0)
+                else if (splitContainer1.ActiveControl == ListLastDevices && ListLastDevices.SelectedRows.Count > 0)
                 {
                     LastUgoData = (XmlNode)ListLastDevices[0, ListLastDevices.SelectedRows[0].Index].Tag;
                 }
                 else if (splitContainer1.ActiveControl == ListDevices || splitContainer1.ActiveControl == TreeViewGroups || splitContainer1.ActiveControl == edtFind || splitContainer1.ActiveControl == Find_but)
                 {
-                    if (ListDevices.SelectedCells.Count > 0)
+                    if (ListDevices.SelectedRows.Count > 0)
                         LastUgoData = (XmlNode)ListDevices[0, ListDevices.SelectedRows[0].Index].Tag;
                     else
                     {

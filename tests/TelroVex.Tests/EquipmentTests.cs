@@ -111,8 +111,9 @@ namespace TelroVex.Tests
             f.Show();
             DataGridView list = Field<DataGridView>(f, "ListDevices");
             list.Focus();
-            list.ClearSelection();
-            list.Rows.Cast<DataGridViewRow>().First(r => ((XmlNode)r.Cells[0].Tag).Attributes["id"].Value == "2200000001").Selected = true;
+            // the user clicks the cable's row
+            System.Drawing.Rectangle cell = list.GetCellDisplayRectangle(0, list.Rows.Cast<DataGridViewRow>().First(r => ((XmlNode)r.Cells[0].Tag).Attributes["id"].Value == "2200000001").Index, false);
+            Call(list, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, cell.X + 5, cell.Y + 5, 0));
             List<string> info = Field<DataGridView>(f, "Info_data").Rows.Cast<DataGridViewRow>().Select(r => r.Cells[0].Value + "=" + r.Cells[1].Value).ToList();
             f.Close();
             Assert.Contains("Производитель=КПСнг(А)-FRLS", info);
