@@ -111,9 +111,11 @@ namespace Autodesk.AutoCAD.DatabaseServices
                 {
                     DBObject o = id.Target;
                     if (o == null || mapping.Contains(id)) continue;
+                    // An entity handed the block table brings only its block's definition.
+                    if (ownerObj is BlockTable && !(o is SymbolTableRecord))
+                        o = (o as BlockReference)?.BlockTableRecord.Target;
+                    if (o == null || mapping.Contains(o.ObjectId)) continue;
                     ObjectId destOwner = owner;
-                    if (ownerObj is SymbolTable && !(o is SymbolTableRecord) && ownerObj is BlockTable)
-                        destOwner = dest.ModelSpaceId; // entities given the block table go to model space
                     DBObject destOwnerObj = destOwner.Target;
                     destOwnerObj.SetOpenMode(OpenMode.ForWrite);
 
@@ -122,7 +124,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
                     if (rec != null && table != null)
                     {
                         ObjectId found = table.Find(rec.Name);
-                        if (!found.IsNull && found != id)
+                        if (found == o.ObjectId) { mapping.Add(new IdPair(found, found)); continue; }
+                        if (!found.IsNull)
                         {
                             if (cloning == DuplicateRecordCloning.Replace)
                             {
@@ -138,7 +141,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
                                 table.AppendRecordId(copy.ObjectId);
                                 continue;
                             }
-                            mapping.Add(new IdPair(id, found));
+                            mapping.Add(new IdPair(o.ObjectId, found));
                             continue;
                         }
                     }
