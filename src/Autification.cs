@@ -13,6 +13,10 @@ namespace TelroVex
 		public Autification(bool auto=false)
 		{
 			InitializeComponent();
+			// Mono stretches the AutoSize row of the sign-in fields far past the 92 px .NET gives it,
+			// which pushed the Войти button and the error line below the window.
+			if (Type.GetType("Mono.Runtime") != null)
+				AuthTable.RowStyles[3] = new RowStyle(SizeType.Absolute, 92F);
 			if (auto)
 			{
 				btnSkip.Visible = true;
