@@ -207,6 +207,8 @@ namespace TelroVex
         #endregion
 
         private static Thread siteThread;
+        /// <summary>Made on the thread of the program's windows; the connection thread opens the update window through it.</summary>
+        private static Control uiControl;
         private static bool timerLinked;
         private static bool updatesChecked;
         private static readonly List<Document> linkedDocuments = new List<Document>();
@@ -231,6 +233,11 @@ namespace TelroVex
             {
                 try { AutocadVer = Convert.ToString(Application.GetSystemVariable("ACADVER")); }
                 catch { }
+            }
+            if (uiControl == null)
+            {
+                uiControl = new Control();
+                uiControl.CreateControl();
             }
             if (siteThread == null || !siteThread.IsAlive)
             {
@@ -666,8 +673,9 @@ namespace TelroVex
                 }
             }
 
+            // The update window may open: a form belongs on the thread of the program's windows.
             if (login != "")
-                XmlFilesTordezoUpdate.UpdateFileToSite();
+                uiControl.Invoke(new Action(XmlFilesTordezoUpdate.UpdateFileToSite));
         }
 
         /// <summary>

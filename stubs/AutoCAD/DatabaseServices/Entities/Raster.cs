@@ -130,7 +130,10 @@ namespace Autodesk.AutoCAD.DatabaseServices
                 throw new Autodesk.AutoCAD.Runtime.Exception(Autodesk.AutoCAD.Runtime.ErrorStatus.FileNotFound);
             try
             {
-                using (var image = System.Drawing.Image.FromFile(path))
+                // Through File.OpenRead: Image.FromFile hands the program's backslash path to
+                // libgdiplus untouched.
+                using (var stream = System.IO.File.OpenRead(path))
+                using (var image = System.Drawing.Image.FromStream(stream))
                 {
                     widthPixels = image.Width;
                     heightPixels = image.Height;
