@@ -10,7 +10,7 @@ mkdir -p "$key"
 printf '<values>\n<value name="InstallPath" type="string">%s</value>\n</values>\n' "$PWD/setup/TelroVex" > "$key/values.xml"
 # The maker's web services: the stand-in stubs/VendorServices, as the proxy of the program's https calls.
 stubs/VendorServices/certs.sh
-coproc services { exec mono stubs/VendorServices/bin/Debug/net48/VendorServices.exe 0 stubs/VendorServices/bin/certs/server.pfx; }
+coproc services { exec mono stubs/VendorServices/bin/Debug/net48/VendorServices.exe 0 stubs/VendorServices/bin/certs/server.pfx $$; }
 services_pid=$services_PID
 trap 'kill $services_pid' EXIT
 read -r line <&"${services[0]}"

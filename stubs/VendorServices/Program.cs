@@ -1,6 +1,6 @@
 // Stands for the maker's web services, written for this project.
 //
-//   mono VendorServices.exe PORT SERVER.pfx      (PORT 0: any free port)
+//   mono VendorServices.exe PORT SERVER.pfx [PID]     (PORT 0: any free port; it ends with process PID)
 //
 // Listens on 127.0.0.1:PORT as the HTTP proxy that http_proxy / https_proxy name, and prints
 // "listening on 127.0.0.1:PORT" once it is ready. A "CONNECT host:443" is answered with 200;
@@ -11,6 +11,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -39,12 +40,18 @@ namespace VendorServices
         {
             if (args.Length < 2)
             {
-                Console.Error.WriteLine("usage: VendorServices.exe PORT SERVER.pfx");
+                Console.Error.WriteLine("usage: VendorServices.exe PORT SERVER.pfx [PID]");
                 return 2;
             }
             data.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "services.xml"));
             offerNumber = int.Parse(data.SelectSingleNode("//kp/@number").Value);
             certificate = new X509Certificate2(args[1], "");
+            if (args.Length > 2)
+            {
+                Process parent = Process.GetProcessById(int.Parse(args[2]));
+                // Mono's WaitForExit does not wait for a process that is not its child.
+                new Thread(() => { while (!parent.HasExited) Thread.Sleep(1000); Environment.Exit(0); }) { IsBackground = true }.Start();
+            }
             TcpListener listener = new TcpListener(IPAddress.Loopback, int.Parse(args[0]));
             listener.Start();
             Console.WriteLine("listening on 127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port);

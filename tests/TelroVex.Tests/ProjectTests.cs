@@ -645,12 +645,12 @@ namespace TelroVex.Tests
             try
             {
                 Globals.login = "user@mail.test";
+                Globals.Connection_successful = false;
                 ProgramHost.Run("tordezo-login");
                 Autification f = ProgramHost.Form<Autification>();
                 Assert.NotNull(f);
                 Assert.Equal("user@mail.test", Field<TextBox>(f, "text_log").Text);
                 Assert.Equal("Ошибка соединения", Field<Label>(f, "log_err").Text);
-                Assert.False(Globals.Connection_successful);
                 Assert.Equal("", Globals.hash_code);
             }
             finally

@@ -53,8 +53,9 @@ namespace TelroVex.Tests
             IWebProxy proxy = WebRequest.DefaultWebProxy;
             try
             {
-                // Any web request goes to a closed port of this machine.
+                // WebClient requests (the start-up check, the watchdog) go to a closed port of this machine.
                 WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:9");
+                Globals.Connection_successful = false;
                 Globals.login = "user@mail.test";
                 Globals.password = "pa$$ word";
                 Globals.Save_Settings();
