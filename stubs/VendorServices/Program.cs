@@ -107,6 +107,7 @@ namespace VendorServices
             string path = target.Split('?')[0];
             Dictionary<string, string> query = Form(target.Contains("?") ? target.Substring(target.IndexOf('?') + 1) : "");
             string url = host + path;
+            lock (data) // the requests' threads read the one XmlDocument in turn
             if (method == "GET" && path == "/" && (host == "www.cadvendor.example" || host == "vendor.example"))
                 Write(s, 200, "text/html", data.SelectSingleNode("//page").InnerText);
             else if (method == "POST" && url == "services.cadvendor.example/auth/")
