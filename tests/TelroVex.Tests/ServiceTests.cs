@@ -155,8 +155,8 @@ namespace TelroVex.Tests
         [Fact]
         public void Watchdog_TakesTheServicesNewerCatalogue()
         {
-            Connected();
-            Assert.True(SpinWait.SpinUntil(() => Globals.xmlEquipment.DocumentElement.GetAttribute("date") == "01.03.2026", 30000));
+            ProgramHost.Start();
+            Assert.Equal("01.03.2026", Globals.xmlEquipment.DocumentElement.GetAttribute("date"));
             XmlDocument saved = new XmlDocument();
             saved.Load(Path.Combine(ProgramHost.InstallPath, "Xml", "bcad.xml"));
             Assert.Equal("01.03.2026", saved.DocumentElement.GetAttribute("date"));
