@@ -857,6 +857,9 @@ namespace TelroVex
                     dgvSelect.Enabled = false;
                     break;
             }
+            // Mono's grid puts the first new row's check cell in edit mode before Rows.Add sets
+            // its value, and writes that unticked edit back when the grid loses focus.
+            dgvSelect.CancelEdit();
         }
 
         private void BtnCheckAll_Click(object sender, EventArgs e)

@@ -720,8 +720,9 @@ namespace TelroVex
 
                     string value;
                     // BtnAdd_Click sets the cell value to the CItemWithValue itself. Once the user
-                    // picks from the dropdown, the cell holds the ValueMember string instead. Both
-                    // forms give the cable's OuterXml.
+                    // picks from the dropdown, the cell holds the ValueMember string instead (on
+                    // Mono the shown text): the cell's item of that value or text gives the
+                    // cable's OuterXml.
                     if (dgvCabList.Rows[indSelectedRow].Cells["CabelDescription"].Value is CItemWithValue)
                     {
                         value = (dgvCabList.Rows[indSelectedRow].Cells["CabelDescription"].Value as CItemWithValue).Value;
@@ -729,6 +730,7 @@ namespace TelroVex
                     else
                     {
                         value = dgvCabList.Rows[indSelectedRow].Cells["CabelDescription"].Value.ToString();
+                        foreach (CItemWithValue item in ((DataGridViewComboBoxCell)dgvCabList.Rows[indSelectedRow].Cells["CabelDescription"]).Items) if (item.Value == value || item.Text == value) value = item.Value;
                     }
 
                     doc2 = new XmlDocument();
@@ -862,6 +864,7 @@ namespace TelroVex
                                     else
                                     {
                                         _item.CabelDescription = row.Cells["CabelDescription"].Value.ToString();
+                                        foreach (CItemWithValue item in ((DataGridViewComboBoxCell)row.Cells["CabelDescription"]).Items) if (item.Value == _item.CabelDescription || item.Text == _item.CabelDescription) _item.CabelDescription = item.Value;
                                     }
                                     // DrawCabel_Continue takes the cable from Cabel_ID: the id of the chosen cable's XML
                                     doc2.LoadXml(_item.CabelDescription);

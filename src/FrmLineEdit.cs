@@ -141,7 +141,7 @@ namespace TelroVex
                 for (int i = 0; i < this.dgvCabList.Rows.Count; i++)
                 {
                     DataGridViewCheckBoxCell checkBoxCell = this.dgvCabList.Rows[i].Cells["Flag"] as DataGridViewCheckBoxCell;
-                    bool currentValue = checkBoxCell.Value.Equals(checkBoxCell.TrueValue);
+                    bool currentValue = checkBoxCell.Value.Equals(checkBoxCell.TrueValue) || checkBoxCell.Value.Equals(true);
                     if (currentValue == true)
                     {
                         // Есть запись о кабеле, сформируем для него запись EditRecord на замену аннотации в dwg файле
@@ -173,7 +173,8 @@ namespace TelroVex
             for (int i = 0; i < this.dgvCabList.RowCount; i++)
             {
                 DataGridViewCheckBoxCell checkBoxCell = this.dgvCabList.Rows[i].Cells["Flag"] as DataGridViewCheckBoxCell;
-                bool currentValue = checkBoxCell.Value.Equals(checkBoxCell.TrueValue);
+                // Mono's cell commits a click as true, not as the column's TrueValue "1".
+                bool currentValue = checkBoxCell.Value.Equals(checkBoxCell.TrueValue) || checkBoxCell.Value.Equals(true);
                 // Stops at the first ticked row. The buttons are enabled only if some row is
                 // ticked.
                 isActiveFlags = currentValue;
@@ -226,7 +227,7 @@ namespace TelroVex
                 for (int i = 0; i < this.dgvCabList.Rows.Count; i++)
                 {
                     DataGridViewCheckBoxCell checkBoxCell = this.dgvCabList.Rows[i].Cells["Flag"] as DataGridViewCheckBoxCell;
-                    bool currentValue = checkBoxCell.Value.Equals(checkBoxCell.TrueValue);
+                    bool currentValue = checkBoxCell.Value.Equals(checkBoxCell.TrueValue) || checkBoxCell.Value.Equals(true);
                     if (currentValue == true)
                     {
                         this.DeleteLines.Add(new EditLineRecord((this.dgvCabList.Rows[i].Cells["CabelDescription"].Tag as CItemWithValue).Value, this.dgvCabList.Rows[i].Cells["LineType"].Value.ToString(), this.cmbRegion.SelectedIndex, true, (ObjectId)this.dgvCabList.Rows[i].Cells["LineObjectId"].Tag));

@@ -1326,6 +1326,7 @@ namespace TelroVex
 												// command line, and the block swap still runs.
 												try
 												{
+													RecElem.EquipmentID = id_new;
 													RecElem.PositNumber = position_number;
 													RecElem.Acronym = XmlUtils.GetAttributValue(xmlnode1, "acronym", "");
 													RecElem.PositName = work_name;

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using System.Xml;
 using Autodesk.AutoCAD.ApplicationServices;
@@ -140,6 +139,32 @@ namespace TelroVex.Tests
             Assert.Equal(names, Globals.LineList.Skip(lines).Select(l => l.lsName).OrderBy(n => n).ToArray());
         }
 
+        [Fact]
+        public void CableInsert_AnotherCablePickedInTheRow_IsTheLinesCable()
+        {
+            InsertDevices("2100000002", "100,3500");
+            ProgramHost.Run("tordezo-cable-insert", "100,3500");
+            FrmLineCreate f = ProgramHost.Form<FrmLineCreate>();
+            Field<ToolStripButton>(f, "btnAdd").PerformClick();
+            DataGridView grid = Field<DataGridView>(f, "dgvCabList");
+            // the user picks "Кабель КИПЭнг(А)-LS 1х2х0,6" in the row's cable list, then clicks Чертить
+            Click(grid, grid.Columns["CabelDescription"].Index, 0);
+            ComboBox list = (ComboBox)grid.EditingControl;
+            list.SelectedIndex = list.Items.Cast<CItemWithValue>().ToList().FindIndex(c => c.ID == "2200000002");
+            CommandLine.Clear();
+            CommandLine.Add("600,3500");
+            CommandLine.Add("esc");
+            // the pick also becomes the line type's cable (for the next tests: as it was)
+            XmlNode typeCable = Globals.xmlEquipment.SelectSingleNode("//line_types//alarm_loop/cable_id");
+            try
+            {
+                ProgramHost.WithDialogsClosed(() => Press(Field<Button>(f, "btnDraw")));
+                ProgramHost.CloseForms();
+                Assert.Equal("2200000002", Xrecord(Globals.LineList.Last().Handle, Globals.KeyCabel).GetAttribute("id"));
+            }
+            finally { typeCable.InnerText = "2200000001"; }
+        }
+
         internal static string Hex(string decimalHandle) => Convert.ToString(long.Parse(decimalHandle), 16).ToUpperInvariant();
 
         /// <summary>Opens FrmLineEdit on the segment, ticks it and sets the scope ("Сегмент линии" 0 / "Вся линия связи" 1).</summary>
@@ -150,11 +175,7 @@ namespace TelroVex.Tests
             Assert.NotNull(f);
             DataGridView grid = Field<DataGridView>(f, "dgvCabList");
             Assert.Equal(seg.lsName, grid.Rows[0].Cells["NameLC"].Value);
-            // the user ticks the row (no cell left in edit: Mono's CommitEdit would write a bool over the "1")
-            grid.CurrentCell = null;
-            grid.Rows[0].Cells["Flag"].Value = "1";
-            // the tick's click: the form's own handler enables Edit/Delete
-            typeof(FrmLineEdit).GetMethod("DgvCabList_CellContentClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(f, new object[] { grid, new DataGridViewCellEventArgs(0, 0) });
+            Click(grid, 0, 0);   // the user ticks the row: the form enables Сохранить and Удалить
             Field<ComboBox>(f, "cmbRegion").SelectedIndex = region;
             return f;
         }
@@ -171,7 +192,7 @@ namespace TelroVex.Tests
             // the cable picked in the row, as the catalogue picker (InsertBLocks "Cabel") hands it back
             XmlNode cable = Globals.xmlEquipment.SelectSingleNode("//cable[@id='2200000002']");
             Field<DataGridView>(f, "dgvCabList").Rows[0].Cells["CabelDescription"].Tag = new CItemWithValue(cable.Attributes["name"].Value, cable.OuterXml, "2200000002");
-            Field<Button>(f, "btnEdit").PerformClick();
+            Press(Field<Button>(f, "btnEdit"));
             ProgramHost.CloseForms();
             Assert.All(segs, seg => Assert.Equal("2200000002", Xrecord(seg.Handle, Globals.KeyCabel).GetAttribute("id")));
         }
@@ -183,7 +204,7 @@ namespace TelroVex.Tests
             DrawLineFrom("100,5000", "600,5000", "600,5500");
             CabelRecord last = Globals.LineList.Last();
             FrmLineEdit f = EditSegment(last, 0);
-            ProgramHost.WithDialogsClosed(() => Field<Button>(f, "btnDelete").PerformClick());
+            ProgramHost.WithDialogsClosed(() => Press(Field<Button>(f, "btnDelete")));
             ProgramHost.CloseForms();
             Assert.DoesNotContain(Globals.LineList, l => l.Handle == last.Handle);
             Assert.True(BaseUtils.GetObjectIDByHandle(ProgramHost.Document.Database, last.Handle).IsErased);
@@ -268,7 +289,7 @@ namespace TelroVex.Tests
             FrmLineEdit f = EditSegment(line, 0);
             XmlNode cable = Globals.xmlEquipment.SelectSingleNode("//cable[@id='2200000002']");
             Field<DataGridView>(f, "dgvCabList").Rows[0].Cells["CabelDescription"].Tag = new CItemWithValue(cable.Attributes["name"].Value, cable.OuterXml, "2200000002");
-            Field<Button>(f, "btnEdit").PerformClick();
+            Press(Field<Button>(f, "btnEdit"));
             ProgramHost.CloseForms();
             Assert.StartsWith("КПСнг", LeaderContents(leader));   // the edit alone leaves the leader as it was
             ProgramHost.Run("tordezo-regen");

@@ -248,6 +248,7 @@ namespace TelroVex.Tests
             UgoRecord now = Globals.UgoList.Single(x => x.Position == position);
             Assert.NotEqual(oldHandle, now.Handle);
             Assert.Equal("IP_101_1", BlockName(now));
+            Assert.Equal(Heat, now.EquipmentID);
             Assert.Equal(Heat, Attr(now.XmlContent, "id"));
             Assert.Equal(Heat, Attr(Xrec(now), "id"));
             Assert.Equal(name, now.PositName);
