@@ -109,7 +109,6 @@ namespace TelroVex.Tests
                 FrmDocuments docs = ProgramHost.Form<FrmDocuments>();
                 TreeView tree = Field<TreeView>(docs, "TreeViewReports");
                 tree.SelectedNode = tree.Nodes[0].Nodes.Cast<TreeNode>().Single(n => n.Text == "Коммерческое предложение");
-                foreach (DataGridViewRow row in Field<DataGridView>(docs, "dgvSelect").Rows) row.Cells[0].Value = "1";
                 ProgramHost.WithDialogsClosed(() => Field<Button>(docs, "btnReport").PerformClick());
                 FrmKP kp = ProgramHost.Form<FrmKP>();
                 CommandLine.Clear();
