@@ -556,21 +556,23 @@ namespace TelroVex
         {
             string bcad = install_path + @"\Xml\bcad.xml";
             string cables = install_path + @"\Xml\Cables.xml";
-            xmlEquipment = new XmlDocument();
+            // Loaded aside, then set at once: the connection thread reloads it while windows read it.
+            XmlDocument equipment = new XmlDocument();
             if (File.Exists(bcad))
-                xmlEquipment.Load(bcad);
+                equipment.Load(bcad);
             else
-                xmlEquipment.LoadXml("<telrovex date=\"\"><category_list/><equipment_list/><cable_list/></telrovex>");
-            if (File.Exists(cables) && xmlEquipment.SelectSingleNode("//cable") == null)
+                equipment.LoadXml("<telrovex date=\"\"><category_list/><equipment_list/><cable_list/></telrovex>");
+            if (File.Exists(cables) && equipment.SelectSingleNode("//cable") == null)
             {
                 XmlDocument cablesDoc = new XmlDocument();
                 cablesDoc.Load(cables);
-                XmlNode target = xmlEquipment.SelectSingleNode("//cable_list");
+                XmlNode target = equipment.SelectSingleNode("//cable_list");
                 if (target == null)
-                    target = xmlEquipment.DocumentElement.AppendChild(xmlEquipment.CreateElement("cable_list"));
+                    target = equipment.DocumentElement.AppendChild(equipment.CreateElement("cable_list"));
                 foreach (XmlNode cable in cablesDoc.SelectNodes("//cable"))
-                    target.AppendChild(xmlEquipment.ImportNode(cable, true));
+                    target.AppendChild(equipment.ImportNode(cable, true));
             }
+            xmlEquipment = equipment;
             BreakBlockHash = FileHash(BreakBlockPath);
             ArcBlockHash = FileHash(ArcBlockPath);
             BoxBlockHash = FileHash(BoxBlockPath);
