@@ -7,7 +7,8 @@ cd "$(dirname "$0")"
 mkdir -p bin/certs
 cd bin/certs
 if [ ! -f server.pfx ]; then
-  openssl req -x509 -newkey rsa:2048 -nodes -days 3650 -keyout ca.key -out ca.pem -subj "/CN=TelroVex VendorServices local CA" \
+  # A name of its own each time: the Mono store files a CA by its name and keeps an older one of the same name.
+  openssl req -x509 -newkey rsa:2048 -nodes -days 3650 -keyout ca.key -out ca.pem -subj "/CN=TelroVex VendorServices local CA $(date +%s%N)" \
     -addext basicConstraints=critical,CA:TRUE -addext keyUsage=critical,keyCertSign,cRLSign 2>/dev/null
   openssl req -newkey rsa:2048 -nodes -keyout server.key -out server.csr -subj "/CN=services.cadvendor.example" 2>/dev/null
   printf 'subjectAltName=DNS:www.cadvendor.example,DNS:services.cadvendor.example,DNS:vendor.example,DNS:services.vendor.example,DNS:updates.example\nextendedKeyUsage=serverAuth\n' > server.ext
