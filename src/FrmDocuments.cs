@@ -868,12 +868,14 @@ namespace TelroVex
             {
                 // With EditOnEnter the current cell is always in edit mode. Ending and committing
                 // the edit, then calling RefreshEdit, makes the checkbox under the cursor show the
-                // new value as well.
+                // new value as well. Mono's grid would commit its edit's old state over the current
+                // row's new value: the edit is cancelled first.
                 dgvSelect.BeginEdit(true);
                 for(int i = 0; i < dgvSelect.RowCount; i++)
                 {
                     dgvSelect[0, i].Value = true;
                 }
+                dgvSelect.CancelEdit();
                 dgvSelect.EndEdit();
                 dgvSelect.CommitEdit(DataGridViewDataErrorContexts.Commit);
                 dgvSelect.RefreshEdit();
@@ -889,6 +891,7 @@ namespace TelroVex
                 {
                     dgvSelect[0, i].Value = false;
                 }
+                dgvSelect.CancelEdit();
                 dgvSelect.EndEdit();
                 dgvSelect.CommitEdit(DataGridViewDataErrorContexts.Commit);
                 dgvSelect.RefreshEdit();

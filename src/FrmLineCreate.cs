@@ -803,6 +803,15 @@ namespace TelroVex
                 (cmbLineType.Items[cmbLineType.SelectedIndex] as CRSLineTypeRecord).LineType);
         }
 
+        private void DgvCabList_EditingControlShowing(object sender, DataGridViewEditingControlShowingEventArgs e)
+        {
+            // Mono's list editor opens with no item chosen (it looks for the cell's text among the
+            // cables) and stores "" when left without a pick: the cable the cell shows is chosen.
+            ComboBox list = e.Control as ComboBox;
+            if (list != null && list.SelectedIndex < 0)
+                foreach (CItemWithValue item in list.Items) if (item.Text == Convert.ToString(dgvCabList.CurrentCell.Value)) list.SelectedItem = item;
+        }
+
         private void CmbMarking_SelectedIndexChanged(object sender, EventArgs e)
         {
             // The text depends only on the selected line type's Cabel_ID, so every marking of one
@@ -1094,6 +1103,7 @@ namespace TelroVex
             this.dgvCabList.RowHeadersWidth = 20;
             this.dgvCabList.Size = new System.Drawing.Size(625, 162);
             this.dgvCabList.TabIndex = 3;
+            this.dgvCabList.EditingControlShowing += new System.Windows.Forms.DataGridViewEditingControlShowingEventHandler(this.DgvCabList_EditingControlShowing);
             // 
             // NameLC
             // 

@@ -111,6 +111,8 @@ namespace TelroVex
                 // here would never equal TrueValue in the later checks.
                 this.dgvCabList[0, i].Value = Convert.ToInt32(true).ToString();
             }
+            // Mono's grid would commit its edit's old state over the current row: cancelled first.
+            this.dgvCabList.CancelEdit();
             this.dgvCabList.EndEdit();
             this.dgvCabList.CommitEdit(DataGridViewDataErrorContexts.Commit);
             this.dgvCabList.RefreshEdit();
@@ -127,6 +129,7 @@ namespace TelroVex
             {
                 this.dgvCabList[0, i].Value = Convert.ToInt32(false).ToString();
             }
+            this.dgvCabList.CancelEdit();
             this.dgvCabList.EndEdit();
             this.dgvCabList.CommitEdit(DataGridViewDataErrorContexts.Commit);
             this.dgvCabList.RefreshEdit();

@@ -62,9 +62,11 @@ namespace TelroVex
             {
                 // The grid uses EditOnEnter, so the current checkbox cell may be in edit mode;
                 // ending, committing and refreshing the edit makes it show the value written here.
+                // Mono's grid would commit the edit's old state over it: the edit is cancelled first.
                 this.dgvCabList.BeginEdit(true);
                 for (int index = 0; index < this.dgvCabList.RowCount; ++index)
                     this.dgvCabList[0, index].Value = (object)true;
+                this.dgvCabList.CancelEdit();
                 this.dgvCabList.EndEdit();
                 this.dgvCabList.CommitEdit(DataGridViewDataErrorContexts.Commit);
                 this.dgvCabList.RefreshEdit();
@@ -79,6 +81,7 @@ namespace TelroVex
                 this.dgvCabList.BeginEdit(true);
                 for (int index = 0; index < this.dgvCabList.RowCount; ++index)
                     this.dgvCabList[0, index].Value = (object)false;
+                this.dgvCabList.CancelEdit();
                 this.dgvCabList.EndEdit();
                 this.dgvCabList.CommitEdit(DataGridViewDataErrorContexts.Commit);
                 this.dgvCabList.RefreshEdit();

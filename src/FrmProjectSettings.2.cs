@@ -292,6 +292,8 @@ namespace TelroVex
       else
       {
         color = (string)devCombo.Value;
+        // Mono's list cell holds the picked colour's name, not the item.
+        foreach (CComboBoxItemColor item in devCombo.Items) if (item.Text == color) color = (string)item.Value;
       }
 
       // An empty value leaves the swatch as it is; a null value fails this check the same way.
@@ -361,6 +363,10 @@ namespace TelroVex
 
     void dgvLayers_EditingControlShowing(object sender, DataGridViewEditingControlShowingEventArgs e)
     {
+      // Mono's list editor opens with no item chosen (it looks for the cell's text among the items)
+      // and stores "" when left without a pick: the item the cell shows is chosen.
+      if (e.Control is ComboBox && (e.Control as ComboBox).SelectedIndex < 0)
+        foreach (object item in (e.Control as ComboBox).Items) if (item.ToString() == Convert.ToString(dgvLayers.CurrentCell.Value)) (e.Control as ComboBox).SelectedItem = item;
       // Column 3 is expected to be the LayerColor column. The handler is removed and then added
       // again because the grid reuses its editing control, and a second subscription would run the
       // handler twice.

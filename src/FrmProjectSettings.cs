@@ -438,6 +438,8 @@ namespace TelroVex
 					else
 					{
 						value_type = dgvLayers.Rows[i].Cells["LayerLineType"].Value.ToString();
+						// Mono's list cell holds the picked item's text, not its value.
+						foreach (CItemWithValue item in ((DataGridViewComboBoxCell)dgvLayers.Rows[i].Cells["LayerLineType"]).Items) if (item.Text == value_type) value_type = item.Value;
 					}
 
 					string value_col;
@@ -448,6 +450,7 @@ namespace TelroVex
 					else
 					{
 						value_col = dgvLayers.Rows[i].Cells["LayerColor"].Value.ToString();
+						foreach (CComboBoxItemColor item in ((DataGridViewComboBoxCell)dgvLayers.Rows[i].Cells["LayerColor"]).Items) if (item.Text == value_col) value_col = (string)item.Value;
 					}
 
 					string value_width = dgvLayers.Rows[i].Cells["LayerLineWeight"].Value.ToString();

@@ -39,6 +39,7 @@ namespace TelroVex
 
             dgvCabList.CellPainting += new DataGridViewCellPaintingEventHandler(DgvCabList_CellPainting);
             dgvCabList.CellContentClick += new DataGridViewCellEventHandler(DgvCabList_CellContentClick);
+            dgvCabList.EditingControlShowing += new DataGridViewEditingControlShowingEventHandler(DgvCabList_EditingControlShowing);
         }
 
         private void FrmRenumber_Shown(object sender, EventArgs e)
@@ -263,6 +264,9 @@ namespace TelroVex
             finally
             {
                 Cursor.Current = Cursors.Default;
+                // Mono's grid puts the first new row's check cell in edit mode unticked and writes
+                // that edit back when the grid loses focus, over the tick below.
+                dgvCabList.CancelEdit();
                 // This runs in finally, so it still runs if loading stopped partway. A single
                 // listed line is ticked automatically. Otherwise the buttons keep their Designer
                 // state (disabled) until the user ticks something.
@@ -318,6 +322,9 @@ namespace TelroVex
                 dgvCabList.Rows[r].Cells["Flag"].Value = true;
             }
             CheckButtonsEnabled();
+            // Mono's grid has no editor to refresh and would commit its edit's old state over the
+            // current row: the edit is cancelled.
+            dgvCabList.CancelEdit();
             dgvCabList.RefreshEdit();
         }
 
@@ -328,6 +335,7 @@ namespace TelroVex
                 dgvCabList.Rows[r].Cells["Flag"].Value = false;
             }
             CheckButtonsEnabled();
+            dgvCabList.CancelEdit();
             dgvCabList.RefreshEdit();
         }
 
@@ -423,6 +431,15 @@ namespace TelroVex
             CheckButtonsEnabled();
         }
 
+        private void DgvCabList_EditingControlShowing(object sender, DataGridViewEditingControlShowingEventArgs e)
+        {
+            // Mono's list editor opens with no item chosen (it looks for the cell's text among the
+            // items) and stores "" when left without a pick: the cell's mode is chosen in it.
+            ComboBox list = e.Control as ComboBox;
+            if (list != null && list.SelectedIndex < 0)
+                foreach (CItemWithValue item in list.Items) if (item.Value == Convert.ToString(dgvCabList.CurrentCell.Value) || item.Text == Convert.ToString(dgvCabList.CurrentCell.Value)) list.SelectedItem = item;
+        }
+
         private void CheckButtonsEnabled()
         {
             int Addr_Count = 0;
@@ -483,6 +500,8 @@ namespace TelroVex
                         OutLine ol = new OutLine();
                         ol.Seg = Seg;
                         ol.RenumberMode = dgvCabList.Rows[line_Index].Cells["RenumberMode"].Value.ToString();
+                        // Mono's list cell holds the picked item's text, not its value.
+                        foreach (CItemWithValue item in ((DataGridViewComboBoxCell)dgvCabList.Rows[line_Index].Cells["RenumberMode"]).Items) if (item.Text == ol.RenumberMode) ol.RenumberMode = item.Value;
                         OutLines.Add(ol);
                     }
                 }

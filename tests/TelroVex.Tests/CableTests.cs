@@ -146,9 +146,12 @@ namespace TelroVex.Tests
             ProgramHost.Run("tordezo-cable-insert", "100,3500");
             FrmLineCreate f = ProgramHost.Form<FrmLineCreate>();
             Field<ToolStripButton>(f, "btnAdd").PerformClick();
+            Field<ToolStripButton>(f, "btnAdd").PerformClick();
             DataGridView grid = Field<DataGridView>(f, "dgvCabList");
-            // the user picks "Кабель КИПЭнг(А)-LS 1х2х0,6" in the row's cable list, then clicks Чертить
+            // the user opens the first row's cable list and leaves it, picks "Кабель КИПЭнг(А)-LS
+            // 1х2х0,6" in the second row's, then clicks Чертить
             Click(grid, grid.Columns["CabelDescription"].Index, 0);
+            Click(grid, grid.Columns["CabelDescription"].Index, 1);
             ComboBox list = (ComboBox)grid.EditingControl;
             list.SelectedIndex = list.Items.Cast<CItemWithValue>().ToList().FindIndex(c => c.ID == "2200000002");
             CommandLine.Clear();
@@ -160,7 +163,7 @@ namespace TelroVex.Tests
             {
                 ProgramHost.WithDialogsClosed(() => Press(Field<Button>(f, "btnDraw")));
                 ProgramHost.CloseForms();
-                Assert.Equal("2200000002", Xrecord(Globals.LineList.Last().Handle, Globals.KeyCabel).GetAttribute("id"));
+                Assert.Equal(new[] { "2200000001", "2200000002" }, Globals.LineList.Skip(Globals.LineList.Count - 2).Select(l => Xrecord(l.Handle, Globals.KeyCabel).GetAttribute("id")).OrderBy(id => id));
             }
             finally { typeCable.InnerText = "2200000001"; }
         }
@@ -202,13 +205,20 @@ namespace TelroVex.Tests
         {
             InsertDevices("2100000002", "100,5000");
             DrawLineFrom("100,5000", "600,5000", "600,5500");
-            CabelRecord last = Globals.LineList.Last();
-            FrmLineEdit f = EditSegment(last, 0);
+            CabelRecord first = Globals.LineList[Globals.LineList.Count - 2], last = Globals.LineList.Last();
+            ProgramHost.Run("tordezo-cable-edit", Hex(first.Handle) + " " + Hex(last.Handle));
+            FrmLineEdit f = ProgramHost.Form<FrmLineEdit>();
+            DataGridView grid = Field<DataGridView>(f, "dgvCabList");
+            int row = grid.Rows.Cast<DataGridViewRow>().Single(r => ((ObjectId)r.Cells["LineObjectId"].Tag).Handle.Value.ToString() == last.Handle).Index;
+            // the user ticks the other segment, unticks all and ticks the last one
+            Click(grid, 0, 1 - row);
+            Field<ToolStripButton>(f, "btnUnCheckAll").PerformClick();
+            Click(grid, 0, row);
             ProgramHost.WithDialogsClosed(() => Press(Field<Button>(f, "btnDelete")));
             ProgramHost.CloseForms();
+            Assert.Contains(Globals.LineList, l => l.Handle == first.Handle);
             Assert.DoesNotContain(Globals.LineList, l => l.Handle == last.Handle);
             Assert.True(BaseUtils.GetObjectIDByHandle(ProgramHost.Document.Database, last.Handle).IsErased);
-            Assert.Contains(Globals.LineList, l => l.lsName == last.lsName);
         }
 
         [Fact]

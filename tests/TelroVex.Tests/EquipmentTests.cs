@@ -305,8 +305,9 @@ namespace TelroVex.Tests
             FrmRenumber f = ProgramHost.Form<FrmRenumber>();
             DataGridView lines = Field<DataGridView>(f, "dgvCabList");
             Assert.Equal(line.lsName, lines.Rows[0].Cells[1].Value);
-            lines.Rows[0].Cells[0].Value = true;
-            ProgramHost.WithDialogsClosed(() => Field<Button>(f, "btnRenumber").PerformClick());
+            // the only line starts ticked: the user looks at its mode's list, leaves it and clicks Автонумерация
+            Click(lines, lines.Columns["RenumberMode"].Index, 0);
+            ProgramHost.WithDialogsClosed(() => Press(Field<Button>(f, "btnRenumber")));
 
             Assert.Null(ProgramHost.Form<FrmRenumber>());
             Assert.Equal(new[] { "1", "2" }, new[] { Rec(near).PositNumber, Rec(far).PositNumber });

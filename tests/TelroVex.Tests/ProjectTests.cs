@@ -592,6 +592,10 @@ namespace TelroVex.Tests
             {
                 ProgramHost.Run("tordezo-project-check");
                 FrmProjectCheck f = ProgramHost.Form<FrmProjectCheck>();
+                // "uncheck all" leaves no drawing to check, "check all" ticks them again
+                Field<ToolStripButton>(f, "btnUnCheckAll").PerformClick();
+                Assert.False(Field<Button>(f, "btnVerify").Enabled);
+                Field<ToolStripButton>(f, "btnCheckAll").PerformClick();
                 ProgramHost.WithDialogsClosed(() => Field<Button>(f, "btnVerify").PerformClick());
                 FrmErrorList list = ProgramHost.Form<FrmErrorList>();
                 Assert.NotNull(list);

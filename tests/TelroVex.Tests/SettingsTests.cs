@@ -67,6 +67,39 @@ namespace TelroVex.Tests
         }
 
         [Fact]
+        public void ProgramOptions_LayersTab_KeepsTheLineTypesAndColoursLeftOrPickedInItsLists()
+        {
+            string settings = File.ReadAllText(Globals.ProjectSettings);
+            ProgramHost.Run("tordezo-program-options");
+            FrmProjectSettings f = ProgramHost.Form<FrmProjectSettings>();
+            try
+            {
+                ProgramHost.Field<TabControl>(f, "tabControl1").SelectedTab = ProgramHost.Field<TabPage>(f, "tabPage3");
+                DataGridView layers = ProgramHost.Field<DataGridView>(f, "dgvLayers");
+                int areas = Row(layers, "ВС-Области"), frames = Row(layers, "ВС-Рамки");
+                // the user opens the areas' line type list and leaves it; picks the frames' own line type and colour again
+                ProgramHost.Click(layers, layers.Columns["LayerLineType"].Index, areas);
+                ProgramHost.Click(layers, layers.Columns["LayerLineType"].Index, frames);
+                ((ComboBox)layers.EditingControl).SelectedIndex = 0;   // "Сплошная"
+                ProgramHost.Click(layers, layers.Columns["LayerColor"].Index, frames);
+                ((ComboBox)layers.EditingControl).SelectedIndex = 7;   // "Белый"
+                ProgramHost.WithDialogsClosed(() => ProgramHost.Press(ProgramHost.Field<Button>(f, "btnSave")));
+                XmlDocument saved = Load(Globals.ProjectSettings);
+                Assert.Equal("dash", saved.SelectSingleNode("//layer[@code='ВС-Области']/@line_type").Value);
+                Assert.Equal("continuous", saved.SelectSingleNode("//layer[@code='ВС-Рамки']/@line_type").Value);
+                Assert.Equal("7", saved.SelectSingleNode("//layer[@code='ВС-Рамки']/@color").Value);
+            }
+            finally
+            {
+                File.WriteAllText(Globals.ProjectSettings, settings);
+                Globals.xmlSettings.Load(Globals.ProjectSettings);
+                ProgramHost.CloseForms();
+            }
+        }
+
+        private static int Row(DataGridView grid, string layer) => grid.Rows.Cast<DataGridViewRow>().Single(r => (string)r.Cells["LayerName"].Value == layer).Index;
+
+        [Fact]
         public void SavedSignIn_IsReadBackByInitializeWithoutCallingTheServer()
         {
             IWebProxy proxy = WebRequest.DefaultWebProxy;
