@@ -78,6 +78,9 @@ namespace TelroVex
             {
                 dgvCabList.Rows[i].Cells["Flag"].Value = true;
             }
+            // Mono's grid has no editor to refresh for a check cell (RefreshEdit throws) and would
+            // commit its edit's old state over the current row: the edit is cancelled.
+            dgvCabList.CancelEdit();
             dgvCabList.RefreshEdit();
         }
 
@@ -87,6 +90,7 @@ namespace TelroVex
             {
                 dgvCabList.Rows[i].Cells["Flag"].Value = false;
             }
+            dgvCabList.CancelEdit();
             dgvCabList.RefreshEdit();
         }
 

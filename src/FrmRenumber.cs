@@ -322,8 +322,8 @@ namespace TelroVex
                 dgvCabList.Rows[r].Cells["Flag"].Value = true;
             }
             CheckButtonsEnabled();
-            // Mono's grid has no editor to refresh and would commit its edit's old state over the
-            // current row: the edit is cancelled.
+            // Mono's grid has no editor to refresh for a check cell (RefreshEdit throws) and would
+            // commit its edit's old state over the current row: the edit is cancelled.
             dgvCabList.CancelEdit();
             dgvCabList.RefreshEdit();
         }

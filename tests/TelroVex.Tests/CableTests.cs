@@ -129,12 +129,12 @@ namespace TelroVex.Tests
             DataGridView grid = Field<DataGridView>(f, "dgvCabList");
             Assert.Equal(names, grid.Rows.Cast<DataGridViewRow>().Select(r => r.Cells["NameLC"].Value.ToString()).OrderBy(n => n).ToArray());
             int lines = Globals.LineList.Count;
-            // the user ticks both lines (Mono's grid has no editor for the "check all" button's RefreshEdit)
-            foreach (DataGridViewRow r in grid.Rows) r.Cells["Flag"].Value = true;
+            // the user ticks both lines ("check all")
+            Field<ToolStripButton>(f, "btnCheckAll").PerformClick();
             CommandLine.Clear();
             CommandLine.Add("600,3000");
             CommandLine.Add("esc");
-            ProgramHost.WithDialogsClosed(() => Field<Button>(f, "btnDraw").PerformClick());
+            ProgramHost.WithDialogsClosed(() => Press(Field<Button>(f, "btnDraw")));
             ProgramHost.CloseForms();
             Assert.Equal(names, Globals.LineList.Skip(lines).Select(l => l.lsName).OrderBy(n => n).ToArray());
         }
