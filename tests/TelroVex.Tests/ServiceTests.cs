@@ -103,8 +103,10 @@ namespace TelroVex.Tests
             try
             {
                 SignIn("demo2026");
-                // Plan1's panel (1000,1000) and detector (5000,3000), joined by a cable
-                CableTests.DrawLineFrom("1000,1000", "5000,3000");
+                // a panel and a detector of their own (the demo's keep their names), joined by a cable
+                CableTests.InsertDevices("2100000002", "30000,30000");
+                CableTests.InsertDevices("2100000001", "30300,30000");
+                CableTests.DrawLineFrom("30000,30000", "30300,30000");
                 ProgramHost.Run("tordezo-documents");
                 FrmDocuments docs = ProgramHost.Form<FrmDocuments>();
                 TreeView tree = Field<TreeView>(docs, "TreeViewReports");
