@@ -110,7 +110,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
                 foreach (ObjectId id in ids)
                 {
                     DBObject o = id.Target;
-                    if (o == null || mapping.Contains(id)) continue;
                     // An entity handed the block table brings only its block's definition.
                     if (ownerObj is BlockTable && !(o is SymbolTableRecord))
                         o = (o as BlockReference)?.BlockTableRecord.Target;
