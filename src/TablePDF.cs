@@ -190,7 +190,7 @@ namespace TelroVex
 
 
             Section section = document.AddSection();
-            section.PageSetup.PageFormat = PageFormat.A4;
+            section.PageSetup.PageFormat = PageFormat.A3;
             section.PageSetup.Orientation = Orientation.Landscape;
             // Задаем размер полей страницы
             section.PageSetup.TopMargin = Unit.FromMillimeter(5);
@@ -345,7 +345,7 @@ namespace TelroVex
 
 
             Section section = document.AddSection();
-            section.PageSetup.PageFormat = PageFormat.A4;
+            section.PageSetup.PageFormat = PageFormat.A3;
             section.PageSetup.Orientation = Orientation.Landscape;
             // Задаем размер полей страницы
             section.PageSetup.TopMargin = Unit.FromMillimeter(5);
@@ -529,7 +529,7 @@ namespace TelroVex
 
 
             Section section = document.AddSection();
-            section.PageSetup.PageFormat = PageFormat.A4;
+            section.PageSetup.PageFormat = PageFormat.A3;
             section.PageSetup.Orientation = Orientation.Landscape;
             // Задаем размер полей страницы
             section.PageSetup.TopMargin = Unit.FromMillimeter(5);
@@ -662,7 +662,7 @@ namespace TelroVex
 
 
             Section section = document.AddSection();
-            section.PageSetup.PageFormat = PageFormat.A4;
+            section.PageSetup.PageFormat = PageFormat.A3;
             section.PageSetup.Orientation = Orientation.Landscape;
             // Задаем размер полей страницы
             section.PageSetup.TopMargin = Unit.FromMillimeter(5);
@@ -793,7 +793,7 @@ namespace TelroVex
 
 
             Section section = document.AddSection();
-            section.PageSetup.PageFormat = PageFormat.A4;
+            section.PageSetup.PageFormat = PageFormat.A3;
             section.PageSetup.Orientation = Orientation.Landscape;
             // Задаем размер полей страницы
             section.PageSetup.TopMargin = Unit.FromMillimeter(5);
