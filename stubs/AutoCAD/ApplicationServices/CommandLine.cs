@@ -103,6 +103,7 @@ namespace Autodesk.AutoCAD.ApplicationServices
             string line;
             if (TakeTyped(out line)) return line;
             if (!inputOpen) return null;
+            bool outer = PromptWaiting;
             PromptWaiting = true;
             try
             {
@@ -116,7 +117,7 @@ namespace Autodesk.AutoCAD.ApplicationServices
             }
             finally
             {
-                PromptWaiting = false;
+                PromptWaiting = outer;
             }
         }
 
