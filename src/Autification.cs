@@ -42,11 +42,11 @@ namespace TelroVex
 			}
 			Link_pass.LinkClicked += (s, e) =>
 			{
-				System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo { FileName = "https://partners.vendor.example/registration/recoverypassword/", UseShellExecute = true });
+				System.Diagnostics.Process.Start(Globals.ShellStartInfo("https://partners.vendor.example/registration/recoverypassword/"));
 			};
 			reg.LinkClicked += (s, e) =>
 			{
-				System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo { FileName = "https://partners.vendor.example/registration/", UseShellExecute = true });
+				System.Diagnostics.Process.Start(Globals.ShellStartInfo("https://partners.vendor.example/registration/"));
 			};
 		}
 

@@ -107,9 +107,9 @@ namespace TelroVex
             this.dgvCabList.BeginEdit(true);
             for (int i = 0; i < this.dgvCabList.RowCount; i++)
             {
-                // The Flag column uses "1" and "0" as TrueValue and FalseValue. Writing a bool
-                // here would never equal TrueValue in the later checks.
-                this.dgvCabList[0, i].Value = Convert.ToInt32(true).ToString();
+                // A bool, not the column's TrueValue "1": Mono's cell shows only a bool as ticked,
+                // and the later checks take both.
+                this.dgvCabList[0, i].Value = true;
             }
             // Mono's grid would commit its edit's old state over the current row: cancelled first.
             this.dgvCabList.CancelEdit();
@@ -127,7 +127,7 @@ namespace TelroVex
             this.dgvCabList.BeginEdit(true);
             for (int i = 0; i < this.dgvCabList.RowCount; i++)
             {
-                this.dgvCabList[0, i].Value = Convert.ToInt32(false).ToString();
+                this.dgvCabList[0, i].Value = false;
             }
             this.dgvCabList.CancelEdit();
             this.dgvCabList.EndEdit();

@@ -204,6 +204,17 @@ namespace TelroVex
         public static bool Connection_successful = false;
         public static int Connection_failed = 0;
 
+        /// <summary>
+        /// Открытие ссылки или файла программой системы (UseShellExecute). Под Mono 6.8 это
+        /// исключение для любой ссылки, поэтому там ссылку получает xdg-open.
+        /// </summary>
+        public static System.Diagnostics.ProcessStartInfo ShellStartInfo(string uri)
+        {
+            if (Type.GetType("Mono.Runtime") != null)
+                return new System.Diagnostics.ProcessStartInfo("xdg-open", "\"" + uri + "\"") { UseShellExecute = false };
+            return new System.Diagnostics.ProcessStartInfo { FileName = uri, UseShellExecute = true };
+        }
+
         #endregion
 
         private static Thread siteThread;

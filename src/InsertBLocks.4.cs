@@ -286,9 +286,9 @@ namespace TelroVex
             object objTag = null;
             try
             {
-                // The tag comes from the first selected row, not from the clicked row index; if no
-                // row is selected, the indexer throws and the click is ignored.
-                objTag = Info_data.SelectedRows[0].Cells[e.ColumnIndex].Tag;
+                // The tag comes from the clicked row (Mono raises the click before it selects that
+                // row); a click outside the rows throws and is ignored.
+                objTag = Info_data.Rows[e.RowIndex].Cells[e.ColumnIndex].Tag;
             }
             catch { return; }
             if (objTag == null) return;
@@ -297,15 +297,11 @@ namespace TelroVex
 
             if (uri != null)
             {
-                // UseShellExecute lets the shell open whatever the tag holds, a web link or a file
+                // The shell (xdg-open under Mono) opens whatever the tag holds, a web link or a file
                 // path, with its associated program.
                 Process proc = new Process();
 
-                proc.StartInfo = new ProcessStartInfo
-                {
-                    FileName = uri,
-                    UseShellExecute = true
-                };
+                proc.StartInfo = Globals.ShellStartInfo(uri);
 
                 proc.Start();
             }

@@ -148,6 +148,9 @@ namespace TelroVex
 			last_col = -1;
 			last_bold = -1;
 			this.InitializeComponent();
+			// Made now, while the lists are empty: Mono makes it when the first list box is added
+			// to the parameters and then reselects the device list, which filled the info twice.
+			this.BindingContext = new BindingContext();
 			this.SetDoubleBuffer(this.Table_params);
 			this.SetDoubleBuffer(this.Info_data);
 			this.SetDoubleBuffer(this.ImagePanel);

@@ -38,7 +38,7 @@ namespace TelroVex
                 return;
             linkDownload.LinkVisited = true;
             // The link opens in the system's browser.
-            Process.Start(DownloadLink);
+            Process.Start(Globals.ShellStartInfo(DownloadLink));
         }
 
         private void BtnClose_Click(object sender, EventArgs e)

@@ -210,10 +210,13 @@ namespace TelroVex.Tests
             FrmLineEdit f = ProgramHost.Form<FrmLineEdit>();
             DataGridView grid = Field<DataGridView>(f, "dgvCabList");
             int row = grid.Rows.Cast<DataGridViewRow>().Single(r => ((ObjectId)r.Cells["LineObjectId"].Tag).Handle.Value.ToString() == last.Handle).Index;
-            // the user ticks the other segment, unticks all and ticks the last one
+            // the user ticks the other segment, unticks all, checks all (each row shows ticked) and
+            // unticks the other one
             Click(grid, 0, 1 - row);
             Field<ToolStripButton>(f, "btnUnCheckAll").PerformClick();
-            Click(grid, 0, row);
+            Field<ToolStripButton>(f, "btnCheckAll").PerformClick();
+            Assert.All(grid.Rows.Cast<DataGridViewRow>(), r => Assert.Equal(true, r.Cells[0].FormattedValue));
+            Click(grid, 0, 1 - row);
             ProgramHost.WithDialogsClosed(() => Press(Field<Button>(f, "btnDelete")));
             ProgramHost.CloseForms();
             Assert.Contains(Globals.LineList, l => l.Handle == first.Handle);

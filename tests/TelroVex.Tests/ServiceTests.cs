@@ -92,6 +92,26 @@ namespace TelroVex.Tests
                 Assert.Contains("База знаний | Часто задаваемые вопросы | https://vendor.example/support/faq/?tagsID=212", rows);
                 Assert.Contains("Форум | Обсуждение ИП 212-1 | https://vendor.example/forum/?tid=212", rows);
                 Assert.Contains("Видео | Монтаж дымовых извещателей | https://vendor.example/video/#webinars-212", rows);
+
+                // a click on a row opens that row's link: here a recording xdg-open gets it
+                string bin = Directory.CreateDirectory(Path.Combine(ProgramHost.Root, "bin")).FullName, opened = Path.Combine(bin, "opened");
+                File.WriteAllText(Path.Combine(bin, "xdg-open"), "#!/bin/sh\necho \"$1\" >> '" + opened + "'\n");
+                System.Diagnostics.Process.Start("chmod", "+x " + bin + "/xdg-open").WaitForExit();
+                string path = System.Environment.GetEnvironmentVariable("PATH");
+                System.Environment.SetEnvironmentVariable("PATH", bin + ":" + path);
+                try
+                {
+                    DataGridView info = Field<DataGridView>(f, "Info_data");
+                    int[] links = info.Rows.Cast<DataGridViewRow>().Where(r => r.Cells[1].Tag != null).Select(r => r.Index).Take(2).Reverse().ToArray();
+                    foreach (int row in links)
+                    {
+                        ProgramHost.Click(info, 1, row);
+                        int count = links.ToList().IndexOf(row) + 1;
+                        Assert.True(SpinWait.SpinUntil(() => File.Exists(opened) && File.ReadAllLines(opened).Length >= count, 5000));
+                    }
+                    Assert.Equal(links.Select(r => info.Rows[r].Cells[1].Tag.ToString()), File.ReadAllLines(opened));
+                }
+                finally { System.Environment.SetEnvironmentVariable("PATH", path); }
             }
             finally { SignOut(); }
         }
