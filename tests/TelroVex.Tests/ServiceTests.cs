@@ -102,12 +102,12 @@ namespace TelroVex.Tests
                 try
                 {
                     DataGridView info = Field<DataGridView>(f, "Info_data");
+                    // the later of two link rows first, then the earlier one
                     int[] links = info.Rows.Cast<DataGridViewRow>().Where(r => r.Cells[1].Tag != null).Select(r => r.Index).Take(2).Reverse().ToArray();
-                    foreach (int row in links)
+                    for (int i = 0; i < links.Length; i++)
                     {
-                        ProgramHost.Click(info, 1, row);
-                        int count = links.ToList().IndexOf(row) + 1;
-                        Assert.True(SpinWait.SpinUntil(() => File.Exists(opened) && File.ReadAllLines(opened).Length >= count, 5000));
+                        ProgramHost.Click(info, 1, links[i]);
+                        Assert.True(SpinWait.SpinUntil(() => File.Exists(opened) && File.ReadAllLines(opened).Length > i, 5000));
                     }
                     Assert.Equal(links.Select(r => info.Rows[r].Cells[1].Tag.ToString()), File.ReadAllLines(opened));
                 }
