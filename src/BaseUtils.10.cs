@@ -349,7 +349,7 @@ namespace TelroVex
                                         if (Seg != null)
                                         {
                                             // The handle is resolved against db, the active
-                                            // drawing, even when doc1 or dtb is another drawing.
+                                            // drawing, which is doc1 on this branch.
                                             ObjectId id = GetObjectIDByHandle(db, Seg.Handle);
                                             if (id != ObjectId.Null)
                                             {
@@ -386,7 +386,7 @@ namespace TelroVex
                                     {
                                         if (Seg != null)
                                         {
-                                            ObjectId id = GetObjectIDByHandle(db, Seg.Handle);
+                                            ObjectId id = GetObjectIDByHandle(doc1.Database, Seg.Handle);
                                             if (id != ObjectId.Null)
                                             {
                                                 if (id.IsErased == false)
@@ -427,7 +427,7 @@ namespace TelroVex
                                     {
                                         if (Seg != null)
                                         {
-                                            ObjectId id = GetObjectIDByHandle(db, Seg.Handle);
+                                            ObjectId id = GetObjectIDByHandle(dtb, Seg.Handle);
                                             if (id != ObjectId.Null)
                                             {
                                                 if (id.IsErased == false)
@@ -438,15 +438,18 @@ namespace TelroVex
                                                         E.Erase();
                                                         E.Dispose();
                                                         // doc1 is null on this branch, since no open
-                                                        // document was found.
-                                                        LinkObjects.DeleteObjectFromDrawing(doc1, Tx, id);
+                                                        // document was found, so DeleteObjectFromDrawing
+                                                        // (which needs a document) is not called; only the
+                                                        // cached record of the segment is dropped.
+                                                        Globals.LineList.RemoveAll(r => r.Handle == Seg.Handle && r.DwgID == DwgID);
                                                     }
                                                 }
                                             }
                                         }
                                     }
+                                    Tx.Commit();
                                 }
-                                // Save runs after the transaction is disposed without a Commit.
+                                // Save runs after the transaction is committed and disposed.
                                 dtb.Save();
                             }
                         }
