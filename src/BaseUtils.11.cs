@@ -85,14 +85,14 @@ namespace TelroVex
                         {
                             // Reached with an empty new number only when just the fixed flag
                             // changed. The old number is then restored.
-                            if (Rec.NewNumber != "")
+                            if (!string.IsNullOrEmpty(Rec.NewNumber))
                             {
                                 RecUgo.PositNumber = Rec.NewNumber;
                             }
                             else
                             {
-                                // A null new number is not "", so it takes this path and is
-                                // assigned as is.
+                                // A null new number also takes this path and keeps the old
+                                // number.
                                 RecUgo.PositNumber = Rec.OldNumber;
                             }
                             RecUgo.IsFixed = Rec.IsFixed;
@@ -179,12 +179,7 @@ namespace TelroVex
                         catch (System.Exception ex)
                         {
                             ActionOK = false;
-                        }
-                        finally
-                        {
-                            // The finally block overrides the catch, so the commit branch is
-                            // always taken.
-                            ActionOK = true;
+                            ed.WriteMessage("\n" + ex.Message);
                         }
 
                         if (ActionOK)
@@ -295,10 +290,7 @@ namespace TelroVex
                             catch (System.Exception ex)
                             {
                                 ActionOK = false;
-                            }
-                            finally
-                            {
-                                ActionOK = true;
+                                ed.WriteMessage("\n" + ex.Message);
                             }
 
                             if (ActionOK)
@@ -337,13 +329,14 @@ namespace TelroVex
                             {
                                 // Fixed devices and devices of type "addressv" are excluded from
                                 // the pool. Fixed numbers are collected apart and are not reused.
-                                if (UgoItem != MainUGO && UgoItem.PositType != "addressv")
+                                // A device without a number adds nothing to the pool.
+                                if (UgoItem != MainUGO && UgoItem.PositType != "addressv" && UgoItem.PositNumber != "")
                                 {
                                     if (UgoItem.IsFixed == "1")
                                     {
-                                        // int.Parse throws on an empty or non-numeric number. The
-                                        // second branch has no try around it, so the exception
-                                        // leaves the method.
+                                        // int.Parse throws on a non-numeric number. The second
+                                        // branch has no try around it, so the exception leaves
+                                        // the method.
                                         ListFix.Add(int.Parse(UgoItem.PositNumber));
                                     }
                                     else
@@ -450,10 +443,7 @@ namespace TelroVex
                             catch (System.Exception ex)
                             {
                                 ActionOK = false;
-                            }
-                            finally
-                            {
-                                ActionOK = true;
+                                ed.WriteMessage("\n" + ex.Message);
                             }
                             if (ActionOK)
                             {
@@ -541,21 +531,21 @@ namespace TelroVex
                     if (SwiftBack && Number != UgoListNotUsed[0])
                     {
                         List<UgoRecord> SwiftUgoList = new List<UgoRecord>();
-                        // The loop index i is used both as a position in UgoList and as a number
-                        // key in UgoPosition. The two agree only when UgoList[i] == i.
-                        for (int i = UgoList.IndexOf(Number); i <= UgoList.IndexOf(UgoListNotUsed[0]); i++)
+                        // The loop index i is a position in UgoList, and UgoList[i] is the number
+                        // key in UgoPosition.
+                        for (int i = UgoList.IndexOf(UgoListNotUsed[0]); i <= UgoList.IndexOf(Number); i++)
                         {
                             string UgoHadle = "";
-                            if (UgoPosition.TryGetValue(i, out UgoHadle))
+                            if (UgoPosition.TryGetValue(UgoList[i], out UgoHadle))
                             {
-                                UgoPosition.Remove(i);
+                                UgoPosition.Remove(UgoList[i]);
                                 UgoRecord SelectedUgo = eUgoList.Find(delegate (UgoRecord item) { return item.Handle == UgoHadle; });
                                 if (!SwiftUgoList.Contains(SelectedUgo))
                                 {
                                     SwiftUgoList.Add(SelectedUgo);
                                 }
-                                UgoListUsed.Remove(i);
-                                UgoListNotUsed.Add(i);
+                                UgoListUsed.Remove(UgoList[i]);
+                                UgoListNotUsed.Add(UgoList[i]);
                             }
                         }
                         // Numbers released above are appended at the end, so the free list is
@@ -856,6 +846,10 @@ namespace TelroVex
                             }
                         }
                     }
+                    else
+                    {
+                        processedUgo.Add(UgoToEdit.Handle);
+                    }
                 }
                 //раскрашиваем переумерованные УГО и линию
                 SelectUgoList(doc.Name, UgoList, mainHandle, false);
@@ -987,7 +981,7 @@ namespace TelroVex
                                 // Relies on NewUgoList being at least as long as the devices found
                                 // on the walk. FlagIndex also advances for fixed devices, so their
                                 // slots are skipped and not reassigned.
-                                if (NewUgoList[FlagIndex].IsFixed != "1")
+                                if (NewUgoList[FlagIndex].IsFixed != "1" && NewUgoList[FlagIndex].PositNumber != "")
                                 {
                                     NumberUgo = int.Parse(NewUgoList[FlagIndex].PositNumber);
                                 }
