@@ -322,7 +322,7 @@ namespace TelroVex
                         string Weight = "0";
                         // This string is not used further below; the colour comes from
                         // ColorDefault directly.
-                        string Color = ColorDefault.ToString();
+                        string Color = ColorDefault?.ToString();
 
                     LinetypeTable acLinTbl;
                     acLinTbl = tr.GetObject(db.LinetypeTableId, OpenMode.ForRead) as LinetypeTable;
@@ -646,7 +646,7 @@ namespace TelroVex
                                 }
                             }
                             ex.TransformBy(mat);
-                            extents.AddExtents(ex);
+                            if (i == 0) { extents = ex; } else { extents.AddExtents(ex); }
                         }
                         double newRatio = vtr.Width / vtr.Height;
                         double currentWidth = extents.MaxPoint.X - extents.MinPoint.X;
