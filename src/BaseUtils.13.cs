@@ -18,8 +18,8 @@ namespace TelroVex
 		/// </summary>
 		public static void ClearUGOZKPS(string handles, List<string> DwgNames)
 		{
-			// handles is a ';'-joined list. Membership below is tested against this whole string,
-			// not against the split parts.
+			// handles is a ';'-joined list. Membership below is tested against the split parts,
+			// each compared whole.
 			char[] separator3 = new char[] { ';' };
 			string[] hndls = handles.Split(separator3);
 			Document doc = Application.DocumentManager.MdiActiveDocument;
@@ -64,7 +64,7 @@ namespace TelroVex
 					// Each drawing gets a single transaction that is committed once after all of
 					// model space is scanned. Errors caught per symbol are only reported, and the
 					// scan goes on.
-					using (Database currentDatabase = doc.Database)
+					Database currentDatabase = doc.Database;
 					{
 						using (DocumentLock mDIActiveDocument = doc.LockDocument())
 						{
@@ -77,7 +77,7 @@ namespace TelroVex
 									DBObject obj = acTrans.GetObject(acId, OpenMode.ForRead);
 									if ((DisposableWrapper)obj != (DisposableWrapper)null)
 									{
-										if (handles.Contains(obj.Handle.Value.ToString()))
+										if (Array.Exists(hndls, h => h.Trim() == obj.Handle.Value.ToString()))
 										{
 											string result = "";
 											ObjectId _extDictId = obj.ExtensionDictionary;
@@ -186,7 +186,7 @@ namespace TelroVex
 							Application.DocumentManager.MdiActiveDocument = doc;
 						}
 					}
-					using (Database currentDatabase = doc.Database)
+					Database currentDatabase = doc.Database;
 					{
 						using (DocumentLock mDIActiveDocument = doc.LockDocument())
 						{
@@ -199,7 +199,7 @@ namespace TelroVex
 									DBObject obj = acTrans.GetObject(acId, OpenMode.ForRead);
 									if ((DisposableWrapper)obj != (DisposableWrapper)null)
 									{
-										if (handles.Contains(obj.Handle.Value.ToString()))
+										if (Array.Exists(hndls, h => h.Trim() == obj.Handle.Value.ToString()))
 										{
 											string result = "";
 											ObjectId _extDictId = obj.ExtensionDictionary;
@@ -297,7 +297,7 @@ namespace TelroVex
 							Application.DocumentManager.MdiActiveDocument = doc;
 						}
 					}
-					using (Database currentDatabase = doc.Database)
+					Database currentDatabase = doc.Database;
 					{
 						using (DocumentLock mDIActiveDocument = doc.LockDocument())
 						{
@@ -373,7 +373,7 @@ namespace TelroVex
 				}
 				// Block xrecords are refreshed before the scan and again after the commit.
 				XRecBlocks(doc);
-				using (Database currentDatabase = doc.Database)
+				Database currentDatabase = doc.Database;
 				{
 					using (DocumentLock mDIActiveDocument = doc.LockDocument())
 					{
@@ -386,7 +386,7 @@ namespace TelroVex
 								DBObject obj = acTrans.GetObject(acId, OpenMode.ForRead);
 								if ((DisposableWrapper)obj != (DisposableWrapper)null)
 								{
-									if (handles.Contains(obj.Handle.Value.ToString()))
+									if (Array.Exists(hndls, h => h.Trim() == obj.Handle.Value.ToString()))
 									{
 										string result = "";
 										bool delReg = false;
