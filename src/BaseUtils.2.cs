@@ -326,7 +326,7 @@ namespace TelroVex
                                                     }
 
                                                     string curLayer = ent.Layer;
-                                                    string layer = LayerName(XmlUtils.GetAttributValue(newNode, "layer", ""));
+                                                    string layer = XmlUtils.GetAttributValue(newNode, "Layer", "");
 
                                                     // Lookup order: by id, then by tag, then by code;
                                                     // code is tried only when it is present.
@@ -366,8 +366,8 @@ namespace TelroVex
                                                                 // written.
                                                                 dbObj.UpgradeOpen();
 
-                                                                // The attribute is written as "Layer", while the
-                                                                // value compared above is read from "layer".
+                                                                // The layer name is written to "Layer", the same
+                                                                // attribute whose value is compared above.
                                                                 XmlUtils.SetAttributValue(newNode, "Layer", new_layer);
                                                                 ent.Layer = new_layer;
 
@@ -444,9 +444,9 @@ namespace TelroVex
                                                     string id = XmlUtils.GetAttributValue(newNode, "id", "");
 
                                                     string curLayer = ent.Layer;
-                                                    // The current layer is read from the cable's "Layer"
-                                                    // attribute, the same one written at 352.
-                                                    string currLayer = LayerName(XmlUtils.GetAttributValue(newNode, "Layer", ""));
+                                                    // The current layer name is read from the cable's "Layer"
+                                                    // attribute, the same one written below.
+                                                    string currLayer = XmlUtils.GetAttributValue(newNode, "Layer", "");
 
                                                     // A cable type that has no port_types entry, or
                                                     // whose entry has no layer, throws. The catch then
@@ -721,10 +721,10 @@ namespace TelroVex
                                                         }
                                                     }
                                                 }
-                                                // Leaders are keyed by handle; Dictionary.Add throws
-                                                // if the same handle is already present, for example
-                                                // when a drawing is read again without clearing.
-                                                Globals.Leaders.Add(leader.ObjectId.Handle.Value.ToString(), new LeaderRecord(leader.ObjectId.Handle.Value.ToString(), num, marka, ptPos, lst, DwgName));
+                                                // Leaders are keyed by handle; an entry with the same
+                                                // handle already present, for example when a drawing
+                                                // is read again without clearing, is replaced.
+                                                Globals.Leaders[leader.ObjectId.Handle.Value.ToString()] = new LeaderRecord(leader.ObjectId.Handle.Value.ToString(), num, marka, ptPos, lst, DwgName);
                                             }
                                             else
                                             {
