@@ -712,7 +712,7 @@ namespace TelroVex
                                                             {
                                                                 rat.Name = Globals.KeyFloor;
                                                                 regAppTable.Add(rat);
-                                                                tr.AddNewlyCreatedDBObject(rat, true);
+                                                                _tr.AddNewlyCreatedDBObject(rat, true);
                                                             }
                                                         }
 
@@ -796,7 +796,7 @@ namespace TelroVex
                                                                 {
                                                                     rat.Name = Globals.KeyArea;
                                                                     regAppTable.Add(rat);
-                                                                    tr.AddNewlyCreatedDBObject(rat, true);
+                                                                    _tr.AddNewlyCreatedDBObject(rat, true);
                                                                 }
                                                             }
 
@@ -928,10 +928,6 @@ namespace TelroVex
                             {
                                 flgOk = false;
                             }
-                            finally
-                            {
-                                flgOk = true;
-                            }
 
                             if (flgOk)
                             {
@@ -941,7 +937,8 @@ namespace TelroVex
                             }
                             else
                             {
-                                tr.Abort();
+                                HostApplicationServices.WorkingDatabase = curWorkingDatabase;
+                                oTr.Abort();
                             }
                         }
 
