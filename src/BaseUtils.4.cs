@@ -130,16 +130,17 @@ namespace TelroVex
                             if (other_point.DwgID != DwgID)
                             {
                                 // Points in another drawing are followed by a recursive call that
-                                // appends to the same Segments list and returns it. Adding that
-                                // result again with AddRange puts duplicate entries into Segments,
-                                // which later de-duplication has to absorb.
+                                // appends to the same Segments list and returns it. The result is
+                                // added with AddRange only when it is a different list, so entries
+                                // are not doubled.
                                 var new_segments = GetListOfSegmentsByDwgs(
                                    other_point.DwgID, SearchType,
                                    other_point.Position, other_point.Position,
                                    LineType, LineName,
                                    Segments, FoundPoints, FoundRisers);
 
-                                Segments.AddRange(new_segments);
+                                if (!ReferenceEquals(new_segments, Segments))
+                                    Segments.AddRange(new_segments);
                             }
                             else
                             {
@@ -605,7 +606,7 @@ namespace TelroVex
                                 }
                             }
                         }
-                        catch (Exception)
+                        catch (System.Exception)
                         {
                             //скипаем
                         }
