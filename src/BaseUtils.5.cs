@@ -468,7 +468,7 @@ IEnumerable<IGrouping<string, StructCabel>> groupedByFirstCharLS = GlobCab.Group
         {
             if (XRefs.Count == 0)
             {
-            	using (Database tmpDb = doc.Database) {
+            	Database tmpDb = doc.Database; {
             	using (doc.LockDocument())
                 {
                     using (Transaction acTrans = tmpDb.TransactionManager.StartTransaction())
@@ -494,10 +494,9 @@ IEnumerable<IGrouping<string, StructCabel>> groupedByFirstCharLS = GlobCab.Group
                         }
                         else
                         {
-	                       // When no loaded xrefs are found, the collection goes back to null. The
-	                       // next call then only re-creates the empty collection and reloads
-	                       // nothing.
-	                       XRefs = null; 
+	                       // When no loaded xrefs are found, the collection stays empty, so the
+	                       // next call again only looks for loaded xrefs and reloads nothing.
+	                       XRefs = new ObjectIdCollection(); 
                         }
                     }
                 }
