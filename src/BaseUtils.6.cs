@@ -100,13 +100,13 @@ namespace TelroVex
                                 // and end points, so the fence crosses every line that meets the
                                 // cable along its length. Example: a cable from (0,0) to (10,0)
                                 // gives len 10 and points (0,1), (0,-1), (10,1), (10,-1).
-                                mpoints.Add(new Point3d(cabel.StartPoint.Value.X + (cabel.EndPoint.Value.Y - cabel.StartPoint.Value.Y) / len,
-                                    cabel.StartPoint.Value.Y + (cabel.EndPoint.Value.X - cabel.StartPoint.Value.X) / len, 0));
                                 mpoints.Add(new Point3d(cabel.StartPoint.Value.X - (cabel.EndPoint.Value.Y - cabel.StartPoint.Value.Y) / len,
+                                    cabel.StartPoint.Value.Y + (cabel.EndPoint.Value.X - cabel.StartPoint.Value.X) / len, 0));
+                                mpoints.Add(new Point3d(cabel.StartPoint.Value.X + (cabel.EndPoint.Value.Y - cabel.StartPoint.Value.Y) / len,
                                     cabel.StartPoint.Value.Y - (cabel.EndPoint.Value.X - cabel.StartPoint.Value.X) / len, 0));
-                                mpoints.Add(new Point3d(cabel.EndPoint.Value.X + (cabel.EndPoint.Value.Y - cabel.StartPoint.Value.Y) / len,
-                                    cabel.EndPoint.Value.Y + (cabel.EndPoint.Value.X - cabel.StartPoint.Value.X) / len, 0));
                                 mpoints.Add(new Point3d(cabel.EndPoint.Value.X - (cabel.EndPoint.Value.Y - cabel.StartPoint.Value.Y) / len,
+                                    cabel.EndPoint.Value.Y + (cabel.EndPoint.Value.X - cabel.StartPoint.Value.X) / len, 0));
+                                mpoints.Add(new Point3d(cabel.EndPoint.Value.X + (cabel.EndPoint.Value.Y - cabel.StartPoint.Value.Y) / len,
                                      cabel.EndPoint.Value.Y - (cabel.EndPoint.Value.X - cabel.StartPoint.Value.X) / len, 0));
 
                                 TypedValue[] tvs;
@@ -522,13 +522,12 @@ namespace TelroVex
                 if (Seg.DwgID == DwgID)
                 {
                     UgoRecord ugo_record = UgoList.Find(delegate (UgoRecord Item) {
-                        // The start and end points are cast without a null check, so a segment
-                        // with a missing end throws here.
-                        return UtilsGraphic.IsSamePoint(Item.Position, (Point3d)Seg.StartPoint, Scale) && Item.DwgID == DwgID;
+                        // A missing start or end point matches no symbol.
+                        return Seg.StartPoint != null && UtilsGraphic.IsSamePoint(Item.Position, (Point3d)Seg.StartPoint, Scale) && Item.DwgID == DwgID;
                     });
 
                     UgoRecord ugo_record1 = UgoList.Find(delegate (UgoRecord Item) {
-                        return UtilsGraphic.IsSamePoint(Item.Position, (Point3d)Seg.EndPoint, Scale) && Item.DwgID == DwgID;
+                        return Seg.EndPoint != null && UtilsGraphic.IsSamePoint(Item.Position, (Point3d)Seg.EndPoint, Scale) && Item.DwgID == DwgID;
                     });
                     bool curok = false;
 
