@@ -94,10 +94,15 @@ namespace TelroVex
         /// <summary>
         /// Recursively adds the radio slaves listed in MainUgo's "RadioSlave" attribute, separated
         /// by ";", to UgoList using the same type and self_number filters as GetListUgo. A slave
-        /// already in UgoList is skipped entirely, which stops a repeater cycle from recursing
-        /// forever.
+        /// already in UgoList or already visited is skipped entirely, which stops a repeater cycle
+        /// from recursing forever.
         /// </summary>
         public static void GetListRadioUgo(UgoRecord MainUgo, int self_number, ref List<UgoRecord> UgoList, string[] PostionTypes = null)
+        {
+            GetListRadioUgo(MainUgo, self_number, ref UgoList, PostionTypes, new HashSet<UgoRecord>());
+        }
+
+        private static void GetListRadioUgo(UgoRecord MainUgo, int self_number, ref List<UgoRecord> UgoList, string[] PostionTypes, HashSet<UgoRecord> visited)
         {
             XmlDocument xml = new XmlDocument();
             xml.LoadXml(MainUgo.XmlContent);
@@ -118,7 +123,7 @@ namespace TelroVex
                         {
                             return Item.Handle == ugo;
                         });
-                        if (Ugo != null && !UgoList.Contains(Ugo))
+                        if (Ugo != null && !UgoList.Contains(Ugo) && visited.Add(Ugo))
                         {
                             //Добавляем УГО в список
                             bool trueKey = false;
@@ -167,7 +172,7 @@ namespace TelroVex
                             // expanded in turn.
                             string action = XmlUtils.GetAttributValue(Node, "radio_channel", "");
                             if (action == "repeater")
-                                BaseUtils.GetListRadioUgo(Ugo, self_number, ref UgoList, PostionTypes);
+                                BaseUtils.GetListRadioUgo(Ugo, self_number, ref UgoList, PostionTypes, visited);
                         }
                     }
                 }
@@ -710,12 +715,11 @@ namespace TelroVex
             List<CItemWithValue> radioMasters = new List<CItemWithValue>();
 
             // _scale is 10/DrawingRatioTo. With a ratio of 100 this gives 0.1, so the search box
-            // is ±120000 units in Y. In X the value is divided by the ratio again, giving ±1200
-            // units.
+            // is ±120000 units in both X and Y.
             double _scale = 10 / dwg.DrawingRatioTo;
-            Point3d MinPoint = new Point3d(UgoPOsition.X - 1.2e6 * _scale / dwg.DrawingRatioTo,
+            Point3d MinPoint = new Point3d(UgoPOsition.X - 1.2e6 * _scale,
                 UgoPOsition.Y - 1.2e6 * _scale, 0);
-            Point3d MaxPoint = new Point3d(UgoPOsition.X + 1.2e6 * _scale / dwg.DrawingRatioTo,
+            Point3d MaxPoint = new Point3d(UgoPOsition.X + 1.2e6 * _scale,
                 UgoPOsition.Y + 1.2e6 * _scale, 0);
 
             //Блоки Системы Адресно-радиоканальной пожарно - охранной сигнализации
