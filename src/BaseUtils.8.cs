@@ -80,9 +80,9 @@ namespace TelroVex
                                 if (zrec != null)
                                 {
                                     // A group may hold at most devices_count devices, 24 when the
-                                    // setting is absent. Once the group already holds more, the
+                                    // setting is absent. Once the group is already full, the
                                     // copy is removed from the group instead of being added.
-                                    if ((zrec.CountUgo()) > LineUtils.StringToInt(XmlUtils.GetAttributValue(Globals.xmlSettings.DocumentElement.SelectSingleNode("//Ranges").SelectSingleNode("//ZKPS"), "devices_count", "24")))
+                                    if ((zrec.CountUgo()) >= LineUtils.StringToInt(XmlUtils.GetAttributValue(Globals.xmlSettings.DocumentElement.SelectSingleNode("//Ranges").SelectSingleNode("//ZKPS"), "devices_count", "24")))
                                         XmlUtils.SetAttributValue(ugonode, "zkps", "");
                                     else
                                         zrec.Add_UGO(id.Handle.Value.ToString());
@@ -221,7 +221,7 @@ namespace TelroVex
                                 string valueda = cabelrecNodeXml.OuterXml;
                                 rb = new ResultBuffer(new TypedValue[] { new TypedValue((int)DxfCode.Text, valueda) });
                                 SetXrecordByObject(tr, dbobj, Globals.KeyCabel, rb);
-                                Globals.LineList.Add(new CabelRecord(id, id.Handle.Value.ToString(), dwgid, cabelName, line_type, (dbobj as Line).StartPoint, (dbobj as Line).EndPoint, path, idxml, value));
+                                Globals.LineList.Add(new CabelRecord(id, id.Handle.Value.ToString(), dwgid, cabelName, line_type, (dbobj as Line).StartPoint, (dbobj as Line).EndPoint, path, idxml, valueda));
                             }
                         }
                     }
@@ -310,7 +310,7 @@ namespace TelroVex
             // hash is resynced to the file's hash. Second, the file matches block_hash: the
             // definition is overwritten from the file. Third, the file differs from block_hash: it
             // is loaded only if the block is missing, stamped with the file's own hash.
-            if (comment != block_hash)
+            if (comment != block_hash || btr == null)
             {
                 if (System.IO.File.Exists(BlockPath))
                 {
