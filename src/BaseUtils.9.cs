@@ -100,7 +100,6 @@ namespace TelroVex
                     }
                     finally
                     {
-                        allOk1 = true;
                     }
                     if (allOk1)
                     {
@@ -163,7 +162,6 @@ namespace TelroVex
                 }
                 finally
                 {
-                    allOk1 = true;
                 }
                 if (allOk1)
                 {
@@ -375,6 +373,7 @@ AttachmentPoint Attachment, double Width, double Height, double Rotation,double 
             if (Globals.project_path != "" && Globals.project_path != "none")
                 {
                 Autodesk.AutoCAD.ApplicationServices.DocumentCollection dm = Application.DocumentManager;
+                List<Autodesk.AutoCAD.ApplicationServices.Document> toClose = new List<Autodesk.AutoCAD.ApplicationServices.Document>();
                 foreach (Autodesk.AutoCAD.ApplicationServices.Document doc in dm)
                 {
                     if (doc.Database != null)
@@ -398,7 +397,7 @@ AttachmentPoint Attachment, double Width, double Height, double Rotation,double 
                                 if (doc.IsReadOnly)
                                 {
                                     doc.Editor.WriteMessage("\n\"{0}\" is read only", doc.Name);
-                                    doc.CloseAndDiscard();
+                                    toClose.Add(doc);
                                 }
                                 else
                                 {
@@ -411,6 +410,10 @@ AttachmentPoint Attachment, double Width, double Height, double Rotation,double 
                             }
                         }
                     }
+                }
+                foreach (Autodesk.AutoCAD.ApplicationServices.Document closeDoc in toClose)
+                {
+                    closeDoc.CloseAndDiscard();
                 }
             }
         }
@@ -425,7 +428,7 @@ AttachmentPoint Attachment, double Width, double Height, double Rotation,double 
             Autodesk.AutoCAD.ApplicationServices.DocumentCollection dm = Application.DocumentManager;
             try
             {
-                foreach (Autodesk.AutoCAD.ApplicationServices.Document doc in dm)
+                foreach (Autodesk.AutoCAD.ApplicationServices.Document doc in dm.Cast<Autodesk.AutoCAD.ApplicationServices.Document>().ToList())
                 {
                     if (Path.GetDirectoryName(doc.Name) == Path.GetFullPath(Globals.project_path + "\\Dwg"))
                     {
