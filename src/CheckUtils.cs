@@ -112,6 +112,12 @@ namespace TelroVex
                                 catch
                                 {
                                     comitRet = false;
+                                    ProjectErrorRecord recProjError = new ProjectErrorRecord();
+                                    recProjError.DwgName = stringDwg;
+                                    recProjError.Handle = "";
+                                    recProjError.ErrorType = "Не удалось проверить чертеж";
+                                    recProjError.PositName = "";
+                                    CabelsErrorList.Add(recProjError);
                                 }
                                 if (comitRet)
                                 {
@@ -145,6 +151,12 @@ namespace TelroVex
                             catch
                             {
                                 comitRet = false;
+                                ProjectErrorRecord recProjError = new ProjectErrorRecord();
+                                recProjError.DwgName = stringDwg;
+                                recProjError.Handle = "";
+                                recProjError.ErrorType = "Не удалось проверить чертеж";
+                                recProjError.PositName = "";
+                                CabelsErrorList.Add(recProjError);
                             }
                             if (comitRet)
                             {
@@ -748,12 +760,12 @@ namespace TelroVex
                             {
                                 if (lines.Key != rec.Handle)
                                 {
-                                    if (!recXmlNamesOut.Contains(lines.Value[0]))
+                                    // Each other riser must share at least one incoming line name; a
+                                    // mismatch on any riser of the group flags this one.
+                                    if (!lines.Value.Any(recXmlNamesOut.Contains))
                                     {
                                         linesIsCorrect = false;
                                     }
-
-                                    linesIsCorrect = lines.Value.Any(recXmlNamesOut.Contains);
                                 }
                             }
 

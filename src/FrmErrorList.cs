@@ -98,8 +98,9 @@ namespace TelroVex
 		private void ShowError(string DwgName, string ErrHandle)
 		{
 			Autodesk.AutoCAD.ApplicationServices.DocumentCollection documentManager = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager;
-			// A drawing that no longer exists on disk is skipped without any message.
-			if (!File.Exists(DwgName))
+			// A drawing that no longer exists on disk, or a row without a handle (a drawing that
+			// could not be checked), is skipped without any message.
+			if (!File.Exists(DwgName) || ErrHandle == "")
 			{
 				return;
 			}
