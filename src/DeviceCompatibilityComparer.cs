@@ -150,9 +150,8 @@ namespace TelroVex
             }
 
             // Получаем поддерживаемые типы первого устройства
-            var commonSupportedTypes = _comparer.GetSupportedTypesRef(firstDevice);
-            // The cache is not cleared here, so devices from earlier calls still take part in the
-            // intersection.
+            var commonSupportedTypes = new HashSet<string>(_comparer.GetSupportedTypesRef(firstDevice));
+            // The intersection is built from the given devices only, on a copy of the cached set.
             if (commonSupportedTypes.Count > 0)
             // Если тип первого устроства определна
             {
@@ -168,8 +167,9 @@ namespace TelroVex
 
                     // Получаем поддерживаемые типы текущего устройства
                     var supportedTypes = _comparer.GetSupportedTypesRef(device);
+                    commonSupportedTypes.IntersectWith(supportedTypes);
                 }
-                return _comparer.CheckCommonPortType();
+                return commonSupportedTypes.Count > 0 ? commonSupportedTypes : null;
             }
             else
             {
