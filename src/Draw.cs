@@ -385,7 +385,8 @@ namespace TelroVex
                     using (Transaction acTrans = db.TransactionManager.StartTransaction())
                     {
 
-                        DocumentLock acLckDoc = doc.LockDocument();
+                        using (DocumentLock acLckDoc = doc.LockDocument())
+                        {
 
                         // Using <= includes the final edge ray, so the sector is closed on both
                         // sides.
@@ -437,6 +438,7 @@ namespace TelroVex
                             CrossLoopPoints.Add(point_close);
                         }
                         acTrans.Commit();
+                        }
                     }
                 }
                 finally
@@ -515,9 +517,9 @@ namespace TelroVex
             // The last two vertices form a thin triangle from the start point, widened at the end
             // by Scale/100000 of the ray length on each side, because a crossing polygon needs an
             // area to select by.
-            Point3D_cil.Add(new Point3d(ln.EndPoint.X + (ln.StartPoint.Y - ln.EndPoint.Y) * Scale / (100000), ln.EndPoint.Y + (ln.StartPoint.X - ln.EndPoint.X) * Scale / (100000), 0));
+            Point3D_cil.Add(new Point3d(ln.EndPoint.X + (ln.StartPoint.Y - ln.EndPoint.Y) * Scale / (100000), ln.EndPoint.Y + (ln.EndPoint.X - ln.StartPoint.X) * Scale / (100000), 0));
 
-            Point3D_cil.Add(new Point3d(ln.EndPoint.X - (ln.StartPoint.Y - ln.EndPoint.Y) * Scale / (100000), ln.EndPoint.Y - (ln.StartPoint.X - ln.EndPoint.X) * Scale / (100000), 0));
+            Point3D_cil.Add(new Point3d(ln.EndPoint.X - (ln.StartPoint.Y - ln.EndPoint.Y) * Scale / (100000), ln.EndPoint.Y - (ln.EndPoint.X - ln.StartPoint.X) * Scale / (100000), 0));
 
             TypedValue[] acTypValAr = new TypedValue[2];
             acTypValAr.SetValue(new TypedValue(Convert.ToInt32(DxfCode.LayerName), @"ВС-Стены"), 0);
