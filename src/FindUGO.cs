@@ -290,7 +290,7 @@ namespace TelroVex
             int dif_step = (e.NewValue - e.OldValue);
             int cur_l = last_col + dif_step;
 
-            if (cur_l != last_col && ListDevices.RowCount > 0 && cur_l < ListDevices.RowCount)
+            if (cur_l != last_col && cur_l >= 0 && ListDevices.RowCount > 0 && cur_l < ListDevices.RowCount)
             {
                 ListDevices.Rows[cur_l].DefaultCellStyle.BackColor = System.Drawing.SystemColors.ControlLight;
                 if (last_col != -1 && last_col < ListDevices.RowCount)
@@ -324,8 +324,8 @@ namespace TelroVex
                 return;
             }
             Last_Ugo = Item;
-            // Matches on Handle alone, and the first record found wins.
-            UgoRecord u_rec = Globals.UgoList.Find(item => item.Handle == Item.Handle);
+            // Matches on Handle within the row's own drawing, and the first record found wins.
+            UgoRecord u_rec = Globals.UgoList.Find(item => item.Handle == Item.Handle && item.DwgID == Item.DWGId);
             Info_data.Rows.Clear();
             if (u_rec != null)
             {
@@ -459,7 +459,7 @@ namespace TelroVex
 
                 if (is_add)
                 {
-                    if (f_name != "" && f_name != "Поиск" && this.edtFind.ForeColor != System.Drawing.SystemColors.GrayText)
+                    if (f_name != "" && this.edtFind.ForeColor != System.Drawing.SystemColors.GrayText)
                     {
                         if (cur_type.Value == "0")
                         {
@@ -530,9 +530,10 @@ namespace TelroVex
         {
             if(edtFind.Text == "")
             {
-                // Restores the gray placeholder whenever the box is left empty.
-                edtFind.Text = "Поиск";
+                // Restores the gray placeholder whenever the box is left empty. Gray comes
+                // first, so TextChanged takes it as the placeholder, not as a typed "Поиск".
                 edtFind.ForeColor = SystemColors.GrayText;
+                edtFind.Text = "Поиск";
             }
         }
 
@@ -585,7 +586,7 @@ namespace TelroVex
         {
             // Skips filtering while the placeholder text is shown. The inner ForeColor check also
             // keeps the gray placeholder from acting as a search string.
-            if (edtFind.Text != "Поиск" && edtFind.BackColor != System.Drawing.Color.Gray)
+            if (!(edtFind.Text == "Поиск" && edtFind.ForeColor == SystemColors.GrayText))
             {
 
                 this.ListDevices.Rows.Clear();
@@ -685,7 +686,7 @@ namespace TelroVex
         private void cmbDWGFilter_SelectedIndexChanged(object sender, EventArgs e)
         {
             
-            if (edtFind.Text != "Поиск" && edtFind.BackColor != System.Drawing.Color.Gray)
+            if (!(edtFind.Text == "Поиск" && edtFind.ForeColor == SystemColors.GrayText))
             {
                 this.ListDevices.Rows.Clear();
                 try
@@ -824,7 +825,7 @@ namespace TelroVex
         private void cmbTypeFiler_SelectedIndexChanged(object sender, EventArgs e)
         {
             
-            if (edtFind.Text != "Поиск" && edtFind.BackColor != System.Drawing.Color.Gray)
+            if (!(edtFind.Text == "Поиск" && edtFind.ForeColor == SystemColors.GrayText))
             {
                 this.ListDevices.Rows.Clear();
                 try
