@@ -123,7 +123,7 @@ namespace TelroVex
                         if (pr1.Status != PromptStatus.OK) return;
                         // Select Other Corners
                         var jig = new RectangleJigger(pr1.Value);
-                        ed.Drag(jig);
+                        if (ed.Drag(jig).Status != PromptStatus.OK) return;
                         // Create Entites
                         using (Transaction tr = db.TransactionManager.StartTransaction())
                         {
@@ -417,7 +417,15 @@ namespace TelroVex
                     var findItem = Globals.AreaList.Find(Item => Item.AreaName == listArea.Items[listArea.SelectedIndex].ToString()) as AreaRecord;
                     if (findItem != null)
                     {
-                        ChangeAreaName(findItem.DwgID, listArea.Items[listArea.SelectedIndex].ToString(), FrmEdit.AreaName);
+                        try
+                        {
+                            ChangeAreaName(findItem.DwgID, listArea.Items[listArea.SelectedIndex].ToString(), FrmEdit.AreaName);
+                        }
+                        catch (System.Exception ex)
+                        {
+                            MessageBox.Show(ex.Message);
+                            return;
+                        }
                         listArea.Items[listArea.SelectedIndex] = FrmEdit.AreaName;
                         findItem.AreaName = FrmEdit.AreaName;
                     }
@@ -437,7 +445,15 @@ namespace TelroVex
                     {
                         // Only the first record with this name is removed; other records sharing
                         // the name stay in AreaList.
-                        DeleteAreaByName(findItem.DwgID, listArea.Items[i].ToString());
+                        try
+                        {
+                            DeleteAreaByName(findItem.DwgID, listArea.Items[i].ToString());
+                        }
+                        catch (System.Exception ex)
+                        {
+                            MessageBox.Show(ex.Message);
+                            continue;
+                        }
                         listArea.Items.Remove(listArea.Items[i]);
                         Globals.AreaList.Remove(findItem);
                     }
@@ -470,11 +486,13 @@ namespace TelroVex
                                 // nothing has been read yet.
                                 if (File.Exists(DwgID) == false) return;
                                 db.ReadDwgFile(DwgID, FileShare.Read, true, "");
+                                db.CloseInput(true);
                                 DeleteAreaByName_Internal(Doc, db, tr, AreaName);
                             }
-                            catch { tr.Commit(); return; }
+                            catch { tr.Abort(); throw; }
                             tr.Commit();
                         }
+                        db.SaveAs(DwgID, Globals.DwgVersionTelrovex);
                     }
                 }
             }
@@ -488,7 +506,7 @@ namespace TelroVex
                         {
                             DeleteAreaByName_Internal(Doc, Doc.Database, tr, AreaName);
                         }
-                        catch { tr.Commit(); return; }
+                        catch { tr.Abort(); throw; }
                         tr.Commit();
                     }
                 }
@@ -502,9 +520,9 @@ namespace TelroVex
             BlockTableRecord blk = tr.GetObject(db.CurrentSpaceId, OpenMode.ForWrite) as BlockTableRecord;
             foreach (ObjectId id in blk)
             {
-                // Every entity is opened for write; an entity on a locked layer makes this throw,
-                // and the caller's catch commits whatever was erased up to that point.
-                DBObject dbObj = tr.GetObject(id, OpenMode.ForWrite, false);
+                // Every entity is opened for read and upgraded only when erased; an upgrade on a
+                // locked layer throws, and the caller's catch rolls back what was erased.
+                DBObject dbObj = tr.GetObject(id, OpenMode.ForRead, false);
                 if (dbObj != null)
                 {
                     ResultBuffer rb = dbObj.GetXDataForApplication(Globals.KeyArea);
@@ -524,6 +542,7 @@ namespace TelroVex
                             XmlNode ItemName = doc1Element.SelectSingleNode("//name");
                             if (ItemName != null && ItemName.InnerText == AreaName)
                             {
+                                dbObj.UpgradeOpen();
                                 dbObj.Erase();
                                 dbObj.Dispose();
                             }
@@ -555,11 +574,13 @@ namespace TelroVex
                             {
                                 if (File.Exists(DwgID) == false) return;
                                 db.ReadDwgFile(DwgID, FileShare.Read, true, "");
+                                db.CloseInput(true);
                                 ChangeAreaName_Internal(Doc, db, tr, OldAreaName, NewAreaName);
                             }
-                            catch { tr.Commit(); return; }
+                            catch { tr.Abort(); throw; }
                             tr.Commit();
                         }
+                        db.SaveAs(DwgID, Globals.DwgVersionTelrovex);
                     }
                 }
             }
@@ -573,7 +594,7 @@ namespace TelroVex
                         {
                             ChangeAreaName_Internal(Doc, Doc.Database, tr, OldAreaName, NewAreaName);
                         }
-                        catch { tr.Commit(); return; }
+                        catch { tr.Abort(); throw; }
                         tr.Commit();
                     }
                 }
@@ -585,7 +606,7 @@ namespace TelroVex
             BlockTableRecord blk = tr.GetObject(db.CurrentSpaceId, OpenMode.ForWrite) as BlockTableRecord;
             foreach (ObjectId id in blk)
             {
-                DBObject dbObj = tr.GetObject(id, OpenMode.ForWrite, false);
+                DBObject dbObj = tr.GetObject(id, OpenMode.ForRead, false);
                 if (dbObj != null)
                 {
                     ResultBuffer rb = dbObj.GetXDataForApplication(Globals.KeyArea);
@@ -617,6 +638,7 @@ namespace TelroVex
                                         tr.AddNewlyCreatedDBObject(newRegAppTable, true);
                                     }
                                 }
+                                dbObj.UpgradeOpen();
                                 dbObj.XData = new ResultBuffer(
                                     new TypedValue(1001, Globals.KeyArea), //Имя приложения, под которым сохраняем
                                     new TypedValue(1000, strXML)); //XData
