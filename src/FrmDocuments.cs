@@ -271,14 +271,17 @@ namespace TelroVex
                             PromptPointOptions PromptOption = new PromptPointOptions("\nУгол1:");
 
                             PromptPointResult PromptResult = TargetEditor.GetPoint(PromptOption);
-                            // Cancelling the first corner returns before any report runs.
+                            // Cancelling either corner returns before any report runs.
                             if (PromptResult.Status != PromptStatus.OK)
                             {
                                 return;
                             }
 
                             RectangleJigger jigger = new RectangleJigger(PromptResult.Value);
-                            TargetEditor.Drag(jigger);
+                            if (TargetEditor.Drag(jigger).Status != PromptStatus.OK)
+                            {
+                                return;
+                            }
                             Polyline pline = new Polyline();
                             pline.SetDatabaseDefaults();
 
@@ -415,6 +418,15 @@ namespace TelroVex
             // the chosen report.
             myProperties.Clear();
             CustomProperty prop;
+            // Every report's grid starts at the first entries, so the fields go back to them too.
+            FormatType = 1;
+            SearchType = 1;
+            FormType = 1;
+            IsFull = true;
+            New = false;
+            UseShkaf = false;
+            UseList = false;
+            Coeff = "1";
 
             TreeNode node = TreeViewReports.SelectedNode;
             if (node != null)
@@ -680,9 +692,13 @@ namespace TelroVex
                         // editable entries and makes break drawing default to the yes item. Any
                         // other value restores them to read-only entries defaulting to the no
                         // item.
+                        IsFull = true;
+                        UseShkaf = false;
+                        UseList = false;
                         if (Value == "1")
                         {
                             New = true;
+                            UseBreak = true;
 
                             CustomProperty prop = myProperties.GetPropertyByID("IsFull");
                             if (prop != null)
@@ -765,6 +781,7 @@ namespace TelroVex
                     {
                         IsFull = (Value == "1");
 
+                        FormatType = 1;
                         if(IsFull == true)
                         {
                             CustomProperty prop = myProperties.GetPropertyByID("FormatType");
