@@ -238,10 +238,19 @@ namespace TelroVex
                     // writer must keep the same encoding.
                     Encoding encoding = Encoding.GetEncoding(1251);
 
+                    TextBox lastTB = null;
                     using (StreamReader file = new StreamReader(fileName, encoding))
                     {
                         while ((lineT = file.ReadLine()) != null)
                         {
+                            // A line without the separator continues the multi-line value of the
+                            // text box read just before it; a TextBox breaks lines with CRLF.
+                            if (lastTB != null && !lineT.Contains("###"))
+                            {
+                                lastTB.Text += "\r\n" + lineT;
+                                continue;
+                            }
+                            lastTB = null;
                             // "TB1###text" splits into four parts: the name at 0, two empty parts
                             // at 1 and 2, and the value at 3.
                             string[] output = lineT.Split(new[] { '#' });
@@ -292,6 +301,7 @@ namespace TelroVex
                                     if (cc1 is TextBox)
                                     {
                                         ((TextBox)cc1).Text = TBvalue;
+                                        lastTB = (TextBox)cc1;
                                     }
                                 }
                             }
