@@ -121,6 +121,7 @@ namespace TelroVex
                         // ReadDwgFile needs a database built without a default drawing, which the
                         // first false gives.
                         Database db = new Database(false, false);
+                        bool dwgRead = false;
                         using (Transaction tr = db.TransactionManager.StartTransaction())
                         {
                             try
@@ -128,6 +129,7 @@ namespace TelroVex
                                 if (!File.Exists(Globals.project_path + "\\Dwg\\" + currentDwgName))
                                     continue;
                                 db.ReadDwgFile(Globals.project_path + "\\Dwg\\" + currentDwgName, FileShare.Read, false, "");
+                                dwgRead = true;
                             }
                             catch (System.Exception ex)
                             {
@@ -139,8 +141,11 @@ namespace TelroVex
                                 // and ReadSpecification then reads CabelList, so these two calls
                                 // keep this order. Clearing afterwards keeps one drawing's cables
                                 // from matching another drawing's devices.
-                                ObjectHandler(db, tr, Globals.project_path + "\\Dwg\\" + currentDwgName);
-                                ReadSpecification(Globals.project_path + "\\Dwg\\" + currentDwgName, db, tr, NodeEquipment, NodeCabels);
+                                if (dwgRead)
+                                {
+                                    ObjectHandler(db, tr, Globals.project_path + "\\Dwg\\" + currentDwgName);
+                                    ReadSpecification(Globals.project_path + "\\Dwg\\" + currentDwgName, db, tr, NodeEquipment, NodeCabels);
+                                }
                                 CabelList.Clear();
                                 SegmentList.Clear();
                                 DevicesInProject.Clear();
@@ -341,7 +346,7 @@ namespace TelroVex
                                     {
                                         SpecificationLine ContainerSpecLine = FindContainer(ContainerHandle);
                                         if (ContainerSpecLine != null)
-                                            ContainerSpecLine.Children.Add(new SpecificationLine(Name, Tag, doc_code, Brand, strType, 1, "", "", Globals.UgoReserve.ToString(), "", Guid.NewGuid().ToString(), NodeEquipment.GUID, "", false, false));
+                                            ContainerSpecLine.Children.Add(new SpecificationLine(Name, Tag, doc_code, Brand, strType, 1, "", "", Globals.UgoReserve.ToString(), "", Guid.NewGuid().ToString(), ContainerSpecLine.GUID, "", false, false));
                                     }
                                     // Refresh before the next device, so FindEquipmentByArticle
                                     // can find this line.
@@ -2336,7 +2341,7 @@ namespace TelroVex
             }
         }
         /// <summary>
-        /// Puts a space before every group of three characters counted from the right, then appends
+        /// Puts a space before every group of three characters of the whole part counted from the right, then appends
         /// the rouble sign. "1234567" gives "1 234 567 ₽". When the length is a multiple of three
         /// the result starts with a space, so "123456" gives " 123 456 ₽". "0.00" is not grouped,
         /// and an empty string gives null.
@@ -2355,8 +2360,10 @@ namespace TelroVex
                 // month1 is always 1, so the grouping runs for every input other than "0.00".
                 if (month1.ToString().Length > 0)
                 {
-                    int Str_Count1 = number.Length / 3;
-                    int Str_Integer1 = number.Length % 3;
+                    int IntLength = number.IndexOfAny(new[] { '.', ',' });
+                    if (IntLength < 0) IntLength = number.Length;
+                    int Str_Count1 = IntLength / 3;
+                    int Str_Integer1 = IntLength % 3;
 
                     for (int i = 0; i < Str_Count1; i++)
                     {
@@ -2487,7 +2494,8 @@ namespace TelroVex
                         // An item is not written again when a dop_equip of the same name is
                         // already present; an empty name skips this check.
                         if (name != "")
-                            prod = equips.SelectSingleNode("//dop_equip[name='" + name + "']");
+                            foreach (XmlNode existingName in equips.SelectNodes("//dop_equip/name"))
+                                if (existingName.InnerText == name) { prod = existingName.ParentNode; break; }
 
                         if (prod == null)
                         {
