@@ -26,7 +26,7 @@ namespace TelroVex
     static bool MoveToLayers(string DwgName, Database db)
     {
       // This flag is never reset between objects, so once one entity has changed, every later
-      // symbol also gets its xrecord rewritten, EditPosition called and its attributes rewritten.
+      // symbol also gets its xrecord rewritten and EditPosition called.
       bool modify = false;
       // One XmlDocument is reused for every object; each LoadXml call replaces the content from
       // the previous object.
@@ -123,9 +123,9 @@ namespace TelroVex
                       }
                       StructLayer LayerPositName = XmlUtils.GetLayerFromXML(Globals.Const_PositName);
                       // The cast yields null when a symbol is not a block reference, and then
-                      // reading AttributeCollection throws; the empty catch below then ends the
-                      // scan, and the commit still depends on whatever changed before.
+                      // there are no attributes to process.
                       BlockReference file4Upgrade = obj as BlockReference;
+                      if (file4Upgrade != null)
                       foreach (var aId in file4Upgrade.AttributeCollection)
                       {
                         AttributeReference attdef = tr.GetObject((ObjectId)aId, OpenMode.ForRead) as AttributeReference;
@@ -138,10 +138,9 @@ namespace TelroVex
                           {
                             modify = true;
                           }
-                          // Once set, the shared flag makes every attribute on every later symbol
-                          // get the position name and layer, not only those that were on a
-                          // different layer.
-                          if (modify)
+                          // Only an attribute that was on a different layer gets the position
+                          // name and layer.
+                          if (attdef.Layer != LayerPositName.LayerName)
                           {
                             attdef.UpgradeOpen();
                             attdef.TextString = posName;
@@ -242,9 +241,10 @@ namespace TelroVex
           }
           catch
           {
+            modify = false;
           }
-          // All moves in the drawing commit together or not at all. Because of the empty catch, an
-          // exception partway through still commits whatever changed before it.
+          // All moves in the drawing commit together or not at all. An exception partway through
+          // aborts every change.
           if (modify)
           {
             tr.Commit();
@@ -296,8 +296,8 @@ namespace TelroVex
         foreach (CComboBoxItemColor item in devCombo.Items) if (item.Text == color) color = (string)item.Value;
       }
 
-      // An empty value leaves the swatch as it is; a null value fails this check the same way.
-      if (color != "")
+      // An empty or null value leaves the swatch as it is.
+      if (!string.IsNullOrEmpty(color))
       {
         byte colourbyte = byte.Parse(color);
 
@@ -456,7 +456,7 @@ namespace TelroVex
 
       if (setcol.DialogResult == DialogResult.OK)
       {
-        // In this scope only UgoColor is set; "By layer" is not turned into 256 here as it is in
+        // In this scope only UgoColor is set; "By layer" is turned into 256 here as it is in
         // the other scopes.
         if (ListDevices.CurrentCell == null && listView_UGO.SelectedItems.Count == 0)
         {
@@ -471,7 +471,7 @@ namespace TelroVex
             int rowNum = row.Cells[0].RowIndex;
 
             UgoChanges curr = (UgoChanges)row.Cells[0].Tag;
-            curr.UgoColor = setColor;
+            curr.UgoColor = isLayer ? (short)256 : setColor;
             ListDevices[0, rowNum].Tag = curr;
             string ugoId = curr.id;
             // listOfChanges holds at most one entry per id: an existing entry is replaced, not
@@ -568,8 +568,8 @@ namespace TelroVex
             }
             else
             {
-              // An existing entry gets only the picked index, even when "By layer" was picked.
-              ugoEntryExist.UgoColor = setColor;
+              // An existing entry gets the picked index, or 256 when "By layer" was picked.
+              ugoEntryExist.UgoColor = isLayer ? (short)256 : setColor;
             }
           }
 
@@ -627,7 +627,7 @@ namespace TelroVex
         }
         else
         {
-          ugoEntryExist1.UgoColor = setColor1;
+          ugoEntryExist1.UgoColor = isLayer1 ? (short)256 : setColor1;
           lastChoosenUgo = listOfChanges.Find(item => item.id == LastUgoId);
         }
 
@@ -657,7 +657,7 @@ namespace TelroVex
             int rowNum = row.Cells[0].RowIndex;
 
             UgoChanges curr = (UgoChanges)row.Cells[0].Tag;
-            curr.UgoColorF = setColor;
+            curr.UgoColorF = isLayer ? (short)256 : setColor;
             ListDevices[0, rowNum].Tag = curr;
 
             string ugoId = curr.id;
@@ -757,7 +757,7 @@ namespace TelroVex
             }
             else
             {
-              ugoEntryExist.UgoColorF = setColor;
+              ugoEntryExist.UgoColorF = isLayer ? (short)256 : setColor;
             }
           }
 
@@ -813,7 +813,7 @@ namespace TelroVex
         }
         else
         {
-          ugoEntryExist1.UgoColorF = setColor1;
+          ugoEntryExist1.UgoColorF = isLayer1 ? (short)256 : setColor1;
           lastChoosenUgo = listOfChanges.Find(item => item.id == LastUgoId);
         }
 
