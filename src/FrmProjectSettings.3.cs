@@ -460,7 +460,7 @@ namespace TelroVex
                     tree_load = false;
                 }
 
-                int n_towar = selectedNode.Name.IndexOf(",", 2);
+                int n_towar = selectedNode.Name.Length >= 2 ? selectedNode.Name.IndexOf(",", 2) : -1;
                 allNodes(TreeViewGroups.Nodes, selectedNode.Name);
 
                 // With CurrentCell cleared there are usually no selected cells, so this shows the
