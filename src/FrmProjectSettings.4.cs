@@ -257,11 +257,12 @@ namespace TelroVex
                             }
                             // The port's "layer" attribute holds a layer id, not a code; the layer
                             // node is looked up by @id and its "code" is selected in the cell.
-                            // This throws if <layers> is absent or no layer has that id, because
-                            // the Layers null check above covers only the item list.
-                            if (oCell.Items.IndexOf(Layers.SelectSingleNode("*[@id='" + Layer + "']").Attributes["code"].Value) >= 0)
+                            // If <layers> is absent or no layer has that id, the cell is left
+                            // empty.
+                            XmlNode layerNode = Layers != null ? Layers.SelectSingleNode("*[@id='" + Layer + "']") : null;
+                            if (layerNode != null && oCell.Items.IndexOf(layerNode.Attributes["code"].Value) >= 0)
                             {
-                                oCell.Value = Layers.SelectSingleNode("*[@id='" + Layer + "']").Attributes["code"].Value;
+                                oCell.Value = layerNode.Attributes["code"].Value;
                             }
                             i++;
                         }

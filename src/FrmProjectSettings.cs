@@ -372,7 +372,8 @@ namespace TelroVex
 				for (int i = 0; i <= this.dgvCommunicationLines.Rows.Count - 1; i++)
 				{
 					string position_name = dgvCommunicationLines.Rows[i].Cells["AcronymLC"].Value.ToString();
-					string layer = dgvCommunicationLines.Rows[i].Cells["LayerLC"].Value.ToString();
+					// Loadport_types leaves the cell empty when the port's layer id matches no layer.
+					string layer = Convert.ToString(dgvCommunicationLines.Rows[i].Cells["LayerLC"].Value);
 					string line_name = dgvCommunicationLines.Rows[i].Cells["LineName"].Value.ToString();
 					XmlNode attr;
 					if (port_types != null)
@@ -390,7 +391,7 @@ namespace TelroVex
 							if (attr != null)
 								attr.Value = position_name;
 							attr = port_node.Attributes["layer"];
-							if (attr != null)
+							if (attr != null && layer != "")
 								attr.Value = Globals.xmlSettings.DocumentElement.SelectSingleNode("//layers")
 									.SelectSingleNode("*[@code='" + layer + "']").Attributes["id"].Value;
 
