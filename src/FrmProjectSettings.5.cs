@@ -16,9 +16,8 @@ namespace TelroVex
 	{
         private void txtBox_SearchDevice_TextChanged(object sender, EventArgs e)
 		{
-            // The gray check is on BackColor, while Enter and Leave manage ForeColor. A typed
-            // "Поиск" also never triggers a search.
-            if (txtBox_SearchDevice.Text != "Поиск" && txtBox_SearchDevice.BackColor != Color.Gray)
+            // Only the gray placeholder is skipped; a typed "Поиск" is searched like any text.
+            if (!(txtBox_SearchDevice.Text == "Поиск" && txtBox_SearchDevice.ForeColor == SystemColors.GrayText))
             {
                 // Set by the Enter handler while it clears the placeholder, so clearing it does
                 // not wipe and rebuild the list.
@@ -143,8 +142,8 @@ namespace TelroVex
 		{
 			if (txtBox_SearchDevice.Text == "")
 			{
-				txtBox_SearchDevice.Text = "Поиск";
 				txtBox_SearchDevice.ForeColor = SystemColors.GrayText;
+				txtBox_SearchDevice.Text = "Поиск";
 			}
 		}
 
@@ -376,10 +375,9 @@ namespace TelroVex
                         else
                         {
 
-                            // The name and category come from lastChoosenUgo, the previously
-                            // edited entry, not from this row's Tag.
-                            string name = lastChoosenUgo.name;
-                            string category = lastChoosenUgo.category;
+                            // The name and category come from this row's Tag.
+                            string name = UGO.name;
+                            string category = UGO.category;
                             string cabling_height_text = txtB_cabling_height.Text;
                             string mounting_height_text = txtB_mounting_height.Text;
                             short color = 256;
