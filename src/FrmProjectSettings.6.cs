@@ -47,7 +47,7 @@ namespace TelroVex
                             {
                                 foreach (ObjectId idEnt in btr)
                                 {
-                                    Entity ent = (Entity)tr.GetObject(idEnt, OpenMode.ForWrite);
+                                    Entity ent = (Entity)tr.GetObject(idEnt, OpenMode.ForRead);
                                     if (ent != null)
                                     {
                                         ent.UpgradeOpen();
@@ -68,7 +68,7 @@ namespace TelroVex
                             {
                                 foreach (ObjectId idEnt in btr)
                                 {
-                                    Entity ent = (Entity)tr.GetObject(idEnt, OpenMode.ForWrite);
+                                    Entity ent = (Entity)tr.GetObject(idEnt, OpenMode.ForRead);
                                     if (ent != null)
                                     {
                                         ent.UpgradeOpen();
