@@ -418,6 +418,9 @@ namespace TelroVex
                 // the colour number over the sample.
                 e.PaintBackground(e.ClipBounds, false);
                 e.Graphics.DrawImage(bmp, rec.Left, rec.Top, wImage, 16);
+                pen.Dispose();
+                g.Dispose();
+                bmp.Dispose();
                 e.Handled = true;
             }
         }
