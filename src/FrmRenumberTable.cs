@@ -327,7 +327,8 @@ namespace TelroVex
         /// clashes when row i's new number equals row j's old number and j has no new number; for
         /// example, row A (old 3, new 5) and row B (old 5, new empty) are both marked. A pair also
         /// clashes when both rows are fixed, i has no new number, and j's new number takes i's old
-        /// number; for example, A (old 3, fixed) and B (old 7, new 3, fixed) marks only B.
+        /// number; for example, A (old 3, fixed) and B (old 7, new 3, fixed) marks only B. Two
+        /// rows given the same new number are both marked.
         /// </summary>
         private bool FindDoubleNumbers(DataGridView DGV)
         {
@@ -376,7 +377,14 @@ namespace TelroVex
                     if (Handle1 != Handle2)
                     {
                         if (((NewNumber2 == "") &&
+                            (NewNumber1 != "") &&
                             (NewNumber1 == OldNumber2)))
+                        {
+                            DGV.Rows[i].Cells[IsDoubleCol].Value = "1";
+                            DGV.Rows[j].Cells[IsDoubleCol].Value = "1";
+                            ret = true;
+                        }
+                        else if ((NewNumber1 != "") && (NewNumber1 == NewNumber2))
                         {
                             DGV.Rows[i].Cells[IsDoubleCol].Value = "1";
                             DGV.Rows[j].Cells[IsDoubleCol].Value = "1";
