@@ -276,7 +276,7 @@ namespace TelroVex
 		private void DgvNumbers_CellClick(object sender, DataGridViewCellEventArgs e)
 		{
 			// Only the Img column (index 1) toggles the pin.
-			if (e.ColumnIndex != 1)
+			if (e.ColumnIndex != 1 || e.RowIndex < 0)
 			{
 				return;
 			}
@@ -420,7 +420,13 @@ namespace TelroVex
 					}
 					// Example: row A gets new number "5" and row B keeps old number "5" with no
 					// new one, so both rows are marked.
-					if (newNumber2 == "" && newNumber1 == oldNumber2)
+					if (newNumber2 == "" && newNumber1 != "" && newNumber1 == oldNumber2)
+					{
+						DGV.Rows[j].Cells[isDoubleColumn].Value = "1";
+						DGV.Rows[k].Cells[isDoubleColumn].Value = "1";
+						result = true;
+					}
+					else if (newNumber1 != "" && newNumber1 == newNumber2)
 					{
 						DGV.Rows[j].Cells[isDoubleColumn].Value = "1";
 						DGV.Rows[k].Cells[isDoubleColumn].Value = "1";
