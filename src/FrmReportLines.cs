@@ -595,6 +595,7 @@ namespace TelroVex
             {
                 int cycle_count = 0;
                 Segment Seg = SegmentList[0];
+                SegmentList.Remove(Seg);
                 bool startStop = false; //Флаг нахождения начала кабеля
                 bool endStop = false; //Флаг нахождения конца кабеля
                 UGO StartUgo = new UGO();
@@ -2121,7 +2122,7 @@ namespace TelroVex
                             {
                                 doc = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.GetDocument(db);
                                 HostApplicationServices.WorkingDatabase = db;
-                                using (doc.LockDocument())
+                                using (doc != null ? doc.LockDocument() : null)
                                 {
                                     using (Autodesk.AutoCAD.DatabaseServices.Transaction tr = db.TransactionManager.StartTransaction())
                                     {
