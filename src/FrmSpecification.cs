@@ -136,9 +136,10 @@ namespace TelroVex
                         using (doc1.LockDocument())
                         {
 
-                            Database DB = new Database(false, false);
+                            using (Database DB = new Database(false, false))
                             using (Transaction tr = DB.TransactionManager.StartTransaction())
                             {
+                                bool dwgRead = false;
                                 try
                                 {
                                     if (!File.Exists(Globals.project_path + "\\Dwg\\" + dwg))
@@ -146,6 +147,7 @@ namespace TelroVex
                                         continue;
                                     }
                                     DB.ReadDwgFile(Globals.project_path + "\\Dwg\\" + dwg, System.IO.FileShare.Read, false, "");
+                                    dwgRead = true;
                                 }
                                 catch (System.Exception ex)
                                 {
@@ -155,8 +157,11 @@ namespace TelroVex
                                 {
                                     // ObjectHandler goes first, because ReadSpecification reads
                                     // the CabelList it builds.
-                                    ObjectHandler(DB, tr, Globals.project_path + "\\Dwg\\" + dwg);
-                                    ReadSpecification(Globals.project_path + "\\Dwg\\" + dwg, DB, tr, node_equip, node_cabel);
+                                    if (dwgRead)
+                                    {
+                                        ObjectHandler(DB, tr, Globals.project_path + "\\Dwg\\" + dwg);
+                                        ReadSpecification(Globals.project_path + "\\Dwg\\" + dwg, DB, tr, node_equip, node_cabel);
+                                    }
                                     // The working lists hold one drawing at a time. Clearing them
                                     // keeps one drawing's segments and devices out of the runs of
                                     // the next.
@@ -428,7 +433,7 @@ namespace TelroVex
                                                 if (matched_node != null)
                                                 {
                                                     matched_node.Children.Add(new SpecificationLine(name, tag, doc_code, brand, units, 1, "",
-                                                        "", Globals.UgoReserve.ToString(), "", Guid.NewGuid().ToString(), NodeEquipment.GUID, acronym, false, false));
+                                                        "", Globals.UgoReserve.ToString(), "", Guid.NewGuid().ToString(), matched_node.GUID, acronym, false, false));
 
                                                 }
                                             }
@@ -2347,8 +2352,10 @@ namespace TelroVex
                                 }
 
                             }
-                            catch
+                            catch (System.Exception ex)
                             {
+                                flag_Comit = false;
+                                doc.Editor.WriteMessage("error:" + ex.Message);
                             }
                             if (flag_Comit)
                             {
@@ -3039,7 +3046,7 @@ namespace TelroVex
                     if (Folder2 != null)
                     {
                         string uGUID = Guid.NewGuid().ToString();
-                        Node3 = new SpecificationLine(NamesDir, MarkName, code, BrandDir, "м", 1, "", "", "", "", uGUID, Folder2.GUID, "", false, true);
+                        Node3 = new SpecificationLine(NamesDir, MarkName, code, BrandDir, "шт.", 1, "", "", "", "", uGUID, Folder2.GUID, "", false, true);
 
                         List<string> TableNames = new List<string>();
                         foreach (SpecificationLine Item in Globals.DopEquipList)
