@@ -767,8 +767,19 @@ namespace TelroVex
                                     if (type_text == "Int")
                                 {
                                     // The pattern has already ensured that the text is digits
-                                    // only.
-                                    myProperties.GetPropertyByID(box_name).Value = int.Parse(textbox.Text);
+                                    // only; a number too long for an Int32 is marked as an error.
+                                    int int_value;
+                                    if (int.TryParse(textbox.Text, out int_value))
+                                    {
+                                        myProperties.GetPropertyByID(box_name).Value = int_value;
+                                    }
+                                    else
+                                    {
+                                        err_count++;
+                                        ToolTipWar.SetToolTip(Error, "Ошибка данных, могут быть только целые числа");
+                                        textbox.BackColor = Color.LightYellow;
+                                        Error.Visible = true;
+                                    }
                                 }
                                 else
                                     if (type_text == "Float")
@@ -1122,7 +1133,7 @@ namespace TelroVex
                                 CustomProperty = new CustomProperty("ceiling_height", "Параметры вставки", "Высота помещения", "", val2, typeof(CItemWithValue), false, true, new ObjectStringConverter(CeilingHeightList));
                                 myProperties.Add(CustomProperty);
 
-                                addParametrs("Обозначение", val, "acronym");
+                                addParametrs("Высота помещения", val2.ToString(), "ceiling_height", "ReadOnly", "Combo");
                             }
                         }
                     }
@@ -1508,7 +1519,7 @@ namespace TelroVex
                                                 var newName = domNode.Attributes["name"].Value;
                                                 if (!arrayString.Contains(newName))
                                                 {
-                                                    arrayString.Append(newName);
+                                                    arrayString = arrayString.Append(newName).ToArray();
                                                 }
                                             }
 
@@ -1516,6 +1527,7 @@ namespace TelroVex
                                             {
                                                 foreach (string item in arrayString)
                                                 {
+                                                    ResultMeas = "";
                                                     XmlNodeList Props = xmlProps.SelectNodes("*[@name='" + item + "']");
                                                     foreach (XmlNode node2 in Props)
                                                     {
@@ -1864,7 +1876,7 @@ namespace TelroVex
                                                     var newName = domNode.Attributes["name"].Value;
                                                     if (!arrayString.Contains(newName))
                                                     {
-                                                        arrayString.Append(newName);
+                                                        arrayString = arrayString.Append(newName).ToArray();
                                                     }
                                                 }
 
@@ -1872,6 +1884,7 @@ namespace TelroVex
                                                 {
                                                     foreach (string item in arrayString)
                                                     {
+                                                        ResultMeas = "";
                                                         XmlNodeList Props = xmlProps.SelectNodes("*[@name='" + item + "']");
                                                         foreach (XmlNode node2 in Props)
                                                         {
@@ -2267,7 +2280,8 @@ namespace TelroVex
                         OneProperty prop = Properties.Find(Item => Item.PropID == "doc_code");
                         if (prop != null)
                         {
-                            string strVal = prop.PropValue as string;
+                            xmldoc.LoadXml(Data2.XmlContent);
+                            string strVal = XmlUtils.GetAttributValue(xmldoc.DocumentElement, "doc_code", "");
                             Boolean bTop = strVal == "10001" || strVal == "10003" || strVal == "10004" || strVal == "10006" || strVal == "10007" || strVal == "10008";
                             Boolean bBot = strVal == "10001" || strVal == "10002" || strVal == "10003" || strVal == "10005" || strVal == "10006" || strVal == "10008";
 
@@ -2659,10 +2673,15 @@ namespace TelroVex
                                     if (ZKPSRecord == null)
                                     {
                                         //добавляем ZKPS
+                                        ZKPSRecord ZKPSRecordOld = Globals.ZKPSList.Find(item => item.Name == ZKPSNameOld);
+                                        if (ZKPSRecordOld != null)
+                                        {
+                                            ZKPSRecordOld.Del_UGO(UgoRecord.Handle);
+                                        }
                                         Globals.ZKPSList.Add(new ZKPSRecord(ZKPSName, "ZIGZAG", "0", "0", "", UgoRecord.Handle + ";"));
                                     }
                                     else
-                                    if (ZKPSRecord.CountUgo() > countUgo - 1)
+                                    if ((ZKPSName != ZKPSNameOld) && (ZKPSRecord.CountUgo() > countUgo - 1))
                                     {
                                         // Reached when the group already holds countUgo devices or
                                         // more, since the test is > countUgo - 1. With the default
@@ -2705,7 +2724,7 @@ namespace TelroVex
                             XmlUtils.DeleteAttributValue(Node, "comment");
                             //----------------
 
-                            UgoRecord.XmlContent = Data.XmlContent;
+                            UgoRecord.XmlContent = Node.OuterXml;
                             UgoRecord.IsChanged = true;
                             Autodesk.AutoCAD.ApplicationServices.Document doc2 = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
                             Database acCurDb = doc2.Database;
@@ -2942,9 +2961,10 @@ namespace TelroVex
                         }
                         //-------------------
                         val = XmlUtils.GetAttributValue(Node, "floor_height", "");
-                        if (val != SectionRecord.FloorHeight.ToString())
+                        double floorHeight;
+                        if ((val != SectionRecord.FloorHeight.ToString()) && double.TryParse(val, out floorHeight))
                         {
-                            SectionRecord.FloorHeight = double.Parse(val);
+                            SectionRecord.FloorHeight = floorHeight;
                             SectionRecord.IsChanged = true;
                         }
 
@@ -2989,7 +3009,7 @@ namespace TelroVex
                     ObjectId BlockId = BaseUtils.GetObjectIDByHandle(doc.Database, BlockHandle);
                     if (BlockId != ObjectId.Null)
                     {
-                        DBObject obj = acTrans.GetObject(BlockId, OpenMode.ForWrite);
+                        DBObject obj = acTrans.GetObject(BlockId, OpenMode.ForRead);
                         if (!obj.IsErased)
                         {
                             if (obj is BlockReference)
