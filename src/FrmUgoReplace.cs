@@ -587,6 +587,8 @@ namespace TelroVex
 													string imagekey = "";
 													foreach (ListViewItem OneItem in ListViewDevices.SelectedItems)
 													{
+														if (OneItem != SelectedNodes[i])
+															continue;
 														int tt = OneItem.ImageIndex;
 														imagekey = Globals.Imagelist1.Images.Keys[tt];
 													}
@@ -1373,6 +1375,12 @@ namespace TelroVex
 												// The block is replaced only when the block file
 												// changes. Otherwise only the record is updated and
 												// the drawing reference is kept.
+												// The XRecord and the PSTN label follow from the
+												// record in the UpdateDwg call after the loop.
+												if (OldKey == NewKey)
+												{
+													RecElem.XmlContent = xmlnode1.OuterXml;
+												}
 												if (OldKey != NewKey)
 												{									
 													// Writes made from a form event need the document
