@@ -205,9 +205,8 @@ namespace TelroVex
             string[] handls = new_handles.Split(';');
             foreach (string str in handls)
             {
-                // Removal uses plain text replace, so a handle that is part of a longer handle
-                // also cuts that longer one.
-                if (str != "") this.UgoHandle = this.UgoHandle.Replace(str, "");
+                // Removal matches whole handles between ';' separators only.
+                if (str != "") this.UgoHandle = string.Join(";", Array.FindAll(this.UgoHandle.Split(';'), h => h != str));
             }
             // Leftover double separators are reduced once; three or more in a row still leave a
             // double.
