@@ -17,9 +17,8 @@ namespace TelroVex.Helpers
     {
         /// <summary>
         /// Tests whether pt lies on segment a–b in the XY plane only; Z is ignored. The cross
-        /// product is compared to tol unnormalized, so the effective distance tolerance is tol
-        /// divided by the segment length: for a segment of length 100 a point 0.0001 off the line
-        /// still passes, for length 0.001 a point 10 away may pass.
+        /// product is compared to tol times the segment length, so tol is the distance allowed
+        /// from the line.
         /// </summary>
         public static bool IsPointOnSegment(Point3d pt, Point3d a, Point3d b, double tol = 0.01)
         {
@@ -35,7 +34,7 @@ namespace TelroVex.Helpers
             double cross = dx * py - dy * px;
 
             // Если не на одной линии — выходим
-            if (Math.Abs(cross) > tol)
+            if (Math.Abs(cross) > tol * Math.Sqrt(dx * dx + dy * dy))
                 return false;
 
             // Скалярное произведение
@@ -308,7 +307,7 @@ namespace TelroVex.Helpers
                         HashSet<string> LHandlesValues = Globals.CabelOfLeader[Han];
                         // The same leader may be reached from several segments and is then
                         // processed once per segment.
-                        foreach (string AllLH in LHandlesValues)
+                        foreach (string AllLH in LHandlesValues.ToList())
                         {
                             if (Globals.Leaders.ContainsKey(AllLH))
                             {
@@ -371,11 +370,12 @@ namespace TelroVex.Helpers
                                             }
                                             
                                         }
-                                        // A leader with no remaining cables is erased; its records
-                                        // in Leaders and CabelOfLeader are not touched here.
+                                        // A leader with no remaining cables is erased and its
+                                        // records are dropped from Leaders and CabelOfLeader.
                                         if (LLeaderText == "" || LLeaderText == string.Empty || LLeaderText2 == "" || LLeaderText2 == string.Empty)
                                         {
                                             lead.Erase();
+                                            ForgetLeader(AllLH);
                                         }
                                         else 
                                         {
@@ -509,6 +509,7 @@ namespace TelroVex.Helpers
                                                     }
                                                    
                                                 }
+                                                if (lead.IsErased) ForgetLeader(AllLH);
                                                 // Commits even when nothing changed so the other
                                                 // document's transaction ends cleanly.
                                                 ttr.Commit();
@@ -617,6 +618,7 @@ namespace TelroVex.Helpers
                                                     }
                                                     
                                                 }
+                                                if (lead.IsErased) ForgetLeader(AllLH);
                                                 tttr.Commit();
 
                                             }
@@ -826,10 +828,10 @@ namespace TelroVex.Helpers
             string LeaderText = string.Empty;
             List<string> CableLines = new List<string>();
             Point3dCollection points = new Point3dCollection();
-            Point3d Point1 = Lpoint;
+            Point3d Point1 = Lpoint.TransformBy(doc.Editor.CurrentUserCoordinateSystem.Inverse());
             // Square of side 2·GripRad centred on the point, twice the size of the window used in
             // RefreshAfterMovingLeader. Example: GripRad 50 gives corners at ±50. Z is set to 0
-            // and no UCS shift is applied, unlike the window search.
+            // and the point is converted to the current UCS, as the selection expects.
             Point3d Point2 = new Point3d(Point1.X - GripRad, Point1.Y + GripRad, 0);
             Point3d Point3 = new Point3d(Point1.X - GripRad, Point1.Y - GripRad, 0);
             Point3d Point4 = new Point3d(Point1.X + GripRad, Point1.Y - GripRad, 0);
@@ -994,7 +996,7 @@ namespace TelroVex.Helpers
                     List<string> CableLines = new List<string>();
 
                     Point3dCollection points = new Point3dCollection();
-                    Point3d Point1 = Lpoint;
+                    Point3d Point1 = Lpoint.TransformBy(doc.Editor.CurrentUserCoordinateSystem.Inverse());
                     Point3d Point2 = new Point3d(Point1.X - GripRad, Point1.Y + GripRad, 0);
                     Point3d Point3 = new Point3d(Point1.X - GripRad, Point1.Y - GripRad, 0);
                     Point3d Point4 = new Point3d(Point1.X + GripRad, Point1.Y - GripRad, 0);
@@ -1228,6 +1230,40 @@ namespace TelroVex.Helpers
             return true;
         }
         /// <summary>
+        /// Drops a leader from Leaders and from every cable's set in CabelOfLeader.
+        /// </summary>
+        private static void ForgetLeader(string leaderHandle)
+        {
+            Globals.Leaders.Remove(leaderHandle);
+            foreach (HashSet<string> leaderSet in Globals.CabelOfLeader.Values)
+            {
+                leaderSet.Remove(leaderHandle);
+            }
+        }
+        /// <summary>
+        /// Tests in XY whether segment a–b passes through the square of half-size half around center.
+        /// </summary>
+        private static bool SegmentCrossesBox(Point3d a, Point3d b, Point3d center, double half)
+        {
+            double t0 = 0.0, t1 = 1.0;
+            double[] p = { a.X - b.X, b.X - a.X, a.Y - b.Y, b.Y - a.Y };
+            double[] q = { a.X - (center.X - half), center.X + half - a.X, a.Y - (center.Y - half), center.Y + half - a.Y };
+            for (int i = 0; i < 4; i++)
+            {
+                if (p[i] == 0.0)
+                {
+                    if (q[i] < 0.0) return false;
+                }
+                else
+                {
+                    double t = q[i] / p[i];
+                    if (p[i] < 0.0) t0 = Math.Max(t0, t); else t1 = Math.Min(t1, t);
+                    if (t0 > t1) return false;
+                }
+            }
+            return true;
+        }
+        /// <summary>
         /// Обновление выносных полок, если они были перемещены в границы кабеля
         /// </summary>
         public static void RefreshAllLeadersFast(Document doc, Transaction tr)
@@ -1258,7 +1294,8 @@ namespace TelroVex.Helpers
                 Point3d point = ml.GetFirstVertex(0);
                 // Query box of ±GripRad around the current vertex; with cable boxes also grown by
                 // GripRad, a cable up to 2·GripRad from the vertex along each axis matches.
-                // Bounding boxes of diagonal lines also match points far off the line.
+                // A box match is then confirmed against the line itself, so diagonal lines far
+                // off the vertex do not match.
                 Extents3d queryExt = new Extents3d(point - offset, point + offset);
 
                 // 4️ Поиск кабелей, пересекающихся с выноской
@@ -1270,6 +1307,9 @@ namespace TelroVex.Helpers
                     if (IsOverlaping(cabelEntry.Value.extents, queryExt))
                     {
                         StructCabel cabel = cabelEntry.Value.cabelRecord;
+                        Line cabLine = tr.GetObject(cabel.ID, OpenMode.ForRead) as Line;
+                        if (cabLine != null && !SegmentCrossesBox(cabLine.StartPoint, cabLine.EndPoint, point, 2 * GripRad))
+                            continue;
                         attachedCables.Add(cabel);
                         attachedHandles.Add(cabelEntry.Key);
                     }
