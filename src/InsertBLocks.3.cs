@@ -304,8 +304,9 @@ namespace TelroVex
 									{
 									}
 								}
-								// flag9 is always true after the finally block, so the catch path
-								// cannot cause an abort. The commit depends only on flag7.
+								// flag9 is always true after the finally block. The catch path
+								// returns before the commit, so the transaction rolls back;
+								// otherwise the commit depends only on flag7.
 								bool flag9 = true;
 								try
 								{
@@ -1203,14 +1204,16 @@ namespace TelroVex
 											}
 											// ugoRecord is set only for dynamic blocks. The zone
 											// redraw after this block uses it as the key into
-											// RangeUgoList, where it has just been added.
+											// RangeUgoList when it has been added there.
 											ugoRecord = newUgoRecord;
 										}
 									}
 								}
-								catch (Exception)
+								catch (Exception ex4)
 								{
 									flag9 = false;
+									mdiActiveDocument.Editor.WriteMessage("error:" + ex4.Message);
+									return;
 								}
 								finally
 								{
@@ -1359,7 +1362,7 @@ namespace TelroVex
 							{
 								using (Transaction transaction4 = database.TransactionManager.StartTransaction())
 								{
-									if (ugoRecord != null)
+									if (ugoRecord != null && Globals.RangeUgoList.ContainsKey(ugoRecord))
 									{
 										BaseUtils.UgoZones(transaction4, mdiActiveDocument, database, ugoRecord, Globals.RangeUgoList[ugoRecord], true, false, false, false, flag);
 									}
