@@ -56,7 +56,9 @@ namespace TelroVex
                     return false;
 
                 RectangleJigger jigger = new RectangleJigger(pPtRes.Value);
-                doc.Editor.Drag(jigger);
+                PromptResult dragRes = doc.Editor.Drag(jigger);
+                if (dragRes.Status != PromptStatus.OK)
+                    return false;
 
                 Polyline polyline = new Polyline();
                 polyline.SetDatabaseDefaults();
@@ -150,7 +152,7 @@ namespace TelroVex
 
                 // The caption sits 2 drawing units above the top edge, scaled; at Scale 0.5 that
                 // is 1 unit higher.
-                Point3d pt_text = new Point3d(min_x, top_y + 2 * Scale, 0);
+                Point3d pt_text = new Point3d(min_x, top_y + 2 * Scale, 0).TransformBy(jigger.UCS);
 
                 //Текст
                 string strHandelCaption = "";
