@@ -342,7 +342,7 @@ namespace TelroVex
 
                                         }
                                     }
-                                    if (my_list == null)
+                                    if (my_list.Count == 0)
                                     { //если поиск по файлов имерет нет результаов, чтобы другие источники не отображались
                                         var data_nouse = LastUgoData.SelectSingleNode("files");
 
@@ -449,7 +449,7 @@ namespace TelroVex
                                         }
                                     }
                                 }
-                                if (my_list == null)
+                                if (my_list.Count == 0)
                                 { //если поиск по файлов имерет нет результаов, чтобы другие источники не отображались
                                     var data_nouse = LastUgoData.SelectSingleNode("files");
 
