@@ -922,7 +922,7 @@ namespace TelroVex
                         last_col = -1;
                     }
 
-                    int lastIndex = node.Name.IndexOf(",", 2);
+                    int lastIndex = node.Name.Length > 2 ? node.Name.IndexOf(",", 2) : -1;
                 }
             }
 
