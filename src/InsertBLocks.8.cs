@@ -277,9 +277,9 @@ namespace TelroVex
             if (tabControl1.SelectedIndex == 0)
             {
                 // A negative result means the list was scrolled up past the top; the range check
-                // allows only indexes below the row count.
+                // allows only indexes from zero up to below the row count.
                 int new_col = last_col + direction;
-                if (new_col != last_col && ListDevices.RowCount > 0 && new_col < ListDevices.RowCount)
+                if (new_col != last_col && new_col >= 0 && ListDevices.RowCount > 0 && new_col < ListDevices.RowCount)
                 {
                     ListDevices.Rows[new_col].DefaultCellStyle.BackColor = SystemColors.ControlLight;
                     if (last_col != -1 && last_col < ListDevices.RowCount)
@@ -292,7 +292,7 @@ namespace TelroVex
             else if (tabControl1.SelectedIndex == 1)
             {
                 int new_col = last_col + direction;
-                if (new_col != last_col && ListFavoriteDevices.RowCount > 0 && new_col < ListFavoriteDevices.RowCount)
+                if (new_col != last_col && new_col >= 0 && ListFavoriteDevices.RowCount > 0 && new_col < ListFavoriteDevices.RowCount)
                 {
                     ListFavoriteDevices.Rows[new_col].DefaultCellStyle.BackColor = SystemColors.ControlLight;
                     if (last_col != -1 && last_col < ListFavoriteDevices.RowCount)
@@ -305,7 +305,7 @@ namespace TelroVex
             else if (tabControl1.SelectedIndex == 2)
             {
                 int new_col = last_col + direction;
-                if (new_col != last_col && ListLastDevices.RowCount > 0 && new_col < ListLastDevices.RowCount)
+                if (new_col != last_col && new_col >= 0 && ListLastDevices.RowCount > 0 && new_col < ListLastDevices.RowCount)
                 {
                     ListLastDevices.Rows[new_col].DefaultCellStyle.BackColor = SystemColors.ControlLight;
                     if (last_col != -1 && last_col < ListLastDevices.RowCount)
@@ -608,10 +608,9 @@ namespace TelroVex
             if (Form_type == "UGO_Replace" || Form_type == "UGO_Add")
                 return;
 
-            // The placeholder text and a gray background both mean there is no real query. This
-            // stops focus changes from clearing the list.
-            if (edtFind.Text != "Поиск" &&
-                edtFind.BackColor != Color.Gray)
+            // Gray text is the placeholder, put in or cleared by focus changes, and not a real
+            // query. This stops focus changes from refilling the list.
+            if (edtFind.ForeColor != SystemColors.GrayText)
             {
                 // Results always go to the first tab's grid, so that tab is brought forward before
                 // the list is refilled.
@@ -776,8 +775,9 @@ namespace TelroVex
         {
             if (edtFind.Text == "")
             {
-                edtFind.Text = "Поиск";
+                // Gray first, so TextChanged sees the placeholder and does not search for it.
                 edtFind.ForeColor = SystemColors.GrayText;
+                edtFind.Text = "Поиск";
             }
         }
 
