@@ -774,9 +774,20 @@ namespace TelroVex
                                     }
                                     else if (type_text == "Int")
                                     {
-                                        // Int32.Parse can still overflow on a long digit string
-                                        // that passes the pattern.
-                                        myProperties.GetPropertyByID(box_name).Value = Int32.Parse(TextBox.Text);
+                                        // A long digit string that passes the pattern but does
+                                        // not fit an Int32 is marked as an error.
+                                        int int_value;
+                                        if (Int32.TryParse(TextBox.Text, out int_value))
+                                        {
+                                            myProperties.GetPropertyByID(box_name).Value = int_value;
+                                        }
+                                        else
+                                        {
+                                            if (TextBox.BackColor == System.Drawing.Color.White) err_count++;
+                                            ToolTipWar.SetToolTip(MyIcon, "Ошибка данных, могут быть только целые числа");
+                                            TextBox.BackColor = System.Drawing.Color.LightYellow;
+                                            MyIcon.Visible = true;
+                                        }
                                         return;
                                     }
                                     else if (type_text == "Float")
