@@ -221,8 +221,7 @@ namespace TelroVex {
 
             // Track the cursor position for the guide line
             var doc = Application.DocumentManager.MdiActiveDocument;
-            // The handler is added on every call and never removed here, so repeated calls on one
-            // instance add more handlers.
+            // The handler is added on every call and removed when the drag ends, however it ends.
             doc.Editor.PointMonitor += new PointMonitorEventHandler(Editor_PointMonitor);
 
             try {
@@ -249,6 +248,9 @@ namespace TelroVex {
             }
             catch {
                 return false;
+            }
+            finally {
+                doc.Editor.PointMonitor -= new PointMonitorEventHandler(Editor_PointMonitor);
             }
         }
     }
