@@ -119,7 +119,7 @@ namespace TelroVex
                 Vector3d xAxis;
                 Vector3d yAxis;
 
-                if (!IsPaperSpace(db))
+                if (IsPaperSpace(db))
                 {
                     origin = db.Pucsorg;
                     xAxis = db.Pucsxdir;
