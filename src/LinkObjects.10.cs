@@ -357,9 +357,8 @@ namespace TelroVex
                     }
                     else
                     {
-                        // In a list, only names from the main device are kept and renamed; the
-                        // other names are not added to the new list, so they are dropped from the
-                        // port.
+                        // In a list, names from the main device are renamed; the other names are
+                        // kept as they are.
                         List<string> lineNameList = new List<string>();
                         //line_name массив
                         string[] line_nameArray = line_name.Split(';');
@@ -374,6 +373,8 @@ namespace TelroVex
                                     string newLineName = LineUtils.GetLineName(Item.Path, Item.PositNumber, strStruct.Acronym, strStruct.Line_number);
                                     lineNameList.Add(newLineName);
                                 }
+                                else
+                                    lineNameList.Add(line_nameArray[i]);
 
                         }
                         string line_nameNew = "";
@@ -493,8 +494,8 @@ namespace TelroVex
                                     }
                                     else
                                     {
-                                        // i is never incremented here, so this only matches when
-                                        // the new line number is "1".
+                                        // i counts ports of this type, so line number n matches
+                                        // the n-th such port.
                                         if (i.ToString() == newLineNumber)
                                         {
                                             canChange = true;
@@ -507,6 +508,7 @@ namespace TelroVex
                                             break;
                                         }
                                     }
+                                    i = i + 1;
                                 }
                             }
 
@@ -543,9 +545,8 @@ namespace TelroVex
                                     foreach (string ss in portOldNameArray_1)
                                         if (LineUtils.IsLineFromMain(ss))
                                         {
-                                            // The number is read from the whole ";" list, not from
-                                            // ss.
-                                            string portLinenumber = LineUtils.GetLineNumberFromName(uLineName, "1");
+                                            // The number is read from this entry of the list.
+                                            string portLinenumber = LineUtils.GetLineNumberFromName(ss, "1");
                                             if (portLinenumber == newLineNumber)
                                             {
                                                 result = true;
@@ -850,8 +851,9 @@ namespace TelroVex
             if (docroot == null)
                 return result;
 
-            // A main-device name already present anywhere in the ports text is not assigned again.
-            if (LineUtils.IsLineFromMain(NewLineName) && Item.Ports.Contains(NewLineName))
+            // A main-device name already present on any port is not assigned again.
+            if (LineUtils.IsLineFromMain(NewLineName) && docroot.SelectNodes("//port").Cast<XmlNode>()
+                    .Any(p => XmlUtils.GetAttributValue(p, "line_name", "").Split(';').Contains(NewLineName)))
                 return result;
             string oldText = docroot.InnerXml;
 
@@ -936,8 +938,8 @@ namespace TelroVex
                     StructCabel defCabel = XmlUtils.GetDefaultDataCabel(Uid, LineType);
 
                     string multiLine = "";
-                    if (port.SelectSingleNode("//supported_type") != null && port.SelectSingleNode("//supported_type").Attributes["multiline"] != null &&
-                         port.SelectSingleNode("//supported_type").Attributes["multiline"].Value != null && port.SelectSingleNode("//supported_type").Attributes["multiline"].Value == "true")
+                    if (port.SelectSingleNode(".//supported_type") != null && port.SelectSingleNode(".//supported_type").Attributes["multiline"] != null &&
+                         port.SelectSingleNode(".//supported_type").Attributes["multiline"].Value != null && port.SelectSingleNode(".//supported_type").Attributes["multiline"].Value == "true")
                         multiLine = "1";
 
                     // A trailing ";" lets Contains match whole type names at the end of the list;
