@@ -137,12 +137,12 @@ namespace TelroVex
                     string ln = XmlUtils.GetAttributValue(port, "line_name", "");
                     StructCabel scabel = XmlUtils.GetDefaultDataCabel(component, LineType);
                     string multiline = "";
-                    // The multiline flag is read from the first supported_type element in the
-                    // whole document, not from this port, because the path starts with "//".
-                    if (port.SelectSingleNode("//supported_type") != null &&
-                        port.SelectSingleNode("//supported_type").Attributes["multiline"] != null &&
-                        port.SelectSingleNode("//supported_type").Attributes["multiline"].Value != null &&
-                        port.SelectSingleNode("//supported_type").Attributes["multiline"].Value == "true")
+                    // The multiline flag is read from the first supported_type element of this
+                    // port.
+                    if (port.SelectSingleNode(".//supported_type") != null &&
+                        port.SelectSingleNode(".//supported_type").Attributes["multiline"] != null &&
+                        port.SelectSingleNode(".//supported_type").Attributes["multiline"].Value != null &&
+                        port.SelectSingleNode(".//supported_type").Attributes["multiline"].Value == "true")
                     {
                         multiline = "1";
                     }
@@ -288,10 +288,10 @@ namespace TelroVex
                 if (old_port == null) return false;
 
                 string multiline = "";
-                if (old_port.SelectSingleNode("//supported_type") != null &&
-                    old_port.SelectSingleNode("//supported_type").Attributes["multiline"] != null &&
-                    old_port.SelectSingleNode("//supported_type").Attributes["multiline"].Value != null &&
-                    old_port.SelectSingleNode("//supported_type").Attributes["multiline"].Value == "true")
+                if (old_port.SelectSingleNode(".//supported_type") != null &&
+                    old_port.SelectSingleNode(".//supported_type").Attributes["multiline"] != null &&
+                    old_port.SelectSingleNode(".//supported_type").Attributes["multiline"].Value != null &&
+                    old_port.SelectSingleNode(".//supported_type").Attributes["multiline"].Value == "true")
                 {
                     multiline = "1";
                 }
@@ -459,9 +459,9 @@ namespace TelroVex
 
             Point3d res = Point3d.Origin.TransformBy(Application.DocumentManager.MdiActiveDocument.Editor.CurrentUserCoordinateSystem);
 
-            // The UCS origin is added to the window offset because the selection points are taken
-            // relative to the current UCS.
-            pickBoxVector = pickBoxVector + Point3d.Origin.GetVectorTo(res);
+            // The device position is converted to the current UCS because the selection points are
+            // taken relative to it.
+            Matrix3d wcsToUcs = Application.DocumentManager.MdiActiveDocument.Editor.CurrentUserCoordinateSystem.Inverse();
 
 
             bool OleDone = true;
@@ -477,7 +477,8 @@ namespace TelroVex
                     UgoRecord rec = Globals.UgoList.Find(delegate (UgoRecord Item) { return Item.Handle == UgoHandle; });
                     if (rec != null)
                     {
-                        PromptSelectionResult selAr = ed.SelectCrossingWindow(rec.Position - pickBoxVector, rec.Position + pickBoxVector);
+                        Point3d ucsPosition = rec.Position.TransformBy(wcsToUcs);
+                        PromptSelectionResult selAr = ed.SelectCrossingWindow(ucsPosition - pickBoxVector, ucsPosition + pickBoxVector);
 
                         if (selAr.Status == PromptStatus.OK && selAr.Value.Count > 0)
                         {
@@ -719,11 +720,11 @@ namespace TelroVex
                                 {
 
                                     List<UgoRecord> ugoList2 = new List<UgoRecord>();
-                                    // A line of one of this device's own master types stops all
-                                    // remaining lines from being processed.
+                                    // A line of one of this device's own master types is skipped
+                                    // here.
                                     if (rec.master_types.Split(';').Contains(struncabel.Type))
                                     {
-                                        break;
+                                        continue;
                                     }
                                     else
                                     {
@@ -820,6 +821,7 @@ namespace TelroVex
                 else
                 {
                     tr.Abort();
+                    BaseUtils.CancelDwg(Globals.LineList, Globals.UgoList, Globals.UnitList, Globals.RiserList, Globals.BreakList);
                 }
 
             }
