@@ -43,10 +43,10 @@ namespace TelroVex
             Point3d temp_point = new Point3d();
             temp_point = Point3d.Origin.TransformBy(AcadApp.Application.DocumentManager.
                 MdiActiveDocument.Editor.CurrentUserCoordinateSystem);
-            // The UCS origin offset is added to both corners of the window, because the crossing
+            // The UCS origin offset is subtracted from both corners of the window, because the crossing
             // window is given in current UCS coordinates while the record position is in world
             // coordinates.
-            Aperture += Point3d.Origin.GetVectorTo(temp_point);
+            Vector3d UcsOffset = Point3d.Origin.GetVectorTo(temp_point);
 
             // Ok stays true unless the catch block runs; the finally block uses it to choose
             // between commit and abort.
@@ -64,8 +64,8 @@ namespace TelroVex
                     UgoRecord r = Globals.UgoList.Find(Item => Item.Handle == UgoHandle);
                     if (r != null)
                     {
-                        PromptSelectionResult res = Editor.SelectCrossingWindow(r.Position - Aperture,
-                            r.Position + Aperture);
+                        PromptSelectionResult res = Editor.SelectCrossingWindow(r.Position - UcsOffset - Aperture,
+                            r.Position - UcsOffset + Aperture);
 
                         // An empty or cancelled selection skips all rebinding, including the
                         // radio-channel parent checks below.
