@@ -20,8 +20,8 @@ namespace TelroVex
             foreach (Tuple<UgoRecord, string> ugo in UGOList)
             {
                 int number = 0;
-                string ugoPath = MainUgoPathS;
-                string ugoLines = MainLinesS;
+                string ugoPath = MainUgoPath;
+                string ugoLines = MainLines;
                 XmlDocument doc = new XmlDocument();
                 doc.LoadXml(ugo.Item1.XmlContent);
                 XmlNode root = doc.DocumentElement;
@@ -166,18 +166,18 @@ namespace TelroVex
                 if (!UgosHandleS.Contains(ugo.Item1.Handle))
                 {
                     ugo.Item1.PositNumber = number.ToString();
-                    ugo.Item1.PositName = UgoUtils.GetUgoName(MainUgoPath, MainLines, ugo.Item1.PositType, ugo.Item1.Acronym, ugo.Item1.PositNumber, ugo.Item1.address_count, ugo.Item1.self_number);
+                    ugo.Item1.PositName = UgoUtils.GetUgoName(ugoPath, ugoLines, ugo.Item1.PositType, ugo.Item1.Acronym, ugo.Item1.PositNumber, ugo.Item1.address_count, ugo.Item1.self_number);
                     ugo.Item1.IsChanged = true;
-                    // numberS moves by the address count, or by 1 when none is given.
+                    // numberS moves past the assigned number by the address count, or by 1 when none is given.
                     if (countNumber)
                     {
                         if (ugo.Item1.address_count != "")
                         {
-                            numberS = numberS + Convert.ToInt32(ugo.Item1.address_count);
+                            numberS = number + Convert.ToInt32(ugo.Item1.address_count);
                         }
                         else
                         {
-                            numberS = numberS + 1;
+                            numberS = number + 1;
                         }
                     }
                 }
