@@ -77,10 +77,9 @@ namespace TelroVex
             double pickBox = ((double)PICKBOXsize * Scale) / 16;
             //область выбора
             Vector3d vec = new Vector3d(pickBox / 2, pickBox / 2, 0);
-            // The selection window vector also carries the offset of the current UCS origin, so
-            // the crossing windows below are built with that offset included.
+            // The selection window vector holds only the pick box half-size. The crossing windows
+            // below take UCS corners, so the WCS points are shifted back by the UCS origin.
             Point3d mUcsOrg = new Point3d().TransformBy(Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.Editor.CurrentUserCoordinateSystem);
-            vec += new Point3d(0, 0, 0).GetVectorTo(mUcsOrg);
             bool editCabel = false;
 
             using (Autodesk.AutoCAD.ApplicationServices.DocumentLock docLocker = doc.LockDocument())
@@ -166,6 +165,7 @@ namespace TelroVex
                                         SelectedLineType2 = "";
                                         SelectedLineName2 = "";
                                         SelectedLineID = ObjectId.Null;
+                                        MainUgoRight = new StructMainUGO();
                                         string path = "";
                                         string EndPositionLocation = "";
                                         string positionNumber = "";
@@ -227,7 +227,7 @@ namespace TelroVex
                                         else
                                         {
                                             //если начало в воздухе
-                                            PromptSelectionResult result1 = editor.SelectCrossingWindow(APoint - (vec * 0.7), APoint + (vec * 0.7));
+                                            PromptSelectionResult result1 = editor.SelectCrossingWindow(APoint - mUcsOrg.GetAsVector() - (vec * 0.7), APoint - mUcsOrg.GetAsVector() + (vec * 0.7));
                                             if (result1.Status == PromptStatus.OK)
                                             {
                                                 if (result1.Value.Count > 0)
@@ -807,7 +807,7 @@ namespace TelroVex
                                         {
                                             //если конец в воздухе
                                             ObjectId[] idArray1 = new ObjectId[0];
-                                            PromptSelectionResult result2 = editor.SelectCrossingWindow(BPoint - vec, BPoint + vec);
+                                            PromptSelectionResult result2 = editor.SelectCrossingWindow(BPoint - mUcsOrg.GetAsVector() - vec, BPoint - mUcsOrg.GetAsVector() + vec);
                                             if (result2.Status == PromptStatus.OK)
                                             {
                                                 idArray1 = result2.Value.GetObjectIds();
@@ -1669,7 +1669,14 @@ namespace TelroVex
                                 continue;
                             }
                         }
-                        else tr.Abort();
+                        else
+                        {
+                            // The lists are rolled back after the abort, so they are reloaded from
+                            // the drawing as it was before this segment.
+                            tr.Abort();
+                            BaseUtils.CancelDwg(Globals.LineList, Globals.UgoList, Globals.UnitList, Globals.RiserList, Globals.BreakList);
+                            BPoint = APoint;
+                        }
                     }
                 }
             }
