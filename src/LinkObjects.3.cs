@@ -78,9 +78,9 @@ namespace TelroVex
             // Half-extent vector of the crossing window around a picked point, so the window is
             // pickboxSize2 wide in X and Y.
             Vector3d CrossingArea = new Vector3d(pickboxSize2 / 2, pickboxSize2 / 2, 0);
-            // Adds the UCS origin offset so the window built around a point lines up with the
-            // current UCS instead of WCS.
-            CrossingArea = CrossingArea + (Point3d.Origin.TransformBy(Application.DocumentManager.MdiActiveDocument.Editor.CurrentUserCoordinateSystem)- Point3d.Origin);
+            // UCS origin offset. Window corners are taken in the current UCS, so a WCS point is
+            // shifted back by it before the window is built around it.
+            Vector3d UcsOffset = (Point3d.Origin.TransformBy(Application.DocumentManager.MdiActiveDocument.Editor.CurrentUserCoordinateSystem)- Point3d.Origin);
             //</READ PARAMS>
 
             bool has_line = false;
@@ -230,7 +230,7 @@ namespace TelroVex
                                     // No block at the start: look for a cable of the same type
                                     // that passes through the start point without ending there.
                                     // That cable has to be split at the start point.
-                                    PromptSelectionResult pSelRes1 = ed.SelectCrossingWindow(start_pt - CrossingArea, start_pt + CrossingArea);
+                                    PromptSelectionResult pSelRes1 = ed.SelectCrossingWindow(start_pt - UcsOffset - CrossingArea, start_pt - UcsOffset + CrossingArea);
                                     if (pSelRes1.Status == PromptStatus.OK)
                                     {
                                         if (pSelRes1.Value.Count > 0)
@@ -438,7 +438,7 @@ namespace TelroVex
                                     // decides. Either it is a container frame with xdata pointing
                                     // to its owning unit or cabinet, or it is treated as cables.
                                     ObjectId[] Ids = new ObjectId[0];
-                                    PromptSelectionResult pSelRes1 = ed.SelectCrossingWindow(end_pt - CrossingArea, end_pt + CrossingArea);
+                                    PromptSelectionResult pSelRes1 = ed.SelectCrossingWindow(end_pt - UcsOffset - CrossingArea, end_pt - UcsOffset + CrossingArea);
                                     if (pSelRes1.Status == PromptStatus.OK)
                                     {
                                         Ids = pSelRes1.Value.GetObjectIds();
@@ -1040,12 +1040,13 @@ namespace TelroVex
                                 Application.SetSystemVariable("osmode", osmode_store);
                             }
                         }
-                        catch
+                        catch (Exception ex)
                         {
-                            // This has no effect, because the finally below always sets the flag
-                            // back to true. Exceptions are swallowed, and the commit or abort
-                            // still runs.
+                            // The finally below always sets the flag back to true, so the
+                            // segment is rejected through main_success_flag and rolled back.
                             line_is_finished = false;
+                            main_success_flag = false;
+                            ed.WriteMessage("\n" + ex.Message);
                         }
                         finally
                         {
