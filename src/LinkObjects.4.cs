@@ -145,6 +145,7 @@ namespace TelroVex
                     // The original end point is saved before the line is shortened so that the new
                     // piece can run from the break point to it.
                     Point3d pt2 = (obj as Line).EndPoint;
+                    bool bPieceAdded = false;
                     obj.UpgradeOpen();
                     (obj as Line).EndPoint = BreakPoint1;
                     CabelRecord CR = Globals.LineList.Find(Item => Item.Handle == SelectedLine.ID.Handle.Value.ToString());
@@ -172,8 +173,8 @@ namespace TelroVex
                                     string PathName = CRec.Path;
                                     string LineType = CRec.type;
                                     // The second piece is created only when the segment's line
-                                    // name equals the selected name; otherwise the line stays cut
-                                    // short and nothing covers the part from BreakPoint1 to pt2.
+                                    // name equals the selected name; otherwise the line is given
+                                    // back its original end point below.
                                     if (SelectedLine.SelectedLineName == LineName)
                                     {
 
@@ -196,11 +197,17 @@ namespace TelroVex
                                                 LineName, LineType, acLine.StartPoint, acLine.EndPoint, PathName, CRec.Cabel_ID, CRec.XmlContent));
 
                                             BaseUtils.MoveObjectDown(tr, acLine);
+                                            bPieceAdded = true;
                                         }
                                     }
                                 }
                             }
                         }
+                    }
+                    if (!bPieceAdded)
+                    {
+                        (obj as Line).EndPoint = pt2;
+                        if (CR != null) CR.EndPoint = pt2;
                     }
                 }
             }
