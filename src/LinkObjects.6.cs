@@ -181,7 +181,7 @@ namespace TelroVex
                                     {
                                         ugo_master = FindRadioMaster(Ugo.ParentHandle2);
                                         if (ugo_master != null)
-                                            ugo_master_parent = Globals.UgoList.Find(item => item.Handle == ugo_master.ParentHandle2);
+                                            ugo_master_parent = Globals.UgoList.Find(item => item.Handle == ugo_master.ParentHandle);
                                         if (ugo_master_parent != null)
                                         {
                                             var posit_number = ugo_master_parent.PositNumber;
@@ -249,7 +249,7 @@ namespace TelroVex
                                 {
                                     if (Ugo.ParentHandle != new_parent1)
                                         UgoRemoveRadioSlave(ugo.Key, Ugo.ParentHandle);
-                                    else
+                                    if (Ugo.ParentHandle2 != new_parent2 && Ugo.ParentHandle2 != "")
                                         UgoRemoveRadioSlave(ugo.Key, Ugo.ParentHandle2);
                                     if(ugo_master != null)
                                         UgoRadioUpdateCascade(path_ugo, ugoname, ugo_master.Handle, old_radio_handle);
@@ -419,9 +419,9 @@ namespace TelroVex
                 var root_parent = xml_parent.DocumentElement;
                 var list_slaves = XmlUtils.GetAttributValue(root_parent, "RadioSlave", "");
                 var radiochannel = XmlUtils.GetAttributValue(root_parent, "radiochannel", "");
-                // This is a plain substring removal. "A;B;C" without B becomes "A;;C" and then
+                // Entries equal to the handle are removed, so "A;B;C" without B becomes
                 // "A;C". A list that ends up as ";" is stored as empty.
-                list_slaves = list_slaves.Replace(SlaveUgoHandle, "");
+                list_slaves = string.Join(";", list_slaves.Split(';').Where(s => s != SlaveUgoHandle));
                 list_slaves = list_slaves.Replace(";;", ";");
                 if(list_slaves == ";")
                     list_slaves = "";
@@ -538,9 +538,9 @@ namespace TelroVex
             var root = xml.DocumentElement;
             var list_slaves = XmlUtils.GetAttributValue(root, "RadioSlave", "");
             list_slaves = list_slaves.Replace(";;", ";");
-            // Duplicates are detected by substring, so a handle already in the list is not
+            // Duplicates are detected by exact entry, so a handle already in the list is not
             // appended again. Appending always adds a leading separator, so "" becomes ";H".
-            if (!list_slaves.Contains(UgoHandle))
+            if (!list_slaves.Split(';').Contains(UgoHandle))
             {
                 list_slaves = list_slaves + ";" + UgoHandle;
                 XmlUtils.SetAttributValue(root, "RadioSlave", list_slaves);
@@ -620,6 +620,7 @@ namespace TelroVex
             int count_up = 0;
             int count_down = 0;
             var add_repeater = new Dictionary<string, int>();
+            var visited_repeaters = new HashSet<string> { handle_repeater };
             var count_down_list = new List<int>();
             // This walks up parent_handle links while the symbols are repeaters, so count_up is
             // the number of repeaters above the new one. It stops at a missing symbol, a
@@ -689,7 +690,8 @@ namespace TelroVex
                                     if (rchannel == "repeater")
                                     {
                                         is_end = true;
-                                        add_repeater.Add(Ugo_Slave, count + 1);
+                                        if (visited_repeaters.Add(Ugo_Slave))
+                                            add_repeater.Add(Ugo_Slave, count + 1);
                                         
                                     }
                                 }
@@ -738,8 +740,8 @@ namespace TelroVex
             xml = null;
             if (rchannel == "master")
                 return Ugo;
-            else if (ppp != "")
-                return FindRadioMaster(ppp, i++);
+            else if (ppp != "" && i < Globals.UgoList.Count)
+                return FindRadioMaster(ppp, i + 1);
             else
                 return null;
         }
