@@ -569,7 +569,8 @@ namespace TelroVex
             // The start side is searched from StartPoint with EndPoint as the other argument, and
             // the end side with the two swapped, so that each call covers one half of the cut
             // line.
-            List<CabelRecord> SegmentsStartPoint = BaseUtils.GetListOfSegments(doc.Name, Globals.SEARCH_ALL, StartPoint, EndPoint, OldLineType, OldLsName);
+            string DwgID = BaseUtils.GetDwgID(doc.Name);
+            List<CabelRecord> SegmentsStartPoint = BaseUtils.GetListOfSegments(DwgID, Globals.SEARCH_ALL, StartPoint, EndPoint, OldLineType, OldLsName);
             int ContSegmentsStartPointWithOldLineName = 0;
             foreach (CabelRecord CheckSeg in SegmentsStartPoint)
             {
@@ -585,7 +586,7 @@ namespace TelroVex
 
                 foreach (UgoRecord uStart in Globals.UgoList)
                 {
-                    if ( uStart.Position == StartPoint )
+                    if ( uStart.Position == StartPoint && uStart.DwgID == DwgID )
                     {
                         UgoSetPortByLineName(docxml, uStart.Handle, OldLineType, OldLsName, "");
                         break;
@@ -595,7 +596,7 @@ namespace TelroVex
             
             foreach (RiserRecord riserStart in Globals.RiserList)
             {       
-                if (riserStart.Position == StartPoint )
+                if (riserStart.Position == StartPoint && riserStart.DwgID == DwgID )
                 {
                     RiserUtils.UpdateRiserLines(riserStart);
                     break;
@@ -604,7 +605,7 @@ namespace TelroVex
 
             foreach (BreakRecord breakStart in Globals.BreakList)
             {
-                if (breakStart.Position == StartPoint )
+                if (breakStart.Position == StartPoint && breakStart.DwgID == DwgID )
                 {
                     BreakUtils.UpdateBreakLines(breakStart.BreakName);
                     break;
@@ -613,7 +614,7 @@ namespace TelroVex
 
             foreach (UnitRecord unitStart in Globals.UnitList)
             {
-                if (unitStart.Position == StartPoint )
+                if (unitStart.Position == StartPoint && unitStart.DwgID == DwgID )
                 {
                     UnitUtils.UpdateUnitLines(unitStart.Handle);
                     break;
@@ -632,7 +633,7 @@ namespace TelroVex
                 }
             }
 
-            List<CabelRecord> SegmentsEndPoint = BaseUtils.GetListOfSegments(doc.Name, Globals.SEARCH_ALL, EndPoint, StartPoint, OldLineType, OldLsName);
+            List<CabelRecord> SegmentsEndPoint = BaseUtils.GetListOfSegments(DwgID, Globals.SEARCH_ALL, EndPoint, StartPoint, OldLineType, OldLsName);
             int ContSegmentsEndPointWithOldLineName = 0;
             foreach (CabelRecord Seg1 in SegmentsEndPoint)
             {
@@ -647,7 +648,7 @@ namespace TelroVex
             {
                 foreach (UgoRecord u in Globals.UgoList)
                 {
-                    if ( u.Position == EndPoint )
+                    if ( u.Position == EndPoint && u.DwgID == DwgID )
                     {
                         UgoSetPortByLineName(docxml, u.Handle, OldLineType, OldLsName, "");
                         break;
@@ -657,7 +658,7 @@ namespace TelroVex
             
             foreach (RiserRecord riser in Globals.RiserList)
             {
-                if ( riser.Position == EndPoint)
+                if ( riser.Position == EndPoint && riser.DwgID == DwgID)
                 {
                     RiserUtils.UpdateRiserLines(riser);
                     break;
@@ -665,7 +666,7 @@ namespace TelroVex
             }
             foreach (BreakRecord breakEnd in Globals.BreakList)
             {
-                if (breakEnd.Position == EndPoint )
+                if (breakEnd.Position == EndPoint && breakEnd.DwgID == DwgID )
                 {
                     BreakUtils.UpdateBreakLines(breakEnd.BreakName);
                     break;
@@ -673,7 +674,7 @@ namespace TelroVex
             }
             foreach (UnitRecord unit in Globals.UnitList)
             {
-                if (unit.Position == EndPoint)
+                if (unit.Position == EndPoint && unit.DwgID == DwgID)
                 {
                     UnitUtils.UpdateUnitLines(unit.Handle);
                     break;
@@ -709,7 +710,7 @@ namespace TelroVex
                 {
                     foreach (UgoRecord mUgo in Globals.UgoList)
                     {
-                        if (mUgo.Position == Point.Position )
+                        if (mUgo.Position == Point.Position && mUgo.DwgID == Point.DwgID )
                         {
                             UgoSetPortByLineName(docxml, mUgo.Handle, OldLineType, OldLsName, NewLsName);
                             break;
@@ -722,7 +723,7 @@ namespace TelroVex
                 {
                     foreach (RiserRecord Riser in Globals.RiserList)
                     {
-                        if (Riser.Position == Point.Position )
+                        if (Riser.Position == Point.Position && Riser.DwgID == Point.DwgID )
                         {
                             RiserUtils.UpdateRiserLines(Riser);
                             break;
@@ -885,13 +886,13 @@ namespace TelroVex
             {
                 string LineNamesIn = LookedRiser.LineNamesIn;
                 string LineNamesOut = LookedRiser.LineNamesOut;
-                // An empty old name would make Replace throw, so nothing is replaced in that case.
+                // An empty old name has nothing to replace, so nothing is replaced in that case.
                 if (old_line_name.Length > 0)
                 {
                     // Both incoming and outgoing name lists get the replacement, because a riser
                     // can hold the line on either side.
-                    LineNamesIn = LineNamesIn.Replace(old_line_name, new_line_name);
-                    LineNamesOut = LineNamesOut.Replace(old_line_name, new_line_name);
+                    LineNamesIn = ReplaceLineName(LineNamesIn, old_line_name, new_line_name);
+                    LineNamesOut = ReplaceLineName(LineNamesOut, old_line_name, new_line_name);
                 }
                 if(LookedRiser.LineNamesIn != LineNamesIn)
                 {
@@ -904,6 +905,19 @@ namespace TelroVex
                     LookedRiser.IsChanged = true;
                 }
             }
+        }
+
+        private static string ReplaceLineName(string names, string old_line_name, string new_line_name)
+        {
+            string[] parts = names.Split(';');
+            for (int i = 0; i < parts.Length; i++)
+            {
+                if (parts[i] == old_line_name)
+                {
+                    parts[i] = new_line_name;
+                }
+            }
+            return string.Join(";", parts);
         }
     }
 }
