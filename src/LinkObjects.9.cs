@@ -34,9 +34,8 @@ namespace TelroVex
                 string lsNames = bc.LineNames;
                 if (old_line_name.Length > 0)
                 {
-                    // This is a plain substring replace on the joined names, so an old name that
-                    // is part of a longer name is rewritten too.
-                    lsNames = lsNames.Replace(old_line_name, new_line_name);
+                    // Only whole entries of the joined names that equal the old name are replaced.
+                    lsNames = string.Join(";", lsNames.Split(';').Select(n => n == old_line_name ? new_line_name : n));
                 }
                 if (bc.LineNames != lsNames)
                 {
@@ -338,10 +337,8 @@ namespace TelroVex
                 {
                     string lines = GetUgoLinesByType(Ugo.Handle, line_type);
                     Ugo.PositName = UgoUtils.GetUgoName(MainPath, lines, position_type, acronym, Ugo.PositNumber, address_count, Ugo.self_number);
-                    // Unlike the check above, this one is always true. A radio_slaves value of ""
-                    // therefore still reaches int.Parse on the current number, and the loop then
-                    // finds no handles.
-                    if (radio_slaves.Split(';').Count() > 0)
+                    // As in the check above, only the empty and ";" checks actually filter here.
+                    if (radio_slaves.Split(';').Count() > 0 && radio_slaves != "" && radio_slaves != ";")
                     {
                         int slave_number = int.Parse(Ugo.PositNumber);
                         foreach (string slave_handle in radio_slaves.Split(';'))
@@ -418,7 +415,6 @@ namespace TelroVex
                                     // on its first pass.
                                     if (port_line != "" && LineUtils.IsLineFromMain(port_line))
                                     {
-                                        MessageBox.Show(Ugo.XmlContent);
                                         force_link = true;
                                         empty_branch = false;
                                         break;
