@@ -79,9 +79,9 @@ namespace TelroVex
                 double cabelSearchArea = picksize * selectRadius / 20;
                 Vector3d pickboxOffset = new Vector3d(cabelSearchArea / 2.0, cabelSearchArea / 2.0, 0.0);
                 Vector3d zeroPickboxOffset = Point3d.Origin.GetVectorTo(pickboxOffestToWcs);
-                // From here on, pickboxOffset carries the UCS shift as well as the half window
-                // size, and the later box searches rely on that combined vector.
-                pickboxOffset += zeroPickboxOffset;
+                // pickboxOffset is only the half window size. Window corners are taken in the UCS,
+                // so the picked (UCS) point is used as is, and a WCS block position is shifted back
+                // by zeroPickboxOffset.
                 // Поиск объекта для прорисовки начала линии связи
                 PromptSelectionResult selRes = doc.Editor.SelectCrossingWindow(StartPoint - pickboxOffset * 0.67, StartPoint + pickboxOffset * 0.67);
 
@@ -603,7 +603,7 @@ namespace TelroVex
                                                         // 0.67 factor, so it catches cables slightly farther
                                                         // from the box insertion point than the first search
                                                         // did.
-                                                        PromptSelectionResult psr = ed.SelectCrossingWindow(StartPoint - pickboxOffset, StartPoint + pickboxOffset);
+                                                        PromptSelectionResult psr = ed.SelectCrossingWindow(StartPoint - zeroPickboxOffset - pickboxOffset, StartPoint - zeroPickboxOffset + pickboxOffset);
 
 
                                                         if (psr.Status == PromptStatus.OK)
