@@ -228,10 +228,10 @@ namespace TelroVex {
         }
 
         public void RemoveLastVertex() {
-            Leader leader = this.Entity as Leader;
+            MLeader leader = this.Entity as MLeader;
 
             if (m_pts.Count >= 1) {
-                leader.RemoveLastVertex();
+                leader.RemoveLastVertex(m_leaderLineIndex);
             }
         }
 

@@ -271,6 +271,16 @@ namespace Autodesk.AutoCAD.DatabaseServices
             PlaceText();
         }
 
+        public void RemoveLastVertex(int leaderLineIndex)
+        {
+            CheckLine(leaderLineIndex);
+            int i = LastVertexIndex(leaderLineIndex);
+            if (i < 0) throw new Autodesk.AutoCAD.Runtime.Exception(Autodesk.AutoCAD.Runtime.ErrorStatus.InvalidIndex);
+            vertices.RemoveAt(i);
+            vertexLine.RemoveAt(i);
+            PlaceText();
+        }
+
         public void SetFirstVertex(int leaderLineIndex, Point3d point)
         {
             CheckLine(leaderLineIndex);
@@ -381,37 +391,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             arrowSize *= s;
             doglegLength *= s;
             landingGap *= s;
-        }
-    }
-
-    /// <summary>An old-style leader: a line through its vertices.</summary>
-    public class Leader : Curve
-    {
-        private List<Point3d> vertices = new List<Point3d>();
-
-        public Leader() { }
-
-        public void RemoveLastVertex()
-        {
-            if (vertices.Count == 0) throw new Autodesk.AutoCAD.Runtime.Exception(Autodesk.AutoCAD.Runtime.ErrorStatus.InvalidIndex);
-            vertices.RemoveAt(vertices.Count - 1);
-        }
-
-        internal override List<Seg> Pieces()
-        {
-            var list = new List<Seg>();
-            for (int i = 0; i + 1 < vertices.Count; i++) list.Add(Seg.Line(vertices[i], vertices[i + 1], i, i + 1));
-            return list;
-        }
-
-        public override void ReverseCurve()
-        {
-            vertices.Reverse();
-        }
-
-        public override void TransformBy(Matrix3d transform)
-        {
-            for (int i = 0; i < vertices.Count; i++) vertices[i] = vertices[i].TransformBy(transform);
         }
     }
 
