@@ -49,9 +49,9 @@ namespace TelroVex
             catch { }
 
             mScaleFactor = ScaleFactor;
-            // The start point is taken as UCS coordinates and stored in world coordinates, because
-            // the jig draws and samples in world space.
-            mStartPoint = StartPoint.TransformBy(UCS);
+            // The start point is given in world coordinates (the attribute's Position), the space
+            // the jig draws and samples in, so it is stored as it is.
+            mStartPoint = StartPoint;
         }
 
         public Editor AcEditor
@@ -83,7 +83,7 @@ namespace TelroVex
                 Vector3d right, up;
                 Autodesk.AutoCAD.DatabaseServices.Database db = HostApplicationServices.WorkingDatabase;
 
-                if (!IsPaperSpace(db))
+                if (IsPaperSpace(db))
                 {
                     origin = db.Pucsorg;
                     right = db.Pucsxdir;
@@ -178,7 +178,7 @@ namespace TelroVex
                     return SamplerStatus.Cancel;
                 else if (ppr.Status == PromptStatus.OK)
                 {
-                    mEndPoint = mStartPoint;
+                    mEndPoint = ppr.Value;
                     return SamplerStatus.OK;
                 }
                 else if (ppr.Value.Equals(mEndPoint))
