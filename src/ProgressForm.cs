@@ -58,7 +58,7 @@ namespace TelroVex
                 {
                     // Share of the way from start to end, scaled to Maximum: start 10, end 0,
                     // current 4 gives 60 of 100.
-                    int progress = (int)((double)(startValue - currentvalue) / (startValue - endValue) * progressBar.Maximum);
+                    int progress = startValue == endValue ? progressBar.Maximum : (int)((double)(startValue - currentvalue) / (startValue - endValue) * progressBar.Maximum);
                     // Value must stay within 0..Maximum, so current has to lie between start and
                     // end.
                     progressBar.Value = progress;  
