@@ -103,8 +103,6 @@ namespace TelroVex
                     // last row on the next pass.
                     NewTableTmp.InsertRows(NewTableTmp.Rows.Count, ctx.rowHeight, 1);
                     NewTableTmp.InsertRows(NewTableTmp.Rows.Count, ctx.rowHeight, 1);
-
-                    tb = NewTableTmp;
                 }
                 finally
                 {
@@ -457,7 +455,7 @@ namespace TelroVex
                                             if (File.Exists(Globals.project_path + "\\Dwg\\" + DwgName) == false) continue;
                                             db.ReadDwgFile(Globals.project_path + "\\Dwg\\" + DwgName,
                                                             System.IO.FileShare.Read, true, "");
-                                            ReadCabelLines(drawing.Name, db, Tr, ref CabelLines);
+                                            ReadCabelLines(Globals.project_path + "\\Dwg\\" + DwgName, db, Tr, ref CabelLines);
                                         }
                                         catch { tr_ok = false; }
                                         finally { ; }
@@ -525,14 +523,8 @@ namespace TelroVex
             {
                 DBObject SearchObj = tr.GetObject(id, OpenMode.ForRead); if (SearchObj == null || SearchObj.IsErased) continue;
                 ObjectId extDict = SearchObj.ExtensionDictionary;
-                // An object without an extension dictionary is opened for write and given an empty
-                // one. As a result, reading a drawing can modify it.
-                if (extDict == ObjectId.Null)
-                {
-                    SearchObj.UpgradeOpen();
-                    SearchObj.CreateExtensionDictionary();
-                    extDict = SearchObj.ExtensionDictionary;
-                }
+                // An object without an extension dictionary carries no cable data and is skipped.
+                if (extDict == ObjectId.Null) continue;
 
                 DBDictionary db1 = (DBDictionary)tr.GetObject(extDict, OpenMode.ForRead); if (db1 == null || db1.IsErased) continue;
                 if (!(db1.Contains(Globals.KeyCabel))) continue;
