@@ -89,9 +89,9 @@ namespace TelroVex
                         {
                             if (NodeToFind.Parent != null)
                             {
-                                // MoveDownBranch shifts only the descendants of NodeToFind, not
-                                // NodeToFind itself.
-                                MoveDownBranch(NodeToFind, 1);
+                                // This shifts every descendant of NodeToFind's parent, so NodeToFind
+                                // and its siblings move down together.
+                                MoveDownBranch(NodeToFind.Parent, 1);
                                 return IsMove;
                             }
                         }
