@@ -1110,7 +1110,7 @@ namespace TelroVex
                                 StructLineName LineCurr = LineUtils.DecodeLineName(OneLineName);
                                 // Only lines whose decoded parent path equals the device path are
                                 // candidates.
-                                if (LineCurr.ParentPath != "" && LineCurr.ParentPath != null && LineCurr.ParentPath == FindItem.Path)
+                                if (LineCurr.ParentPath != "" && LineCurr.ParentPath != null && LineCurr.ParentPath == FindCab.Path)
                                 {
                                     StructLineName Find = LinesForUgo.Find(delegate (StructLineName Item) { return Item.LineName == OneLineName; });
                                     if (Find == null)
