@@ -108,7 +108,7 @@ namespace TelroVex
                         return null;
 
                     //вставка нумератора для нулевых линий
-                    if (Section.Cabels.Count > 0)
+                    if (Section.Cabels != null && Section.Cabels.Count > 0)
                     {
                         AddVoidCounter(UGOPositions, PageNumber);
                     }
@@ -187,10 +187,10 @@ namespace TelroVex
                         }
                         else
                         {
-                            InsertPage = new Point3d(InsertPoint.X + 20 * Scale, InsertPoint.Y + MaxY * Scale - (Page - 1) * MaxY * Scale - Globals.PageOffset * Scale, 0);
+                            InsertPage = new Point3d(InsertPoint.X + 20 * Scale, InsertPoint.Y + MaxY * Scale - (Page - 1) * MaxY * Scale - Globals.PageOffset * (Page - 1) * Scale, 0);
                             OffX = InsertPoint.X;
 
-                            OffY = InsertPage.Y;
+                            OffY = InsertPage.Y - MaxY * Scale + 10 * Scale + Height;
                         }
 
                         //поиск минимальной Y и назначение ее Нумератору
@@ -284,7 +284,7 @@ namespace TelroVex
                     {
                         InsertPage = new Point3d(InsertPoint.X, InsertPoint.Y - (Page - 1) * MaxY * Scale - (Page - 1) * Globals.PageOffset * Scale, 0);
                         //найдем минимальный у в последней странице
-                        MinLinePosY = GetMinLinePositionY(LineList, InsertPage.X, InsertPoint.Y + MaxY * Scale - (Page - 1) * MaxY * Scale, Page, "");
+                        MinLinePosY = GetMinLinePositionY(LineList, InsertPage.X, InsertPage.Y + MaxY * Scale, Page, "");
                     }
 
 
@@ -812,8 +812,8 @@ namespace TelroVex
                 StructUGOPosition ItemBreak = ReadUgo(UGBreakHandle);
                 if (ItemBreak != null)
                 {
-                    ItemBreak.BreakRight.IsBreak = true;
-                    ItemBreak.BreakRight.LineName = (Tmp_Cut_Node.Tag as StructUGOPosition).LineName;
+                    ItemBreak.BreakLeft.IsBreak = true;
+                    ItemBreak.BreakLeft.LineName = (Tmp_Cut_Node.Tag as StructUGOPosition).LineName;
                     ItemBreak.Hor_LinkHandle = (PrevNode.Tag as StructUGOPosition).Handle;
                 }
 
