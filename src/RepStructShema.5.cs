@@ -306,7 +306,7 @@ namespace TelroVex
                             }
 
                             //Если рисуем, и нет предыдущего УГО, то вставляем атрибуты
-                            if (Draw)
+                            if (Draw && UgoData.IsLink == false)
                             {
                                 // The definition is opened for write although its entities are
                                 // only read.
