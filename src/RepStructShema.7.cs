@@ -258,7 +258,7 @@ namespace TelroVex
 						using (Line Ln = new Line(new Point3d(NextUgoData.Position.X, Y2, 0), new Point3d(NextUgoData.Position.X, Y2 - Globals.DeltaY / 2 * Scale, 0)))
 						{
 							Ln.ColorIndex = 256;
-							if (Layer != "") Ln.Layer = NextLayer;
+							if (NextLayer != "") Ln.Layer = NextLayer;
 							btr.AppendEntity(Ln); tr.AddNewlyCreatedDBObject(Ln, true);
 							Lines.Add(new StructLines(Ln, NextUgoData.PageNumber, Section.Handle));
 						}
@@ -319,7 +319,7 @@ namespace TelroVex
 						using (Line Ln = new Line(new Point3d(NextUgoData.Position.X - DX, NextUgoData.Position.Y + DY / 2, 0), new Point3d(NextUgoData.Position.X - DX, NextUgoData.Position.Y, 0)))
 						{
 							Ln.ColorIndex = 256;
-							if (Layer != "") Ln.Layer = NextLayer;
+							if (NextLayer != "") Ln.Layer = NextLayer;
 							btr.AppendEntity(Ln); tr.AddNewlyCreatedDBObject(Ln, true);
 							Lines.Add(new StructLines(Ln, NextUgoData.PageNumber, Section.Handle));
 						}
