@@ -560,12 +560,18 @@ namespace TelroVex
                "DIMBLK", newArrName
             );
 
-            // The previous arrow is restored only when it had a name. An empty DIMBLK means the
-            // default arrow, so nothing is set back in that case.
+            // The previous arrow is restored by name. An empty DIMBLK means the default arrow,
+            // which is set back with ".".
             if (oldArrName.Length != 0)
             {
                 Autodesk.AutoCAD.ApplicationServices.Core.Application.SetSystemVariable(
                    "DIMBLK", oldArrName
+                );
+            }
+            else
+            {
+                Autodesk.AutoCAD.ApplicationServices.Core.Application.SetSystemVariable(
+                   "DIMBLK", "."
                 );
             }
 
