@@ -292,9 +292,11 @@ namespace TelroVex
                     }
                     catch (Autodesk.AutoCAD.Runtime.Exception)
                     {
+                        return false;
                     }
                     // Commited is cleared only when the placement preview is cancelled, so a
-                    // cancel rolls back the block definition and frame; every other path commits.
+                    // cancel rolls back the block definition and frame; every other path that
+                    // reaches here commits.
                     if (Commited)
                         tr2.Commit();
                     else
