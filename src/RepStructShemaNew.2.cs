@@ -160,7 +160,7 @@ namespace TelroVex
                                     // A port is split into master and non-master lists by
                                     // is_master; any value other than "true" or "false" puts it in
                                     // neither list, though its name still stays in LineNames.
-                                    if (subTypeNode.Attributes["is_master"] != null)
+                                    if (subTypeNode != null && subTypeNode.Attributes["is_master"] != null)
                                     {
                                         string isMaster = subTypeNode.Attributes["is_master"]?.Value;
                                         if (!string.IsNullOrEmpty(isMaster))
