@@ -839,7 +839,7 @@ namespace TelroVex
                                                                                         // matches if its type appears among them. For
                                                                                         // example, master type "T1; T2" matches line type
                                                                                         // "T2".
-                                                                                        if (ld_Current.type.Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries).Select(part => part.Trim()).Contains(ld_master.type))
+                                                                                        if (ld_master.type.Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries).Select(part => part.Trim()).Contains(ld_Current.type))
                                                                                         {
                                                                                             mathLinesData_for_master_block.Add(ld_Current);
                                                                                         }
@@ -849,7 +849,7 @@ namespace TelroVex
                                                                                 {
                                                                                     if (ld_Current.lineName == ld_master.lineName)
                                                                                     {
-                                                                                        if (ld_Current.type.Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries).Select(part => part.Trim()).Contains(ld_master.type))
+                                                                                        if (ld_master.type.Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries).Select(part => part.Trim()).Contains(ld_Current.type))
                                                                                         {
                                                                                             mathLinesData_for_master_block.Add(ld_Current);
                                                                                         }
@@ -1458,7 +1458,7 @@ namespace TelroVex
                                                                             string lineName = kvp.Value.lineDatalist.FirstOrDefault(lineData => lineData.id == lineId)?.lineName;
 
                                                                             var unitPolyline = (Polyline)kvp.Value.tr.GetObject(currentFrame.ID, OpenMode.ForRead);
-                                                                            Line line98 = new Line();
+                                                                            Line line98 = null;
                                                                             ObjectId id98 = new ObjectId();
                                                                             Point3d point98 = new Point3d();
                                                                             int count98 = 0;
@@ -1494,6 +1494,7 @@ namespace TelroVex
                                                                                         {
                                                                                             break;
                                                                                         }
+                                                                                        line98 = null;
                                                                                     }
                                                                                 }
 
@@ -1544,8 +1545,9 @@ namespace TelroVex
                                                                             ha.Add(unitBlock.Handle10);
                                                                             // The unit node is still added, so the tree shows
                                                                             // the cabinet even though no line continues inside
-                                                                            // it. The warning names it by position.
-                                                                            kvp.Value.doc.Editor.WriteMessage("\nВ шкафу " + childBlockData.Position_name + " отсутствуют компоненты!");
+                                                                            // it. The warning names it by position. A closed drawing has
+                                                                            // no document, so the warning goes to the active one.
+                                                                            Application.DocumentManager.MdiActiveDocument.Editor.WriteMessage("\nВ шкафу " + childBlockData.Position_name + " отсутствуют компоненты!");
                                                                             break;
                                                                         }
                                                                     }
@@ -1668,11 +1670,11 @@ namespace TelroVex
                                                                     .ToList();
 
                                                                     // A bare junction, where the current line's name
-                                                                    // appears on two or more unvisited lines, becomes a
-                                                                    // generated "Box" block. That block is stored in the
-                                                                    // drawing and added to the tree.
+                                                                    // appears on two or more unvisited lines and IsBox
+                                                                    // allows a box, becomes a generated "Box" block. That
+                                                                    // block is stored in the drawing and added to the tree.
                                                                     bool resultLinesName_InOut_Masters_BreakesAndClosedTo = linesName_InOut_Masters_BreakesAndClosedTo.Contains(lineName_currentLine);
-                                                                    if (resultLinesName_InOut_Masters_BreakesAndClosedTo == true)
+                                                                    if (resultLinesName_InOut_Masters_BreakesAndClosedTo == true && IsBox(rr.currentLine.EndPoint))
                                                                     {
                                                                         var xmlElement = new XmlDocument();  //дата
                                                                         var root = xmlElement.CreateElement("Root");
