@@ -153,7 +153,7 @@ namespace TelroVex
             foreach (ObjectId objectId in modelSpace)
             {
                 // Проверка объекта на существование/удаление
-                DBObject obj = tr.GetObject(objectId, OpenMode.ForWrite);
+                DBObject obj = tr.GetObject(objectId, OpenMode.ForRead);
                 if (obj == null || obj.IsErased)
                     continue;
 
@@ -164,6 +164,7 @@ namespace TelroVex
                     // stop the others.
                     try
                     {
+                        line.UpgradeOpen();
                         line.ReverseCurve();
                     }
                     catch (System.Exception ex)
