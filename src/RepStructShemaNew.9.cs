@@ -1335,11 +1335,11 @@ namespace TelroVex
                                         tempLineName = BC.Current.LineNames.First(); // например l5
                                     }
 
-                                    string curLine_names_in = BC.Current.Line_names_in; // например l1;l2;l3;l5
-                                    string curLine_names_out = BC.Current.Line_names_out; // например l1;l2;l3;l5
+                                    string curLine_names_in = BC.Current.Line_names_in ?? ""; // например l1;l2;l3;l5
+                                    string curLine_names_out = BC.Current.Line_names_out ?? ""; // например l1;l2;l3;l5
 
-                                    // Both name fields are split, so both must be set here; the
-                                    // guard above only requires one of them.
+                                    // Both name fields are split; a missing one is treated as
+                                    // empty, since the guard above only requires one of them.
                                     string[] curLine_names_in_Array = curLine_names_in.Split(';');
                                     string[] curLine_names_out_Array = curLine_names_out.Split(';');
 
@@ -1409,7 +1409,7 @@ namespace TelroVex
                                                             {
                                                                 // Each floor is added once, as "N эт. ". For
                                                                 // example, floors 3 then 5 give "3эт. 5эт. ".
-                                                                if (!tempLine_names_in.Contains(outBC.FloorNumber.ToString() + "эт. "))
+                                                                if (!(" " + tempLine_names_in).Contains(" " + outBC.FloorNumber.ToString() + "эт. "))
                                                                 {
                                                                     tempLine_names_in += outBC.FloorNumber.ToString() + "эт. ";
                                                                 }
@@ -1417,7 +1417,7 @@ namespace TelroVex
 
                                                             if (containsAny_out)
                                                             {
-                                                                if (!tempLine_names_out.Contains(outBC.FloorNumber.ToString() + "эт. "))
+                                                                if (!(" " + tempLine_names_out).Contains(" " + outBC.FloorNumber.ToString() + "эт. "))
                                                                 {
                                                                     tempLine_names_out += outBC.FloorNumber.ToString() + "эт. ";
                                                                 }
@@ -2812,7 +2812,7 @@ namespace TelroVex
                                                                 list_Point2d.Add(new Point2d(current_Coordinates.X + 10 * scale, pointUser.Y - LayoutY + 5 * scale));
 
                                                             }
-                                                            else if (prev_Coordinates_counter_interval < current_Coordinates_counter_interval && (current_Coordinates.X - prev_Coordinates_startX) < (prev_Coordinates.X - current_Coordinates_startX))
+                                                            else if (prev_Coordinates_counter_interval > current_Coordinates_counter_interval && (current_Coordinates.X - prev_Coordinates_startX) < (prev_Coordinates.X - current_Coordinates_startX))
                                                             {
                                                                 list_Point2d.Add(new Point2d(prev_Coordinates.X, prev_Coordinates.Y));
                                                                 list_Point2d.Add(new Point2d(prev_Coordinates.X, prev_Coordinates.Y));
@@ -3124,8 +3124,8 @@ namespace TelroVex
                                                         xOffset1 = originPoint.X + 320 * scale + del_ClosedToRightPart;
                                                         del_ClosedToRightPart += 1 * scale;
 
-                                                        // new_Coord is not set in this branch, so the leader
-                                                        // uses whatever value it holds at this point.
+                                                        // The leader sits where the line leaves this block.
+                                                        new_Coord = new Point3d(prev_Coordinates.X, prev_Coordinates.Y + hBl + BC.Current.Dy, prev_Coordinates.Z);
                                                         new_Coord1 = new Point3d(new_Coord.X + 5 * scale, new_Coord.Y + 5 * scale, prev_Coordinates.Z);
                                                         AddLeaderAnnotationCustom(db, tr, line_names, new_Coord1, new_Coord, "RIGHT", scale);
                                                     }
@@ -3477,6 +3477,7 @@ namespace TelroVex
                                                     xOffset1 = originPoint.X + 320 * scale + del_ClosedToRightPart;
                                                     del_ClosedToRightPart += 1 * scale;
 
+                                                    new_Coord = new Point3d(prev_Coordinates.X, prev_Coordinates.Y + hBl + BC.Current.Dy, prev_Coordinates.Z);
                                                     new_Coord1 = new Point3d(new_Coord.X + 5 * scale, new_Coord.Y + 5 * scale, prev_Coordinates.Z);
                                                     AddLeaderAnnotationCustom(db, tr, line_names, new_Coord1, new_Coord, "RIGHT", scale);
                                                 }
