@@ -112,6 +112,7 @@ namespace TelroVex
             public Document doc { get; set; }
             public Database db { get; set; }
             public Transaction tr { get; set; }
+            public DocumentLock docLock { get; set; }
             public DocumentType docType { get; set; }
             public HashSet<ObjectId> notvisitedLines_HashSet_idsAll { get; set; } = new HashSet<ObjectId>();
             public HashSet<LineData> lineDatalist { get; set; } = new HashSet<LineData>();

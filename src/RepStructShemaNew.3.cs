@@ -2362,6 +2362,7 @@ namespace TelroVex
                 {
                     item.Value.tr.Commit();
                     item.Value.db.SaveAs(Globals.project_path + "\\Dwg\\" + item.Key, true, (DwgVersion)Globals.DwgVersionTelrovex, item.Value.db.SecurityParameters);
+                    item.Value.docLock?.Dispose();
                 }
 
             }

@@ -512,8 +512,8 @@ namespace TelroVex
             vp.ViewHeight = height;
 
             // For example, a model height of 2970 on a viewport 297 high gives a CustomScale of
-            // 10.
-            double viewScale = vp.ViewHeight / vp.Height;
+            // 0.1.
+            double viewScale = vp.Height / vp.ViewHeight;
             vp.CustomScale = viewScale;
 
             vp.GridOn = false;
@@ -650,18 +650,15 @@ namespace TelroVex
                     Database dbActive = doc.Database;
                     dwgDataActive.db = dbActive;
 
-                    // A drawing that is open but not active has to be locked before it can be
-                    // read. Its transaction is committed and disposed here and is not stored in
-                    // the DwgBC.
-                    using (doc.LockDocument())
-                    {
-                        using (Transaction tr = dbActive.TransactionManager.StartTransaction())
-                        {
-                            dwgDataActive = FindObjectsTelroVexMultiDwg(dbActive, tr, dwgDataActive);
-                            dictionary_all_Dwg_Data[dwgName] = dwgDataActive;
-                            tr.Commit();
-                        }
-                    }
+                    // A drawing that is open but not active has to stay locked while it is read
+                    // and changed. Its lock and transaction are stored in the DwgBC and left open,
+                    // because later steps write through dwgDataActive.tr; my_struct commits the
+                    // transaction and then releases the lock.
+                    dwgDataActive.docLock = doc.LockDocument();
+                    Transaction tr = dbActive.TransactionManager.StartTransaction();
+                    dwgDataActive.tr = tr;
+                    dwgDataActive = FindObjectsTelroVexMultiDwg(dbActive, tr, dwgDataActive);
+                    dictionary_all_Dwg_Data[dwgName] = dwgDataActive;
                 }
             }
             return dictionary_all_Dwg_Data;
