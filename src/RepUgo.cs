@@ -906,7 +906,8 @@ namespace TelroVex
                 }
 
                 System.Drawing.Bitmap image = BlockTableExists.PreviewIcon;
-                BlockTableExists.UpgradeOpen();
+                if (!BlockTableExists.IsWriteEnabled)
+                    BlockTableExists.UpgradeOpen();
                 image = BaseUtils.GetImageUgo(BlockTableExists);
                 BlockTableExists.PreviewIcon = image;
                 if (image != null)

@@ -51,6 +51,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
             openMode = mode == OpenMode.ForWrite ? OpenMode.ForWrite : openMode;
         }
 
+        public bool IsWriteEnabled { get { return openMode == OpenMode.ForWrite; } }
+
         public void UpgradeOpen()
         {
             SetOpenMode(OpenMode.ForWrite);
