@@ -18,6 +18,7 @@ namespace TelroVex
       this.doc_code = doc_code;
       this.Brand = Brand;
       Units = units;
+      this.IsFloat = IsFloat;
       this.count_number = count_number;
       this.Pound = Pound; 
       this.Comment = Comment;
@@ -95,7 +96,7 @@ namespace TelroVex
           }
           else if (reserve == 0 && count_round != "0" && count_round != "default")
           {
-            _comment = "Округление:    " + (Math.Ceiling(round / 0.01) * 0.01);
+            _comment = "Округление:    " + (Math.Ceiling(Math.Round(round / 0.01, 9)) * 0.01);
           }
           else if (reserve != 0 && count_round != "0" && count_round != "default")
           {
@@ -206,13 +207,13 @@ namespace TelroVex
       switch (tag_it)
       {
         case 1:
-          return_value = (Math.Ceiling((double)value / 0.001)) * 0.001;
+          return_value = (Math.Ceiling(Math.Round((double)value / 0.001, 9))) * 0.001;
           break;
         case 2:
-          return_value = (Math.Ceiling((double)value / 0.01)) * 0.01;
+          return_value = (Math.Ceiling(Math.Round((double)value / 0.01, 9))) * 0.01;
           break;
         case 3:
-          return_value = (Math.Ceiling((double)value / 0.1)) * 0.1;
+          return_value = (Math.Ceiling(Math.Round((double)value / 0.1, 9))) * 0.1;
           break;
         case 4:
           return_value = Math.Ceiling((double)value);
@@ -227,7 +228,7 @@ namespace TelroVex
           return_value = (Math.Ceiling((double)value / 1000)) * 1000;
           break;
         default:
-          return_value = (Math.Ceiling((double)value / 0.001)) * 0.001;
+          return_value = (Math.Ceiling(Math.Round((double)value / 0.001, 9))) * 0.001;
           break;
       }
       return return_value;
