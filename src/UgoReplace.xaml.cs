@@ -1330,11 +1330,16 @@ namespace TelroVex
                                             // Only the block-swap path reaches this line, and it
                                             // ends the iteration for this device. When the old and
                                             // new block names match, the drawing entity is left as
-                                            // it is. The record and its XML were already updated
-                                            // above, and the drawing is refreshed later by the
+                                            // it is. The record was already updated above, its XML
+                                            // is set in the else branch below, and the drawing
+                                            // (Xrecord and label) is refreshed later by the
                                             // single UpdateDwg call after the loop.
                                             continue;
                                         }
+                                    }
+                                    else
+                                    {
+                                        OldRecord.XmlContent = nodecopy.OuterXml;
                                     }
                                 }
                             }
