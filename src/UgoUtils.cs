@@ -84,6 +84,7 @@ namespace TelroVex
             // Holds every record found in some project drawing; records absent from it are dropped
             // at the end.
             List<UgoRecord> MarkedUgo = new List<UgoRecord>();
+            bool ReadFailed = false;
             Document doc = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
             foreach (string DwgName in Globals.DwgList)
             {
@@ -106,10 +107,11 @@ namespace TelroVex
                             }
                             catch (System.Exception ee)
                             {
-                                // A failed read is only reported. The finally block still scans
+                                // A failed read is reported. The finally block still scans
                                 // the side database, so a drawing that failed to load contributes
-                                // no records, and its symbols are removed from the list.
+                                // no records, and the list is then left unpruned.
                                 doc.Editor.WriteMessage("error:" + ee.Message);
+                                ReadFailed = true;
                             }
                             finally
                             {
@@ -127,6 +129,12 @@ namespace TelroVex
                 }
             }
 
+
+            // A drawing that could not be read gives no record of its symbols, so nothing is removed.
+            if (ReadFailed)
+            {
+                return;
+            }
 
             // Removals are collected first, because removing from UgoList while enumerating it
             // would throw.
