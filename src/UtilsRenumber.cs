@@ -52,7 +52,7 @@ namespace TelroVex
                 BusyNumbers = GetBusyNumbers(Segments, MainHandle);
             else {
                 foreach (StructPoints OnePoint in FoundPoints) {
-                    UgoRecord UgoEd = Globals.UgoList.Find(Item => (Item.Position == OnePoint.Position && Item.DwgID == DwgID));
+                    UgoRecord UgoEd = Globals.UgoList.Find(Item => (Item.Position == OnePoint.Position && Item.DwgID == OnePoint.DwgID));
                     if (UgoEd != null)
                         if (UgoEd.IsFixed == "1")
                             BusyNumbers.Add(UgoEd);
@@ -128,7 +128,7 @@ namespace TelroVex
                 BusyNumbers = GetBusyNumbers(Segments, MainHandle);
             else {
                 foreach (StructPoints OnePoint in FoundPoints) {
-                    UgoRecord UgoEd = Globals.UgoList.Find(Item => (Item.Position == OnePoint.Position && Item.DwgID == DwgID));
+                    UgoRecord UgoEd = Globals.UgoList.Find(Item => (Item.Position == OnePoint.Position && Item.DwgID == OnePoint.DwgID));
                     if (UgoEd != null)
                         if (UgoEd.IsFixed == "1")
                             BusyNumbers.Add(UgoEd);
@@ -377,10 +377,9 @@ namespace TelroVex
                 Ugo = Globals.UgoList.Find(Item => UtilsGraphic.IsSamePoint(Item.Position, Seg.StartPoint.Value, Scale) && (Item.DwgID == Seg.DwgID));
                 if (Ugo != null) {
                     if (Ugo.Handle != ParentHandle) {
-                        // PositNumber is parsed before the check on line 356 that it is non-empty,
-                        // so an empty value throws here. The parsed values are not used
-                        // afterwards.
-                        int PositNumber = int.Parse( Ugo.PositNumber );
+                        // PositNumber is parsed only when it is non-empty. The parsed values are
+                        // not used afterwards.
+                        int PositNumber = Ugo.PositNumber != "" ? int.Parse( Ugo.PositNumber ) : 0;
                         int address_count = 1;
                         if (Ugo.address_count != "")
                             address_count = int.Parse(Ugo.address_count);
@@ -397,7 +396,7 @@ namespace TelroVex
                 Ugo = Globals.UgoList.Find(Item => UtilsGraphic.IsSamePoint(Item.Position, Seg.EndPoint.Value, Scale) && (Item.DwgID == Seg.DwgID));
                 if (Ugo != null) {
                     if (Ugo.Handle != ParentHandle) {
-                        int PositNumber = int.Parse(Ugo.PositNumber);
+                        int PositNumber = Ugo.PositNumber != "" ? int.Parse(Ugo.PositNumber) : 0;
                         int address_count = 1;
                         if (Ugo.address_count != "")
                             address_count = int.Parse(Ugo.address_count);
@@ -528,7 +527,8 @@ namespace TelroVex
             UgoRecord Ugo = Globals.UgoList.Find(Item => ((Item.Position == StartPoint) && (Item.DwgID == DwgID)));
             if (Ugo != null)
             {
-                PositionNumber = int.Parse(Ugo.PositNumber);
+                if (Ugo.PositNumber != "")
+                    PositionNumber = int.Parse(Ugo.PositNumber);
             }
             else
             {
