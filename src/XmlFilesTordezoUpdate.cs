@@ -30,6 +30,20 @@ namespace TelroVex
             return json;
         }
 
+        private static bool HasVersion(string xml)
+        {
+            try
+            {
+                XmlDocument doc = new XmlDocument();
+                doc.LoadXml(xml);
+                return doc.DocumentElement?.SelectSingleNode("//curr_ver") != null;
+            }
+            catch (XmlException)
+            {
+                return false;
+            }
+        }
+
         // Универсальный POST-запрос
         public static async Task<string> OutXmlAsync(Uri site, string xml)
         {
@@ -122,7 +136,7 @@ namespace TelroVex
             {
                 // After a failure xml_stat is still empty and the reply is skipped; a null reply
                 // would still enter this block.
-                if (xml_stat != "")
+                if (xml_stat != "" && HasVersion(xml_stat))
                 {
                     XmlDocument xmldoc2 = new System.Xml.XmlDocument();
                     xmldoc2.LoadXml(xml_stat);
@@ -160,6 +174,7 @@ namespace TelroVex
                         if (int.Parse(vers[i]) < int.Parse(new_vers1[i]))
                         {
                             new_vers = true;
+                            break;
                         }
                         else if (int.Parse(vers[i]) > int.Parse(new_vers1[i]))
                         {
