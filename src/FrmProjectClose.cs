@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
+using System.Linq;
 using System.Windows.Forms;
 using Autodesk.AutoCAD.ApplicationServices;
 
@@ -82,7 +83,7 @@ namespace TelroVex
 		private void SaveSelectedDrawings()
 		{
 			DocumentCollection docs = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager;
-			foreach (Document doc in docs)
+			foreach (Document doc in docs.Cast<Document>().ToList())
 			{
 				int itemIndex = -1;
 				// Проверяем открытые чертежи, есть ли они в списке
@@ -152,7 +153,7 @@ namespace TelroVex
 		private void CloseDrawings()
 		{
 			DocumentCollection docs = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager;
-			foreach (Document doc in docs)
+			foreach (Document doc in docs.Cast<Document>().ToList())
 			{
 				int itemIndex = -1;
 				// Проверяем открытые чертежи, есть ли они в списке
