@@ -73,7 +73,7 @@ namespace TelroVex
     /// Assigning the raw length also sets the text length, rounded up to 0.01, without touching the
     /// note. Example: 12.341 gives 12.35.
     /// </summary>
-    public double Cabel_Length_Number { get => _Cabel_Length_Number; set { _Cabel_Length_Number = value; CabelLength = (Math.Ceiling((double)value / 0.01) * 0.01).ToString(); } }
+    public double Cabel_Length_Number { get => _Cabel_Length_Number; set { _Cabel_Length_Number = value; CabelLength = (Math.Ceiling(Math.Round((double)value / 0.01, 9)) * 0.01).ToString(); } }
     /// <summary>
     /// Rounds the stored length by Count_Round; a negative length gives an empty text.
     /// </summary>
@@ -98,7 +98,7 @@ namespace TelroVex
           // Difference between the rounded text length and the raw length, rounded up to 0.01.
           // Example: 12.341 with step "1" gives 13, note 0.66.
           double result_value = Math.Abs((LineUtils.StringToDouble(CabelLength) - _Cabel_Length_Number));
-          _comment = "Округление:    " + (Math.Ceiling(result_value / 0.01) * 0.01).ToString();
+          _comment = "Округление:    " + (Math.Ceiling(Math.Round(result_value / 0.01, 9)) * 0.01).ToString();
         }
       } 
     }
@@ -138,10 +138,10 @@ namespace TelroVex
       switch (tag_it)
       {
         case 2:
-          return_value = (Math.Ceiling((double)value / 0.01)) * 0.01;
+          return_value = (Math.Ceiling(Math.Round((double)value / 0.01, 9))) * 0.01;
           break;
         case 3:
-          return_value = (Math.Ceiling((double)value / 0.1)) * 0.1;
+          return_value = (Math.Ceiling(Math.Round((double)value / 0.1, 9))) * 0.1;
           break;
         case 4:
           return_value = Math.Ceiling((double)value);
@@ -156,7 +156,7 @@ namespace TelroVex
           return_value = (Math.Ceiling((double)value / 1000)) * 1000;
           break;
         default:
-          return_value = (Math.Ceiling((double)value / 0.01)) * 0.01;
+          return_value = (Math.Ceiling(Math.Round((double)value / 0.01, 9))) * 0.01;
           break;
       }
       return return_value;
