@@ -96,7 +96,8 @@ namespace TelroVex
         }
         /// <summary>
         /// Reads a windows-1251 template in the layout written by BtnSaveTemplate_Click and fills
-        /// the matching text boxes and combo boxes. Lines with fewer than four fields are ignored.
+        /// the matching text boxes and combo boxes. A line without "###" right after a text box line
+        /// continues that box's text; other lines with fewer than four fields are ignored.
         /// </summary>
         private void BtnLoadTemplate_Click(object sender, EventArgs e) //RCT загрузка шаблона
         {
@@ -112,10 +113,19 @@ namespace TelroVex
                     string filePath = openFileDialog.FileName;
                     string line;
                     System.Text.Encoding enc = System.Text.Encoding.GetEncoding(1251);  //windows-1251
+                    TextBox lastBox = null;
                     using (System.IO.StreamReader file = new StreamReader(filePath, enc))
                     {
                         while ((line = file.ReadLine()) != null)
                         {
+                            // A line without the separator continues the multi-line value of the
+                            // text box read just before it; a TextBox breaks lines with CRLF.
+                            if (lastBox != null && !line.Contains("###"))
+                            {
+                                lastBox.Text += "\r\n" + line;
+                                continue;
+                            }
+                            lastBox = null;
                             // Lines are stored as name###value, so splitting on '#' gives the
                             // name, two empty fields and the value at index 3. Values must not
                             // contain '#', because only the text up to the next '#' is read back.
@@ -158,6 +168,7 @@ namespace TelroVex
                                     if (findControl is System.Windows.Forms.TextBox)
                                     {
                                         ((TextBox)findControl).Text = text;
+                                        lastBox = (TextBox)findControl;
                                     }
                                 }
                             }
