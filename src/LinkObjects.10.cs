@@ -467,10 +467,8 @@ namespace TelroVex
                         StructCabel defCabel = XmlUtils.GetDefaultDataCabel(uID, LineType);
 
                         string multiLine = "";
-                        // "//supported_type" searches the whole document, not this port, so every
-                        // port reads the same multiline flag.
-                        if (port.SelectSingleNode("//supported_type") != null && port.SelectSingleNode("//supported_type").Attributes["multiline"] != null &&
-                             port.SelectSingleNode("//supported_type").Attributes["multiline"].Value != null && port.SelectSingleNode("//supported_type").Attributes["multiline"].Value == "true")
+                        if (port.SelectSingleNode(".//supported_type") != null && port.SelectSingleNode(".//supported_type").Attributes["multiline"] != null &&
+                             port.SelectSingleNode(".//supported_type").Attributes["multiline"].Value != null && port.SelectSingleNode(".//supported_type").Attributes["multiline"].Value == "true")
                             multiLine = "1";
 
                         string supported_types = XmlUtils.GetAttributValue(port, "supported_types", "");

@@ -814,8 +814,8 @@ namespace TelroVex
                     }
                     else
                     {
-                        BaseUtils.CancelDwg(Globals.LineList, Globals.UgoList, Globals.UnitList, Globals.RiserList, Globals.BreakList);
                         tr.Abort();
+                        BaseUtils.CancelDwg(Globals.LineList, Globals.UgoList, Globals.UnitList, Globals.RiserList, Globals.BreakList);
                     }
                 }
                 else

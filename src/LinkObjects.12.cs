@@ -506,7 +506,7 @@ namespace TelroVex
                 finally
                 {
                     // The drawing is written from all global lists before commit; on failure the
-                    // lists are reverted first and then the transaction is aborted.
+                    // transaction is aborted first and then the lists are reverted from it.
                     if (Ok)
                     {
                         BaseUtils.MoveObjectUp(tr, objDBRef);
@@ -515,8 +515,8 @@ namespace TelroVex
                     }
                     else
                     {
-                        BaseUtils.CancelDwg(Globals.LineList, Globals.UgoList, Globals.UnitList, Globals.RiserList, Globals.BreakList);
                         tr.Abort();
+                        BaseUtils.CancelDwg(Globals.LineList, Globals.UgoList, Globals.UnitList, Globals.RiserList, Globals.BreakList);
                     }
                 }
             }

@@ -220,10 +220,9 @@ namespace TelroVex
                     string radioSlave = XmlUtils.GetAttributValue(root, "RadioSlave", "");
                     foreach (string handle in missingHandles)
                     {
-                        radioSlave = radioSlave.Replace(handle, "");
+                        radioSlave = string.Join(";", radioSlave.Split(';').Where(s => s != handle));
                     }
-                    // Removing a middle handle leaves an empty entry. For example, "a;b;c" without
-                    // b becomes "a;;c" and then "a;c".
+                    // Doubled separators already stored, for example "a;;c", become "a;c".
                     radioSlave = radioSlave.Replace(";;", ";");
                     XmlUtils.SetAttributValue(root, "RadioSlave", radioSlave);
                 }

@@ -625,7 +625,8 @@ namespace TelroVex
             // This walks up parent_handle links while the symbols are repeaters, so count_up is
             // the number of repeaters above the new one. It stops at a missing symbol, a
             // non-repeater or an empty parent.
-            while(IsNotFinish)
+            // Past 8 repeaters the answer is already false, so a parent cycle cannot loop forever.
+            while(IsNotFinish && count_up <= 8)
             {
                 var Ugo = Globals.UgoList.Find(item => item.Handle == handle);
                 if (Ugo != null)

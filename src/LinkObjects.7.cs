@@ -173,13 +173,11 @@ namespace TelroVex
                         var RadioSlaveValue = XmlUtils.GetAttributValue(XmlRoot, "RadioSlave");
                         foreach (string handle_invalid in ListHandleInvalid)
                         {
-                            // This is a plain substring replace, so a handle that is contained in
-                            // a longer handle would also be cut out of it.
-                            RadioSlaveValue = RadioSlaveValue.Replace(handle_invalid, "");
+                            // Only entries equal to the handle are removed, so a longer handle
+                            // that contains it is kept.
+                            RadioSlaveValue = string.Join(";", Array.FindAll(RadioSlaveValue.Split(';'), s => s != handle_invalid));
                         }
-                        // Removing a handle from the middle leaves a doubled separator, for
-                        // example "a;b;c" becomes "a;;c", which collapses to "a;c". A handle at
-                        // either end leaves a leading or trailing ";".
+                        // Doubled separators already stored, for example "a;;c", collapse to "a;c".
                         RadioSlaveValue = RadioSlaveValue.Replace(";;", ";");
                         // This writes the cleaned list back into the document parsed from
                         // Ugo.XmlContent.
@@ -293,10 +291,10 @@ namespace TelroVex
                     var RadioSlaveValue = XmlUtils.GetAttributValue(XmlRoot, "RadioSlave");
                     foreach (string handle_invalid in ListHandleInvalid)
                     {
-                        RadioSlaveValue = RadioSlaveValue.Replace(handle_invalid, "");
+                        RadioSlaveValue = string.Join(";", Array.FindAll(RadioSlaveValue.Split(';'), s => s != handle_invalid));
                     }
-                    // This collapses the doubled separator left by removing a middle handle, for
-                    // example "a;;c" becomes "a;c".
+                    // This collapses doubled separators already stored, for example "a;;c"
+                    // becomes "a;c".
                     RadioSlaveValue = RadioSlaveValue.Replace(";;", ";");
                     // This writes the cleaned list back into the document parsed from
                     // Ugo.XmlContent.

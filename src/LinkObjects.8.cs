@@ -840,8 +840,8 @@ namespace TelroVex
                     }
                     else
                     {
-                        // A single occurrence is swapped by plain text replacement.
-                        LineNames = LineNames.Replace(old_line_name, new_line_name);
+                        // A single occurrence is swapped only where a whole entry equals it.
+                        LineNames = ReplaceLineName(LineNames, old_line_name, new_line_name);
                     }
                 }
                 else
