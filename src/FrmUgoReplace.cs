@@ -1472,9 +1472,9 @@ namespace TelroVex
 																	});
 																	if (ZKPSElem != null)
 																	{
-																		// A text replace inside UgoHandle swaps the erased
-																		// reference's handle for the new one.
-																		ZKPSElem.UgoHandle = ZKPSElem.UgoHandle.Replace(XmlUtils.GetAttributValue(xmlnode, "handle", ""), RecElem.Handle);
+																		// The erased reference's handle is swapped for the
+																		// new one, matching whole handles only.
+																		ZKPSElem.UgoHandle = string.Join(";", Array.ConvertAll(ZKPSElem.UgoHandle.Split(';'), h => h == XmlUtils.GetAttributValue(xmlnode, "handle", "") ? RecElem.Handle : h));
 																	}
 																}
 																

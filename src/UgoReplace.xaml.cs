@@ -1257,7 +1257,7 @@ namespace TelroVex
                                                         // the new one. This runs only when the new device
                                                         // received a non-empty zkps value carried over from
                                                         // the old one.
-                                                        ZKPSRecordOld.UgoHandle = ZKPSRecordOld.UgoHandle.Replace(XmlUtils.GetAttributValue(dataNodeold, "handle", ""), OldRecord.Handle);
+                                                        ZKPSRecordOld.UgoHandle = string.Join(";", Array.ConvertAll(ZKPSRecordOld.UgoHandle.Split(';'), h => h == XmlUtils.GetAttributValue(dataNodeold, "handle", "") ? OldRecord.Handle : h));
                                                     }
                                                 }
                                                 OldRecord.XmlContent = nodecopy.OuterXml;
