@@ -37,9 +37,8 @@ namespace TelroVex
             string curArrName = Autodesk.AutoCAD.ApplicationServices.Core.Application.GetSystemVariable("DIMBLK")
                 as string;
             Autodesk.AutoCAD.ApplicationServices.Core.Application.SetSystemVariable("DIMBLK", newArrName);
-            // Restore the current setting
-            if (curArrName.Length > 0)
-                Autodesk.AutoCAD.ApplicationServices.Core.Application.SetSystemVariable("DIMBLK", curArrName);
+            // Restore the current setting; an empty DIMBLK (the default arrow) is set back with "."
+            Autodesk.AutoCAD.ApplicationServices.Core.Application.SetSystemVariable("DIMBLK", curArrName.Length > 0 ? curArrName : ".");
             // Find the block matching the current setting
             // (or the same one, if nothing was reset)
             using (Transaction tr = db.TransactionManager.StartTransaction())
