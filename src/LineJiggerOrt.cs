@@ -291,6 +291,10 @@ namespace TelroVex
             {
                 return false;
             }
+            finally
+            {
+                acDocument.Editor.PointMonitor -= Editor_PointMonitor;
+            }
         }
     }
 

@@ -224,6 +224,10 @@ namespace TelroVex
                 return false;
             }
             catch { return false; }
+            finally
+            {
+                doc.Editor.PointMonitor -= new PointMonitorEventHandler(Editor_PointMonitor);
+            }
         }
     }
 }
