@@ -56,6 +56,10 @@ namespace TelroVex.Tests
             Assert.Equal(BaseUtils.LayerName(Globals.Const_Area), outline.Layer);
             Assert.Equal(new[] { new Point2d(0, 20000), new Point2d(1000, 20000), new Point2d(1000, 20500), new Point2d(0, 20500) },
                 Enumerable.Range(0, outline.NumberOfVertices).Select(outline.GetPoint2dAt).ToArray());
+            // esc at the second corner: nothing is drawn or listed
+            CreateArea("Склад 2", 0, "0,21000", "esc");
+            Assert.Empty(AreaOutlines("Склад 2"));
+            Assert.DoesNotContain(Globals.AreaList, a => a.AreaName == "Склад 2");
         }
 
         [Fact]

@@ -117,6 +117,27 @@ namespace TelroVex.Tests
         }
 
         [Fact]
+        public void CableInsert_UnderAMovedUcs_ContinuesOnlyTheLineAtThePick()
+        {
+            InsertDevices("2100000002", "100,12500");
+            DrawLineFrom("100,12500", "600,12500");
+            CabelRecord first = Globals.LineList.Last();
+            int lines = Globals.LineList.Count;
+            Matrix3d world = ProgramHost.Document.Editor.CurrentUserCoordinateSystem;
+            ProgramHost.Document.Editor.CurrentUserCoordinateSystem = Matrix3d.Displacement(new Vector3d(5000, 5000, 0));
+            try
+            {
+                // the user picks 2000 units beside the loose end (-4400,7500 in this UCS), where nothing lies
+                ProgramHost.Run("tordezo-cable-insert", "-2400,7500", "-2400,8000", "esc");
+                Assert.Equal(lines, Globals.LineList.Count);
+                ProgramHost.Run("tordezo-cable-insert", "-4400,7500", "-4400,8000", "esc");
+                Assert.NotSame(first, Globals.LineList.Last());
+                Assert.Equal(first.lsName, Globals.LineList.Last().lsName);
+            }
+            finally { ProgramHost.Document.Editor.CurrentUserCoordinateSystem = world; }
+        }
+
+        [Fact]
         public void CableInsert_AtTheEndOfTwoLines_OffersThemInFrmLineContinue()
         {
             InsertDevices("2100000002", "100,2500");

@@ -86,6 +86,22 @@ namespace TelroVex.Tests
             .Select(id => (AttributeReference)tr.GetObject(id, OpenMode.ForRead)).Where(a => a.Tag == "PSTN").Select(a => a.TextString).FirstOrDefault());
 
         [Fact]
+        public void EquipmentInsert_ClickingInAndOutOfTheEmptySearchBox_KeepsTheDeviceList()
+        {
+            ProgramHost.Run("tordezo-equipment-insert");
+            InsertBLocks f = ProgramHost.Form<InsertBLocks>();
+            DataGridView list = Field<DataGridView>(f, "ListDevices");
+            TreeView tree = Field<TreeView>(f, "TreeViewGroups");
+            tree.SelectedNode = tree.Nodes.Find(",10,", true).Single();
+            string[] shown = list.Rows.Cast<DataGridViewRow>().Select(r => (string)r.Cells[0].Value).ToArray();
+            Field<TextBox>(f, "edtFind").Focus();
+            list.Focus();
+            Assert.Equal(new[] { "ИП 101-1", "ИП 212-1", "ИП 212-1Р" }, shown);
+            Assert.Equal(shown, list.Rows.Cast<DataGridViewRow>().Select(r => (string)r.Cells[0].Value));
+            ProgramHost.CloseForms();
+        }
+
+        [Fact]
         public void EquipmentInsert_PlacesNumberedBlocksWithRecordAndXrecord()
         {
             string lowestFree = UgoUtils.GetUniquePosition("ИП", "address");
@@ -476,6 +492,17 @@ namespace TelroVex.Tests
             Assert.Equal(name, Attr(xml, "position_name"));
             Assert.Equal("10001", Attr(xml, "doc_code"));
             Assert.Equal(name, Label(new UgoRecord { Handle = riser.Handle }));
+        }
+
+        [Fact]
+        public void EquipmentInsert_RiserWithTopAndBottomText_LeavesDimblkAsItWas()
+        {
+            InsertBLocks f = OpenInsert("2100000004");
+            Field<CustomClass>(f, "myProperties").GetPropertyByID("text_top").Value = "Верх";
+            Field<CustomClass>(f, "myProperties").GetPropertyByID("text_bottom").Value = "Низ";
+            Place(f, "20000,18000");
+            ProgramHost.CloseForms();
+            Assert.NotEqual("_NONE", Autodesk.AutoCAD.ApplicationServices.Core.Application.GetSystemVariable("DIMBLK"));
         }
     }
 }

@@ -207,6 +207,28 @@ namespace TelroVex.Tests
             Assert.DoesNotContain(Globals.UgoList, u => u.Handle == handle);
         }
 
+        [Fact]
+        public void ProjectDrawingReadAgain_IsNotWrittenAgain()
+        {
+            CableTests.InsertDevices("2100000002", "100,300");
+            string handle = Globals.UgoList.Last().Handle;
+            CableTests.DrawLineFrom("100,300", "600,300");
+            string line = Globals.LineList.Last().Handle;
+            try
+            {
+                BaseUtils.SaveDocument(ProgramHost.Document);
+                BaseUtils.ReadOneDwgFile(ProgramHost.DrawingPath, true);
+                DateTime written = new DateTime(2020, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+                File.SetLastWriteTimeUtc(ProgramHost.DrawingPath, written);
+                BaseUtils.ReadOneDwgFile(ProgramHost.DrawingPath, true);
+                Assert.Equal(written, File.GetLastWriteTimeUtc(ProgramHost.DrawingPath));
+            }
+            finally
+            {
+                EraseAndSave(handle, line);
+            }
+        }
+
         // ---------------------------------------------------------------- J4
 
         [Fact]
@@ -615,6 +637,40 @@ namespace TelroVex.Tests
                 ProgramHost.CloseForms();
                 RestoreDemo();
                 EraseAndSave(handle);
+            }
+        }
+
+        [Fact]
+        public void ProjectCheck_ListsAnUnreadableDrawing_AndFindOnItDoesNothing()
+        {
+            string bcadPath = ProgramHost.ProjectPath + "\\BCP.bcad";
+            string bcadText = File.ReadAllText(bcadPath);
+            string broken = Path.Combine(ProgramHost.Root, "Broken.dwg");
+            File.WriteAllText(broken, "not a drawing");
+            try
+            {
+                var manager = new FrmProjectManager();
+                ProgramHost.WithDialogsClosed(() => manager.Show());
+                Answering(d => ChooseFile(d, broken), () => Field<ToolStripButton>(manager, "btnAddDwg").PerformClick());
+                ProgramHost.CloseForms();
+                ProgramHost.Run("tordezo-project-check");
+                ProgramHost.WithDialogsClosed(() => Field<Button>(ProgramHost.Form<FrmProjectCheck>(), "btnVerify").PerformClick());
+                FrmErrorList list = ProgramHost.Form<FrmErrorList>();
+                Assert.NotNull(list);
+                DataGridViewRow row = Field<DataGridView>(list, "dgvErrorList").Rows.Cast<DataGridViewRow>()
+                    .Single(r => r.Cells[2].Value.ToString() == "Не удалось проверить чертеж");
+                Assert.Equal("Broken.dwg", row.Cells[0].Value);
+                row.Selected = true;
+                Field<Button>(list, "btnFind").PerformClick();
+                Assert.Equal(ProgramHost.DrawingPath, ProgramHost.Document.Name);
+            }
+            finally
+            {
+                ProgramHost.CloseForms();
+                File.WriteAllText(bcadPath, bcadText);
+                File.Delete(ProgramHost.ProjectPath + "\\Dwg\\Broken.dwg");
+                Globals.DwgList.Remove("Broken.dwg");
+                RestoreDemo();
             }
         }
 

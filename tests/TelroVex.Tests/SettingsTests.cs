@@ -97,6 +97,40 @@ namespace TelroVex.Tests
             }
         }
 
+        [Fact]
+        public void ProgramOptions_UgoTab_KeepsAHeightTypedForTwoDevicesWithoutSettingsUnderTheirOwnCategories()
+        {
+            string settings = File.ReadAllText(Globals.ProjectSettings);
+            ProgramHost.Run("tordezo-program-options");
+            FrmProjectSettings f = ProgramHost.Form<FrmProjectSettings>();
+            try
+            {
+                ProgramHost.Field<TabControl>(f, "tabControl1").SelectedTab = ProgramHost.Field<TabPage>(f, "tabUGOSettings");
+                DataGridView devices = ProgramHost.Field<DataGridView>(f, "ListDevices");
+                // the user clicks "КР-4" and takes the next row ("ППК-2") too with Shift+Down
+                ProgramHost.Click(devices, 0, devices.Rows.Cast<DataGridViewRow>().Single(r => (string)r.Cells[0].Value == "КР-4").Index);
+                ProgramHost.Call(devices, "OnKeyDown", new KeyEventArgs(Keys.Shift | Keys.Down));
+                Assert.Equal(2, devices.SelectedRows.Count);
+                TextBox height = ProgramHost.Field<TextBox>(f, "txtB_mounting_height");
+                height.Focus();
+                height.Text = "2.5";
+                ProgramHost.WithDialogsClosed(() => ProgramHost.Press(ProgramHost.Field<Button>(f, "btnSave")));
+                XmlDocument saved = Load(Globals.ProjectSettings);
+                foreach (string id in new[] { "2100000003", "2100000002" })
+                {
+                    XmlElement ugo = (XmlElement)saved.SelectSingleNode("//UGO[@id='" + id + "']");
+                    Assert.Equal("2.5", ugo.GetAttribute("mounting_height"));
+                    Assert.Equal(Globals.xmlEquipment.SelectSingleNode("//equipment[@id='" + id + "']/@category").Value, ugo.GetAttribute("category"));
+                }
+            }
+            finally
+            {
+                File.WriteAllText(Globals.ProjectSettings, settings);
+                Globals.xmlSettings.Load(Globals.ProjectSettings);
+                ProgramHost.CloseForms();
+            }
+        }
+
         private static int Row(DataGridView grid, string layer) => grid.Rows.Cast<DataGridViewRow>().Single(r => (string)r.Cells["LayerName"].Value == layer).Index;
 
         [Fact]
