@@ -3,7 +3,7 @@ namespace TelroVex
     partial class FrmProjectSettings
     {
         // The fields of these controls are declared in FrmProjectSettings.cs, Dispose is in
-        // FrmProjectSettings.6.cs.
+        // FrmProjectSettings.UgoPanelAndDispose.cs.
 
         private void InitializeComponent()
         {

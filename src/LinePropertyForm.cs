@@ -3,7 +3,7 @@ using System.Windows.Forms;
 namespace TelroVex
 {
     /// <summary>
-    /// Line properties window. RepStructShema.8.cs imports it with "using static"; nothing of it
+    /// Line properties window. RepStructShema.TreeHelpers.cs imports it with "using static"; nothing of it
     /// is called there, and no code opens it.
     /// </summary>
     public partial class LinePropertyForm : Form

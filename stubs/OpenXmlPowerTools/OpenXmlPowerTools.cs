@@ -1,5 +1,5 @@
 // Replacement for the OpenXmlPowerTools library, written for this project.
-// The program only imports the namespace (LinkObjects.10.cs: `using OpenXmlPowerTools;`) and calls
+// The program only imports the namespace (LinkObjects.UgoPorts.cs: `using OpenXmlPowerTools;`) and calls
 // nothing from it, so this assembly declares the namespace and nothing more.
 namespace OpenXmlPowerTools
 {
