@@ -136,16 +136,16 @@ namespace TelroVex
         {
             // The new id comes from the "id" attribute of the XML given by the dialog, not from
             // the entity.
-            pp p = default(pp);
+            SelectedCabel cabel = default(SelectedCabel);
             Document doc = CadApp.DocumentManager.MdiActiveDocument;
             Database db = doc.Database;
 
-            p.docxml = new XmlDocument();
-            p.docxml.LoadXml(CabelDescription);
-            XmlNode node1 = p.docxml.DocumentElement;
-            p.Cabel_ID = XmlUtils.GetAttributValue(node1, "id", "");
+            cabel.docxml = new XmlDocument();
+            cabel.docxml.LoadXml(CabelDescription);
+            XmlNode node1 = cabel.docxml.DocumentElement;
+            cabel.Cabel_ID = XmlUtils.GetAttributValue(node1, "id", "");
             // The full name is computed here but the later steps only use the id.
-            p.CabelFullName = XmlUtils.GetFullCabelName(p.Cabel_ID);
+            cabel.CabelFullName = XmlUtils.GetFullCabelName(cabel.Cabel_ID);
 
             using (doc.LockDocument())
             {
@@ -186,7 +186,7 @@ namespace TelroVex
                                             // is what carries it into the drawing.
                                             docxml.LoadXml(rcd.XmlContent);
                                             node = docxml.DocumentElement;
-                                            XmlUtils.SetAttributValue(node, "id", p.Cabel_ID);
+                                            XmlUtils.SetAttributValue(node, "id", cabel.Cabel_ID);
                                             rcd.XmlContent = docxml.OuterXml;
                                             // IsChanged marks the record so that UpdateDwg writes
                                             // it back.
@@ -200,7 +200,7 @@ namespace TelroVex
                                     XmlNode segNode = docxml.DocumentElement;
                                     // Region 1 spreads the change to the whole connected line. An
                                     // empty new id is never spread.
-                                    if (p.Cabel_ID != "" && Region == 1)
+                                    if (cabel.Cabel_ID != "" && Region == 1)
                                     {
                                         CabelRecord rcd = Globals.LineList.Find(delegate (CabelRecord Item) { return Item.Handle == SegHandle; });
                                         if (rcd != null)
@@ -218,7 +218,7 @@ namespace TelroVex
                                                     {
                                                         docxml.LoadXml(rcd1.XmlContent);
                                                         XmlNode node2 = docxml.DocumentElement;
-                                                        XmlUtils.SetAttributValue(node2, "id", p.Cabel_ID);
+                                                        XmlUtils.SetAttributValue(node2, "id", cabel.Cabel_ID);
                                                         rcd1.XmlContent = docxml.OuterXml;
                                                         rcd1.IsChanged = true;
                                                     }
