@@ -20,10 +20,10 @@ namespace TelroVex
         /// </summary>
         public static void DoCheck(List<String> DwgFilesToCheck)
         {
-           DoCheck1(DwgFilesToCheck);
+           CheckDrawings(DwgFilesToCheck);
 
         }
-        public static void DoCheck1(List<String> DwgFilesToCheck)
+        public static void CheckDrawings(List<String> DwgFilesToCheck)
         {
             List<ProjectErrorRecord> ErrorsList = new List<ProjectErrorRecord>();
 

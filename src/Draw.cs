@@ -117,7 +117,7 @@ namespace TelroVex
         }
 
         //отрисовка отрезков и штриховки или полигона и штриховки
-        public static List<string> dr_ha(Point3dCollection list_point, Point3d start_point, string layer, string acc, string len, string angl_diap, double scale, double hatch_angle, string hatch, Color ColorDefault = null)
+        public static List<string> DrawZoneRaysAndHatch(Point3dCollection list_point, Point3d start_point, string layer, string acc, string len, string angl_diap, double scale, double hatch_angle, string hatch, Color ColorDefault = null)
         {
             // Decimal commas in the layer name become dots.
             layer = layer.Replace(',', '.');
@@ -465,11 +465,11 @@ namespace TelroVex
                         }
 
                     }
-                    List<string> Handles = dr_ha(CrossLoopPoints, place, layer, accuracy.ToString(), LenZone.ToString(), angl_diap, DrawingParam, HatchAngle, Hatch, ColorRange);
+                    List<string> Handles = DrawZoneRaysAndHatch(CrossLoopPoints, place, layer, accuracy.ToString(), LenZone.ToString(), angl_diap, DrawingParam, HatchAngle, Hatch, ColorRange);
                     if (Handles.Count > 0)
                     {
                         XmlUtils.SetAttributValue(ugoNode, "Hatch_Handle", Handles[0]);
-                        // Handles.Count is always 2 from dr_ha, so both indexes exist whenever the
+                        // Handles.Count is always 2 from DrawZoneRaysAndHatch, so both indexes exist whenever the
                         // count check passes.
                         XmlUtils.SetAttributValue(ugoNode, "Circle_Handle", Handles[1]);
 

@@ -2043,7 +2043,7 @@ namespace TelroVex
                 // This position is provisional. The table is moved again after
                 // InsertAndFormatTable, once its height is known.
                 TableKP.Position = new Point3d(InsertPoint.X + Globals.LeftMargin * dwgParams.Scale, InsertPoint.Y + (MaxY - 5) * dwgParams.Scale, InsertPoint.Z);
-                wy(ref TableKP);
+                AddOfferHeaderRow(ref TableKP);
                 int m = 0;
                 int j = 0;
                 JsonOut myCollection = new JsonOut();
@@ -2628,7 +2628,7 @@ namespace TelroVex
         /// Builds the header row. Deleting the original row and column at index 0 leaves one header
         /// row of height 8 and five columns of widths 5, 100, 25, 24 and 35, 189 in all.
         /// </summary>
-        internal static void wy(ref Table tb)
+        internal static void AddOfferHeaderRow(ref Table tb)
         {
             tb.InsertRows(tb.Rows.Count, 8, 1);
             tb.InsertColumns(tb.Columns.Count, 5, 1);

@@ -444,7 +444,7 @@ namespace TelroVex
                 }
             }
             // When no parent was found, every other line touching either device is passed to
-            // AddEvil for that device.
+            // AddLineNodeToUgo for that device.
             if (UGO_Parent == null)
             {
                 //Если мы не строим схему с подключением, значит надо для всех иных линий, по которым зацеплены наши УГО
@@ -458,11 +458,11 @@ namespace TelroVex
                             if (ChainLine.UGO_1.Handle == UGO_1.Handle ||
                                 ChainLine.UGO_2.Handle == UGO_1.Handle)
                             {
-                                AddEvil(UGO_1, ChainLine.LineName, Tree);
+                                AddLineNodeToUgo(UGO_1, ChainLine.LineName, Tree);
                             }
                             if (ChainLine.UGO_1.Handle == UGO_2.Handle ||
                                 ChainLine.UGO_2.Handle == UGO_2.Handle)
-                                AddEvil(UGO_2, ChainLine.LineName, Tree);
+                                AddLineNodeToUgo(UGO_2, ChainLine.LineName, Tree);
                         }
                     }
                 }

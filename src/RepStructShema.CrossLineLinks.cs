@@ -61,7 +61,7 @@ namespace TelroVex
         /// Hangs another line that passes through the device under the device's node, as a line
         /// node of its own, once.
         /// </summary>
-        public static void AddEvil(UGO Ugo, string LineName, TreeView Tree)
+        public static void AddLineNodeToUgo(UGO Ugo, string LineName, TreeView Tree)
         {
             if (Ugo == null || string.IsNullOrEmpty(Ugo.Handle))
                 return;

@@ -123,7 +123,7 @@ namespace TelroVex
          // On a 64-bit process the handle string is parsed as decimal, on 32-bit as hexadecimal,
          // so the same text yields different handles depending on IntPtr.Size; callers must pass
          // the string in the matching base.
-         int bits = RepStructShemaNew.GetAcadBirate();
+         int bits = RepStructShemaNew.GetProcessBitness();
          if (bits == 32)
          {
             decValue = Convert.ToInt64(StrHandle, 16);
@@ -148,7 +148,7 @@ namespace TelroVex
          return id;
       }
 
-      public static int GetAcadBirate()
+      public static int GetProcessBitness()
       {
          int bits;
          // IntPtr.Size is 8 in a 64-bit process and 4 in a 32-bit one, so this reports the bitness
