@@ -219,8 +219,8 @@ namespace TelroVex
                     TextField.Tag = item.tag;
 
                     DataGridViewImageCell ImageField = new DataGridViewImageCell();
-                    ImageField.Value = item.Iz_name;
-                    ImageField.Tag = item.Iz_tag;
+                    ImageField.Value = item.FavImage;
+                    ImageField.Tag = item.FavState;
 
                     DataGridViewRow NewRow = new DataGridViewRow();
                     NewRow.Cells.AddRange(new DataGridViewCell[] { TextField, ImageField });

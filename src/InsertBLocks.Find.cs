@@ -125,8 +125,8 @@ namespace TelroVex
                     DataGridViewImageCell imgCell = new DataGridViewImageCell();
                     // The image cell's Value holds the icon and its Tag holds the like or unlike
                     // flag.
-                    imgCell.Value = item.Iz_name;
-                    imgCell.Tag = item.Iz_tag;
+                    imgCell.Value = item.FavImage;
+                    imgCell.Tag = item.FavState;
 
                     DataGridViewRow row = new DataGridViewRow();
                     row.Cells.AddRange(new DataGridViewCell[] { txtCell, imgCell });

@@ -906,8 +906,8 @@ namespace TelroVex
                             t.Tag = item.tag;
 
                             DataGridViewImageCell e4 = new DataGridViewImageCell();
-                            e4.Value = item.Iz_name;
-                            e4.Tag = item.Iz_tag;
+                            e4.Value = item.FavImage;
+                            e4.Tag = item.FavState;
 
                             DataGridViewRow r = new DataGridViewRow();
                             r.Cells.AddRange(t, e4);

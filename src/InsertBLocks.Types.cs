@@ -64,15 +64,15 @@ namespace TelroVex
     {
         public string name;
         public XmlNode tag;
-        public Bitmap Iz_name;
-        public string Iz_tag;
+        public Bitmap FavImage;
+        public string FavState;
 
-        public Items_list_with_image(string name, XmlNode tag, Bitmap Iz_name, string Iz_tag)
+        public Items_list_with_image(string name, XmlNode tag, Bitmap FavImage, string FavState)
         {
             this.name = name;
             this.tag = tag;
-            this.Iz_name = Iz_name;
-            this.Iz_tag = Iz_tag;
+            this.FavImage = FavImage;
+            this.FavState = FavState;
         }
     }
 

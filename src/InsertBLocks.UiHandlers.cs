@@ -61,8 +61,8 @@ namespace TelroVex
                             tb.Value = ilist.name;
                             tb.Tag = ilist.tag;
                             DataGridViewImageCell ic = new DataGridViewImageCell();
-                            ic.Value = ilist.Iz_name;
-                            ic.Tag = ilist.Iz_tag;
+                            ic.Value = ilist.FavImage;
+                            ic.Tag = ilist.FavState;
                             DataGridViewRow dr = new DataGridViewRow();
                             dr.Cells.AddRange(tb, ic);
 
@@ -89,8 +89,8 @@ namespace TelroVex
                             tb.Value = ilist.name;
                             tb.Tag = ilist.tag;
                             DataGridViewImageCell ic = new DataGridViewImageCell();
-                            ic.Value = ilist.Iz_name;
-                            ic.Tag = ilist.Iz_tag;
+                            ic.Value = ilist.FavImage;
+                            ic.Tag = ilist.FavState;
                             DataGridViewRow dr = new DataGridViewRow();
                             dr.Cells.AddRange(tb, ic);
 
@@ -737,8 +737,8 @@ namespace TelroVex
                         tb2.Value = ilist.name;
                         tb2.Tag = ilist.tag;
                         DataGridViewImageCell ic = new DataGridViewImageCell();
-                        ic.Value = ilist.Iz_name;
-                        ic.Tag = ilist.Iz_tag;
+                        ic.Value = ilist.FavImage;
+                        ic.Tag = ilist.FavState;
                         DataGridViewRow dr = new DataGridViewRow();
                         dr.Cells.AddRange(tb2, ic);
 

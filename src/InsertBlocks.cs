@@ -614,8 +614,8 @@ namespace TelroVex
 					dataGridViewTextBoxCell.Value =  items_list_with_image.name;
 					dataGridViewTextBoxCell.Tag =  items_list_with_image.tag;
 					DataGridViewImageCell dataGridViewImageCell = new DataGridViewImageCell();
-					dataGridViewImageCell.Value =  items_list_with_image.Iz_name;
-					dataGridViewImageCell.Tag =  items_list_with_image.Iz_tag;
+					dataGridViewImageCell.Value =  items_list_with_image.FavImage;
+					dataGridViewImageCell.Tag =  items_list_with_image.FavState;
 					DataGridViewRow dataGridViewRow = new DataGridViewRow();
 					dataGridViewRow.Cells.AddRange( new DataGridViewCell[]
 					{
@@ -635,8 +635,8 @@ namespace TelroVex
 					dataGridViewTextBoxCell2.Value =  items_list_with_image2.name;
 					dataGridViewTextBoxCell2.Tag =  items_list_with_image2.tag;
 					DataGridViewImageCell dataGridViewImageCell2 = new DataGridViewImageCell();
-					dataGridViewImageCell2.Value =  items_list_with_image2.Iz_name;
-					dataGridViewImageCell2.Tag =  items_list_with_image2.Iz_tag;
+					dataGridViewImageCell2.Value =  items_list_with_image2.FavImage;
+					dataGridViewImageCell2.Tag =  items_list_with_image2.FavState;
 					DataGridViewRow dataGridViewRow2 = new DataGridViewRow();
 					dataGridViewRow2.Cells.AddRange( new DataGridViewCell[]
 					{
