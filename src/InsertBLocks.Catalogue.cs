@@ -363,7 +363,7 @@ namespace TelroVex
         /// than five typed nodes. The list is then filled and the default global setting rotate_ugo
         /// is added if absent.
         /// </summary>
-        private void FrmUgoInsert_Shown(object sender, EventArgs e)
+        private void InsertBLocks_Shown(object sender, EventArgs e)
         {
             if (Globals.xmlEquipmentTreeView.ChildNodes.Count == 0)
             {
@@ -425,7 +425,7 @@ namespace TelroVex
 
             // Called with null arguments to bring the parameter panel in line with the current
             // selection. The handler must accept null sender and args.
-            ListViewDevices_SelectedIndexChanged(null, null);
+            DeviceList_SelectionChanged(null, null);
            
             XmlElement rootGB = Globals.xmlGlobalBC.DocumentElement;
             if (rootGB != null)

@@ -228,22 +228,22 @@ namespace TelroVex
         {
             // Entering any device list or switching tabs refreshes the same selection-dependent
             // view, so the handler is reused with no sender.
-            ListViewDevices_SelectedIndexChanged(null, null);
+            DeviceList_SelectionChanged(null, null);
         }
 
         private void ListFavoriteDevices_Enter(object sender, System.EventArgs e)
         {
-            ListViewDevices_SelectedIndexChanged(null, null);
+            DeviceList_SelectionChanged(null, null);
         }
 
         private void ListViewLastUsed_Enter(object sender, System.EventArgs e)
         {
-            ListViewDevices_SelectedIndexChanged(null, null);
+            DeviceList_SelectionChanged(null, null);
         }
 
         private void tabControl1_Selecting(object sender, TabControlCancelEventArgs e)
         {
-            ListViewDevices_SelectedIndexChanged(null, null);
+            DeviceList_SelectionChanged(null, null);
         }
 
         public void tabl_Load(string name, string value = "", string tag = "", string tag_name = "")
@@ -283,7 +283,7 @@ namespace TelroVex
             }
         }
 
-        private void dataGridView1_CellContentClick(object sender, DataGridViewCellEventArgs e)
+        private void Info_data_CellClick(object sender, DataGridViewCellEventArgs e)
         {
             object objTag = null;
             try

@@ -138,7 +138,7 @@ namespace TelroVex
             {
                 // This runs in finally, so the selection handler refreshes even when the search
                 // throws or the grid is left empty.
-                ListViewDevices_SelectedIndexChanged(null, null);
+                DeviceList_SelectionChanged(null, null);
             }
         }
     }

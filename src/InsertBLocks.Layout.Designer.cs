@@ -272,10 +272,10 @@ namespace TelroVex
             ListDevices.Size = new System.Drawing.Size(475, 332);
             ListDevices.TabIndex = 5;
             ListDevices.TabStop = false;
-            ListDevices.CellMouseClick += new DataGridViewCellMouseEventHandler(this.DataGridView2_CellContentClick);
+            ListDevices.CellMouseClick += new DataGridViewCellMouseEventHandler(this.DeviceList_CellMouseClick);
             ListDevices.CellMouseDoubleClick += ListDevices_CellMouseDoubleClick;
             ListDevices.Scroll += new ScrollEventHandler(this.ListDevices_Scroll);
-            ListDevices.SelectionChanged += new EventHandler(this.ListViewDevices_SelectedIndexChanged);
+            ListDevices.SelectionChanged += new EventHandler(this.DeviceList_SelectionChanged);
             ListDevices.Enter += new EventHandler(this.ListViewDevices_Enter);
             ListDevices.MouseMove += new MouseEventHandler(this.ListDevices_MouseMove);
             // 
@@ -332,9 +332,9 @@ namespace TelroVex
             ListFavoriteDevices.ShowRowErrors = false;
             ListFavoriteDevices.Size = new System.Drawing.Size(475, 332);
             ListFavoriteDevices.TabIndex = 6;
-            ListFavoriteDevices.CellMouseClick += new DataGridViewCellMouseEventHandler(this.DataGridView2_CellContentClick);
+            ListFavoriteDevices.CellMouseClick += new DataGridViewCellMouseEventHandler(this.DeviceList_CellMouseClick);
             ListFavoriteDevices.CellMouseDoubleClick += ListFavoriteDevice_CellMouseDoubleClick;
-            ListFavoriteDevices.SelectionChanged += new EventHandler(this.ListViewDevices_SelectedIndexChanged);
+            ListFavoriteDevices.SelectionChanged += new EventHandler(this.DeviceList_SelectionChanged);
             ListFavoriteDevices.Enter += new EventHandler(this.ListFavoriteDevices_Enter);
             ListFavoriteDevices.MouseMove += new MouseEventHandler(this.ListDevices_MouseMove);
             // 
@@ -417,9 +417,9 @@ namespace TelroVex
             ListLastDevices.Size = new System.Drawing.Size(475, 332);
             ListLastDevices.TabIndex = 8;
             ListLastDevices.TabStop = false;
-            ListLastDevices.CellMouseClick += DataGridView2_CellContentClick;
+            ListLastDevices.CellMouseClick += DeviceList_CellMouseClick;
             ListLastDevices.CellMouseDoubleClick += ListLastDevices_CellMouseDoubleClick;
-            ListLastDevices.SelectionChanged += ListViewDevices_SelectedIndexChanged;
+            ListLastDevices.SelectionChanged += DeviceList_SelectionChanged;
             ListLastDevices.Enter += ListViewLastUsed_Enter;
             ListLastDevices.MouseMove += ListDevices_MouseMove;
             // 
@@ -621,7 +621,7 @@ namespace TelroVex
             Table_params.RowStyles.Add(new System.Windows.Forms.RowStyle(System.Windows.Forms.SizeType.Absolute, 172F));
             Table_params.Size = new System.Drawing.Size(280, 158);
             Table_params.TabIndex = 20;
-            Table_params.MouseDown += new MouseEventHandler(pictureBox2_MouseDown);
+            Table_params.MouseDown += new MouseEventHandler(ParamsPanel_MouseDown);
             // 
             // tableLayoutPanel2
             // 
@@ -651,7 +651,7 @@ namespace TelroVex
             UGOImage.SizeMode = System.Windows.Forms.PictureBoxSizeMode.Zoom;
             UGOImage.TabIndex = 18;
             UGOImage.TabStop = false;
-            UGOImage.MouseDown += new MouseEventHandler(pictureBox2_MouseDown);
+            UGOImage.MouseDown += new MouseEventHandler(ParamsPanel_MouseDown);
             // 
             // fake_space
             // 
@@ -677,7 +677,7 @@ namespace TelroVex
             lab_par.TabIndex = 15;
             lab_par.Text = "Параметры вставки";
             lab_par.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
-            lab_par.MouseDown += new MouseEventHandler(pictureBox2_MouseDown);
+            lab_par.MouseDown += new MouseEventHandler(ParamsPanel_MouseDown);
             // 
             // panel1
             // 
@@ -959,8 +959,8 @@ namespace TelroVex
             Info_data.Size = new System.Drawing.Size(304, 357);
             Info_data.TabIndex = 103;
             Info_data.TabStop = false;
-            Info_data.CellClick += new DataGridViewCellEventHandler(this.dataGridView1_CellContentClick);
-            Info_data.RowStateChanged += new DataGridViewRowStateChangedEventHandler(this.dataGridView1_RowStateChanged);
+            Info_data.CellClick += new DataGridViewCellEventHandler(this.Info_data_CellClick);
+            Info_data.RowStateChanged += new DataGridViewRowStateChangedEventHandler(this.Info_data_RowStateChanged);
             Info_data.MouseDown += new MouseEventHandler(Info_data_MouseDown);
             // 
             // name
@@ -1187,10 +1187,10 @@ namespace TelroVex
             StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
             Text = "TelroVex - Вставка условно-графического обозначения";
             TopMost = true;
-            FormClosed += new FormClosedEventHandler(this.Form2_FormClosed);
-            Load += new EventHandler(this.Form2_Load);
-            Shown += new EventHandler(this.FrmUgoInsert_Shown);
-            KeyDown += new KeyEventHandler(this.FrmUgoInsert_KeyDown);
+            FormClosed += new FormClosedEventHandler(this.InsertBLocks_FormClosed);
+            Load += new EventHandler(this.InsertBLocks_Load);
+            Shown += new EventHandler(this.InsertBLocks_Shown);
+            KeyDown += new KeyEventHandler(this.InsertBLocks_KeyDown);
             splitContainer1.Panel1.ResumeLayout(false);
             splitContainer1.Panel2.ResumeLayout(false);
             ((System.ComponentModel.ISupportInitialize)(splitContainer1)).EndInit();

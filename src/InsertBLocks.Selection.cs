@@ -21,7 +21,7 @@ namespace TelroVex
         /// focused list or the search controls do. When nothing is selected, the panel is cleared
         /// and the placeholder picture is shown.
         /// </summary>
-        private void ListViewDevices_SelectedIndexChanged(object sender, System.EventArgs e)
+        private void DeviceList_SelectionChanged(object sender, System.EventArgs e)
         {
             this.Cursor = Cursors.WaitCursor;
             List<Souse_List> my_list = new List<Souse_List>();

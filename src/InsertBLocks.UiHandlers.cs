@@ -21,7 +21,7 @@ namespace TelroVex
 {
     public partial class InsertBLocks : System.Windows.Forms.Form
     {
-        private void DataGridView2_CellContentClick(object sender, DataGridViewCellMouseEventArgs e)
+        private void DeviceList_CellMouseClick(object sender, DataGridViewCellMouseEventArgs e)
         {
             if (splitContainer1.ActiveControl == ListDevices && ListDevices.Rows.Count > 0)
             {
@@ -30,7 +30,7 @@ namespace TelroVex
                 // heart click.
                 if (ListDevices[e.ColumnIndex, e.RowIndex].Tag.GetType().Name == "XmlElement")
                 {
-                    ListViewDevices_SelectedIndexChanged(null, null);
+                    DeviceList_SelectionChanged(null, null);
                 }
                 // если изображение - лайк
                 else if (ListDevices[e.ColumnIndex, e.RowIndex].Tag.ToString() == "unlike")
@@ -126,7 +126,7 @@ namespace TelroVex
             {
                 if (ListFavoriteDevices[e.ColumnIndex, e.RowIndex].Tag.GetType().Name == "XmlElement")
                 {
-                    ListViewDevices_SelectedIndexChanged(null, null);
+                    DeviceList_SelectionChanged(null, null);
                 }
                 else if (ListFavoriteDevices[e.ColumnIndex, e.RowIndex].Tag.ToString() == "like")
                 {
@@ -167,7 +167,7 @@ namespace TelroVex
             {
                 if (ListLastDevices[e.ColumnIndex, e.RowIndex].Tag.GetType().Name == "XmlElement")
                 {
-                    ListViewDevices_SelectedIndexChanged(null, null);
+                    DeviceList_SelectionChanged(null, null);
                 }
             }
         }
@@ -346,7 +346,7 @@ namespace TelroVex
             }
         }
 
-        private void dataGridView1_RowStateChanged(object sender, DataGridViewRowStateChangedEventArgs e)
+        private void Info_data_RowStateChanged(object sender, DataGridViewRowStateChangedEventArgs e)
         {
             DataGridViewRow dataGridViewRow1 = e.Row;
 
@@ -475,7 +475,7 @@ namespace TelroVex
         }
 
         [Browsable(true)]
-        private void pictureBox2_MouseDown(object sender, MouseEventArgs e)
+        private void ParamsPanel_MouseDown(object sender, MouseEventArgs e)
         {
             tag_bol(1);
         }
@@ -493,7 +493,7 @@ namespace TelroVex
         /// <summary>
         /// Tab captions are drawn centred. Only a tab whose text is "Notes" is bold.
         /// </summary>
-        private void tabControl1_Selecting(object sender, DrawItemEventArgs e)
+        private void TabControl_DrawCaption(object sender, DrawItemEventArgs e)
         {
             TabControl tb = (TabControl)sender;
             string tabText = tb.TabPages[e.Index].Text;
@@ -514,7 +514,7 @@ namespace TelroVex
             tag_bol(4);
         }
 
-        private void Form2_FormClosed(object sender, FormClosedEventArgs e)
+        private void InsertBLocks_FormClosed(object sender, FormClosedEventArgs e)
         {
             Globals.Save_Settings();
 
@@ -749,7 +749,7 @@ namespace TelroVex
                 {
                     // Runs even when the query throws, so the detail panes and the insert buttons
                     // always match whatever rows are left.
-                    ListViewDevices_SelectedIndexChanged(null, null);
+                    DeviceList_SelectionChanged(null, null);
 
                     // если в списке есть место выбора, то кнопки обозначения и поворота становятся активными
                     if (ListDevices.Rows.Count > 0 && BtnInsertBlock.Enabled == false)

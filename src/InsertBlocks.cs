@@ -310,7 +310,7 @@ namespace TelroVex
 						{
 							this.InfoTable.Enabled = true;
 							this.InfoTable.Visible = true;
-							this.ListViewDevices_SelectedIndexChanged(null, null);
+							this.DeviceList_SelectionChanged(null, null);
 							return;
 						}
 					}
@@ -693,7 +693,7 @@ namespace TelroVex
 				this.ListLastDevices.Rows[0].Cells[0].Selected = true;
 			}
 		}
-		private void Form2_Load(object sender, EventArgs e)
+		private void InsertBLocks_Load(object sender, EventArgs e)
 		{
 			Point inserBlocksLocation = TelroVex.Properties.Settings.Default.InsertBlocksLocation;
 			
@@ -801,7 +801,7 @@ namespace TelroVex
 		/// Escape closes the window. Enter runs a search when the search box has focus, or inserts
 		/// when one of the three device grids has focus; in any other control, Enter does nothing.
 		/// </summary>
-		private void FrmUgoInsert_KeyDown(object sender, KeyEventArgs e)
+		private void InsertBLocks_KeyDown(object sender, KeyEventArgs e)
 		{
 			if (e.KeyCode == Keys.Escape)
 			{
