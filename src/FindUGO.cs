@@ -200,7 +200,7 @@ namespace TelroVex
 
         int last_col = -1;
 
-        public void tabl_Load(string name, string value = "")
+        public void AddInfoRow(string name, string value = "")
         {
             DataGridViewCell cell_name = new DataGridViewTextBoxCell();
             cell_name.Value = name;
@@ -360,46 +360,46 @@ namespace TelroVex
                 string Radiochannel = XmlUtils.GetAttributValue(root_dev, "radiochannel");
                 string IsFix = XmlUtils.GetAttributValue(root_dev, "is_fixed");
 
-                tabl_Load("Основное");
-                tabl_Load("Шифр", Name);
-                tabl_Load("Описание", Description);
-                tabl_Load("Производитель", Brand);
-                tabl_Load("Параметры");
+                AddInfoRow("Основное");
+                AddInfoRow("Шифр", Name);
+                AddInfoRow("Описание", Description);
+                AddInfoRow("Производитель", Brand);
+                AddInfoRow("Параметры");
                 if (Parent != "")
                 {
-                    tabl_Load("Подключен к", ConnectedTo);
+                    AddInfoRow("Подключен к", ConnectedTo);
                 }
                 // Only the exact value "1" counts as fixed. Anything else, including a missing
                 // attribute, shows as not fixed.
                 if (IsFix == "1")
                 {
-                    tabl_Load("Фиксация номера", "Зафиксирован");
+                    AddInfoRow("Фиксация номера", "Зафиксирован");
                 }
                 else
                 {
-                    tabl_Load("Фиксация номера", "Не зафиксирован");
+                    AddInfoRow("Фиксация номера", "Не зафиксирован");
                 }
-                tabl_Load("Высота установки", Height);
-                tabl_Load("Высота прокладки кабелей", Cabling);
+                AddInfoRow("Высота установки", Height);
+                AddInfoRow("Высота прокладки кабелей", Cabling);
                 if (Zone != "")
                 {
-                    tabl_Load("Зона действия", Zone);
+                    AddInfoRow("Зона действия", Zone);
                 }
                 if (Number != "-12jkasd6an2")
                 {
                     if (Number == "")
                     {
-                        tabl_Load("Номер ЗКСПС", "*Не присвоен*");
+                        AddInfoRow("Номер ЗКСПС", "*Не присвоен*");
                     }
                     else
                     {
-                        tabl_Load("Номер ЗКСПС", Number);
+                        AddInfoRow("Номер ЗКСПС", Number);
                     }
                 }
                 // Both an empty value and "none" hide the radio channel row.
                 if (Radiochannel != "" && Radiochannel != "none")
                 {
-                    tabl_Load("Радиоканал", Radiochannel);
+                    AddInfoRow("Радиоканал", Radiochannel);
                 }
 
                 // The XPath starts with "//", so it searches from the document root and takes the
@@ -407,18 +407,18 @@ namespace TelroVex
                 XmlNode ports_root = root_dev.SelectSingleNode("//ports");
                 if (ports_root != null && ports_root.ChildNodes.Count > 0)
                 {
-                    tabl_Load("Порты");
+                    AddInfoRow("Порты");
                     foreach (XmlNode port in ports_root.ChildNodes)
                     {
                         string Ln = XmlUtils.GetAttributValue(port, "line_name");
                         string Port_name = XmlUtils.GetAttributValue(port, "port_name");
                         if (Ln == "")
                         {
-                            tabl_Load(Port_name, "*Не занят*");
+                            AddInfoRow(Port_name, "*Не занят*");
                         }
                         else
                         {
-                            tabl_Load(Port_name, Ln);
+                            AddInfoRow(Port_name, Ln);
                         }
                     }
                 }
@@ -540,7 +540,7 @@ namespace TelroVex
         private void Info_data_RowStateChanged(object sender, DataGridViewRowStateChangedEventArgs e)
         {
             // Deselects every row whose value cell is empty, so section headers never show as
-            // selected. This relies on tabl_Load always putting a non-null string in cell 1.
+            // selected. This relies on AddInfoRow always putting a non-null string in cell 1.
             if (e.Row.Cells[1].Value.ToString() == "")
             {
                 e.Row.Selected = false;

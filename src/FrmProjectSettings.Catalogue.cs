@@ -547,14 +547,14 @@ namespace TelroVex
 
         private void TreeViewGroups_MouseDown(object sender, MouseEventArgs e)
         {
-            tag_bol(0);
+            SetBoldCaption(0);
         }
 
         /// <summary>
         /// last_bold records which label was made bold last. Index 0 is the category label. The
         /// font is replaced only when the index changes.
         /// </summary>
-        public void tag_bol(int new_bold)
+        public void SetBoldCaption(int new_bold)
         {
             if (new_bold != last_bold)
             {

@@ -246,7 +246,7 @@ namespace TelroVex
             DeviceList_SelectionChanged(null, null);
         }
 
-        public void tabl_Load(string name, string value = "", string tag = "", string tag_name = "")
+        public void AddInfoRow(string name, string value = "", string tag = "", string tag_name = "")
         {
             // An empty tag gives a plain text row; a non-empty tag gives a link row whose tag is
             // the target that a click opens.

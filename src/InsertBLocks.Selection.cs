@@ -196,19 +196,19 @@ namespace TelroVex
                             // has a value, so no empty section appears.
                             if (tag != "" || name_info != "" || description != "" || brand != "" || сost != "")
                             {
-                                tabl_Load("Основное", "", "", "");
+                                AddInfoRow("Основное", "", "", "");
 
 
                                 if (tag != "")
-                                    tabl_Load("Шифр", tag, "", "");
+                                    AddInfoRow("Шифр", tag, "", "");
                                 if (name_info != "")
-                                    tabl_Load("Наименование", name_info, "", "");
+                                    AddInfoRow("Наименование", name_info, "", "");
 
                                 if (description != "")
-                                    tabl_Load("Описание", description, "", "");
+                                    AddInfoRow("Описание", description, "", "");
 
                                 if (brand != "")
-                                    tabl_Load("Производитель", brand, "", "");
+                                    AddInfoRow("Производитель", brand, "", "");
                                 if (сost != "")
                                 {
                                     // Cuts off the fractional part: "1500.50" becomes "1500". The
@@ -232,7 +232,7 @@ namespace TelroVex
                                         сost = сost.Insert(i1 * 3 + num1 + i1, " ");
                                     }
 
-                                    tabl_Load("Цена от " + Data_price, сost + " ₽", "", "");
+                                    AddInfoRow("Цена от " + Data_price, сost + " ₽", "", "");
 
                                 }
                             }
@@ -240,7 +240,7 @@ namespace TelroVex
                             var xnProps = LastUgoData.SelectSingleNode("props");
                             if (xnProps != null && xnProps.ChildNodes.Count > 0)
                             {
-                                tabl_Load("Характеристики", "", "", "");
+                                AddInfoRow("Характеристики", "", "", "");
 
                                 // The loop assumes the last child of props carries the highest
                                 // priority. Properties are listed in priority order from 1 up to
@@ -270,7 +270,7 @@ namespace TelroVex
                                         }
                                         // Removes the trailing "; " left by the join loop.
                                         info_prop = info_prop.Substring(0, info_prop.Length - 2);
-                                        tabl_Load(name_prop, info_prop, "", "");
+                                        AddInfoRow(name_prop, info_prop, "", "");
                                     }
                                     else if (nodes_prop.Count > 0)
                                     {
@@ -282,7 +282,7 @@ namespace TelroVex
                                             string meas = temp_xNode.Attributes["meas"].Value;
                                             if (meas != null) name_prop += ", " + meas;
                                         }
-                                        tabl_Load(name_prop, info_prop, "", "");
+                                        AddInfoRow(name_prop, info_prop, "", "");
                                     }
 
                                 }
@@ -375,11 +375,11 @@ namespace TelroVex
                                         var my_sort_list = my_list.OrderBy(p => p.name).ThenBy(p => p.url_name);
                                         if (my_list.Count > 0)
                                         {
-                                            tabl_Load("Полезная информация", "", "", "");
+                                            AddInfoRow("Полезная информация", "", "", "");
                                         }
                                         else flag_forum = true;
                                         foreach (Souse_List qwer in my_sort_list)
-                                            tabl_Load(qwer.name, "", qwer.url, qwer.url_name);
+                                            AddInfoRow(qwer.name, "", qwer.url, qwer.url_name);
                                     }
 
                                     if (data_nouse_vse_products != null)
@@ -390,7 +390,7 @@ namespace TelroVex
                                             XmlNode data_forum = qqq_node.SelectSingleNode("forum");
                                             if (data_forum != null)
                                             {
-                                                if (flag_forum) tabl_Load("Полезная информация", "", "", "");
+                                                if (flag_forum) AddInfoRow("Полезная информация", "", "", "");
                                                 flag_forum = false;
                                                 string url_name = data_forum.Attributes.GetNamedItem("url").Value;
                                                 // The knowledge-base link reuses the id found after
@@ -398,27 +398,27 @@ namespace TelroVex
                                                 // text itself.
                                                 int ff = url_name.IndexOf("tid=");
 
-                                                tabl_Load("База знаний", "", "https://vendor.example/support/faq/?tagsID=" + url_name.Substring(ff + 4), "Часто задаваемые вопросы");
-                                                tabl_Load("Форум", "", url_name, data_forum.InnerText);
+                                                AddInfoRow("База знаний", "", "https://vendor.example/support/faq/?tagsID=" + url_name.Substring(ff + 4), "Часто задаваемые вопросы");
+                                                AddInfoRow("Форум", "", url_name, data_forum.InnerText);
                                             }
 
                                             XmlNode data_video = qqq_node.SelectSingleNode("video");
                                             if (data_video != null)
                                             {
-                                                if (flag_forum) tabl_Load("Полезная информация", "", "", "");
+                                                if (flag_forum) AddInfoRow("Полезная информация", "", "", "");
                                                 flag_forum = false;
                                                 string url_video = data_video.Attributes.GetNamedItem("url").Value;
                                                 int ff = url_video.IndexOf("#webinars");
-                                                tabl_Load("Видео", "", url_video, data_video.InnerText);
+                                                AddInfoRow("Видео", "", url_video, data_video.InnerText);
                                             }
                                             XmlNode data_articles = qqq_node.SelectSingleNode("articles");
 
                                             if (data_articles != null && data_articles.ChildNodes.Count > 0)
                                             {
-                                                if (flag_forum) tabl_Load("Полезная информация", "", "", "");
+                                                if (flag_forum) AddInfoRow("Полезная информация", "", "", "");
                                                 flag_forum = false;
                                                 foreach (XmlNode node in data_articles)
-                                                    tabl_Load("Статьи", "", node.Attributes.GetNamedItem("url").Value, node.InnerText);
+                                                    AddInfoRow("Статьи", "", node.Attributes.GetNamedItem("url").Value, node.InnerText);
                                             }
                                         }
                                     }
@@ -477,11 +477,11 @@ namespace TelroVex
                                     var my_sort_list = my_list.OrderBy(p => p.name).ThenBy(p => p.url_name);
                                     if (my_list.Count > 0)
                                     {
-                                        tabl_Load("Полезная информация", "", "", "");
+                                        AddInfoRow("Полезная информация", "", "", "");
                                     }
                                     else flag_forum = true;
                                     foreach (Souse_List qwer in my_sort_list)
-                                        tabl_Load(qwer.name, "", qwer.url, qwer.url_name);
+                                        AddInfoRow(qwer.name, "", qwer.url, qwer.url_name);
                                 }
 
                                 if (data_nouse_vse_products != null)
@@ -492,32 +492,32 @@ namespace TelroVex
                                         XmlNode data_forum = qqq_node.SelectSingleNode("forum");
                                         if (data_forum != null)
                                         {
-                                            if (flag_forum) tabl_Load("Полезная информация", "", "", "");
+                                            if (flag_forum) AddInfoRow("Полезная информация", "", "", "");
                                             flag_forum = false;
                                             string url_name = data_forum.Attributes.GetNamedItem("url").Value;
                                             int ff = url_name.IndexOf("tid=");
 
-                                            tabl_Load("База знаний", "", "https://vendor.example/support/faq/?tagsID=" + url_name.Substring(ff + 4), "Часто задаваемые вопросы");
-                                            tabl_Load("Форум", "", url_name, data_forum.InnerText);
+                                            AddInfoRow("База знаний", "", "https://vendor.example/support/faq/?tagsID=" + url_name.Substring(ff + 4), "Часто задаваемые вопросы");
+                                            AddInfoRow("Форум", "", url_name, data_forum.InnerText);
                                         }
 
                                         XmlNode data_video = qqq_node.SelectSingleNode("video");
                                         if (data_video != null)
                                         {
-                                            if (flag_forum) tabl_Load("Полезная информация", "", "", "");
+                                            if (flag_forum) AddInfoRow("Полезная информация", "", "", "");
                                             flag_forum = false;
                                             string url_video = data_video.Attributes.GetNamedItem("url").Value;
                                             int ff = url_video.IndexOf("#webinars");
-                                            tabl_Load("Видео", "", url_video, data_video.InnerText);
+                                            AddInfoRow("Видео", "", url_video, data_video.InnerText);
                                         }
                                         XmlNode data_articles = qqq_node.SelectSingleNode("articles");
 
                                         if (data_articles != null && data_articles.ChildNodes.Count > 0)
                                         {
-                                            if (flag_forum) tabl_Load("Полезная информация", "", "", "");
+                                            if (flag_forum) AddInfoRow("Полезная информация", "", "", "");
                                             flag_forum = false;
                                             foreach (XmlNode node in data_articles)
-                                                tabl_Load("Статьи", "", node.Attributes.GetNamedItem("url").Value, node.InnerText);
+                                                AddInfoRow("Статьи", "", node.Attributes.GetNamedItem("url").Value, node.InnerText);
                                         }
                                     }
                                 }
@@ -589,15 +589,15 @@ namespace TelroVex
                     string[] temp_ugo_code = description.Split('@');
 
 
-                    tabl_Load("Основное", "", "", "");
-                    tabl_Load("Шифр", tag, "", "");
-                    tabl_Load("Описание", description, "", "");
-                    tabl_Load("Производитель", brand, "", "");
+                    AddInfoRow("Основное", "", "", "");
+                    AddInfoRow("Шифр", tag, "", "");
+                    AddInfoRow("Описание", description, "", "");
+                    AddInfoRow("Производитель", brand, "", "");
                     var xnProps = LastUgoData.SelectSingleNode("props");
 
                     var my_sort_list = my_list.OrderBy(p => p.name).ThenBy(p => p.url_name);
                     foreach (Souse_List qwer in my_sort_list)
-                        tabl_Load(qwer.name, "", qwer.url, qwer.url_name);
+                        AddInfoRow(qwer.name, "", qwer.url, qwer.url_name);
 
                     pic_size(0);
                 }
@@ -627,18 +627,18 @@ namespace TelroVex
                     string[] temp_ugo_code = description.Split('@');
 
 
-                    tabl_Load("Основное", "", "", "");
-                    tabl_Load("Шифр", tag, "", "");
-                    tabl_Load("Наименование", name_info, "", "");
-                    tabl_Load("Описание", description, "", "");
-                    tabl_Load("Производитель", brand, "", "");
+                    AddInfoRow("Основное", "", "", "");
+                    AddInfoRow("Шифр", tag, "", "");
+                    AddInfoRow("Наименование", name_info, "", "");
+                    AddInfoRow("Описание", description, "", "");
+                    AddInfoRow("Производитель", brand, "", "");
                     var xnProps = LastUgoData.SelectSingleNode("props");
                     // Here props and files are dereferenced without null checks. A missing node
                     // throws and is reported by the catch.
                     if (xnProps.ChildNodes.Count > 0)
                     {
 
-                        tabl_Load("Характеристики", "", "", "");
+                        AddInfoRow("Характеристики", "", "", "");
 
                         int max_pr = Convert.ToInt16(xnProps.LastChild.Attributes["priority"].Value);
 
@@ -661,7 +661,7 @@ namespace TelroVex
                                     }
                                 }
                                 info_prop = info_prop.Substring(0, info_prop.Length - 2);
-                                tabl_Load(name_prop, info_prop, "", "");
+                                AddInfoRow(name_prop, info_prop, "", "");
                             }
                             else if (nodes_prop.Count > 0)
                             {
@@ -673,7 +673,7 @@ namespace TelroVex
                                     string meas = temp_xNode.Attributes["meas"].Value;
                                     if (meas != null) name_prop += ", " + meas;
                                 }
-                                tabl_Load(name_prop, info_prop, "", "");
+                                AddInfoRow(name_prop, info_prop, "", "");
                             }
 
                         }
@@ -682,7 +682,7 @@ namespace TelroVex
 
                     if (data_nouse.ChildNodes.Count > 0)
                     {
-                        tabl_Load("Полезная информация", "", "", "");
+                        AddInfoRow("Полезная информация", "", "", "");
                         foreach (XmlNode node in data_nouse)
                         {
                             string grp = "";
@@ -704,7 +704,7 @@ namespace TelroVex
 
                     var my_sort_list = my_list.OrderBy(p => p.name).ThenBy(p => p.url_name);
                     foreach (Souse_List qwer in my_sort_list)
-                        tabl_Load(qwer.name, "", qwer.url, qwer.url_name);
+                        AddInfoRow(qwer.name, "", qwer.url, qwer.url_name);
                     pic_size(0);
                 }
                 catch (Exception error)

@@ -362,7 +362,7 @@ namespace TelroVex
         /// to regular. The codes are listed in the comment below. The finally block records the new
         /// code even if setting a font fails.
         /// </summary>
-        public void tag_bol(int new_bold)
+        public void SetBoldCaption(int new_bold)
         {
             
             // Clicking the same area again does nothing, so fonts are not rebuilt on every
@@ -436,7 +436,7 @@ namespace TelroVex
             // black only after the tab control has been clicked.
             TabBold(e.Index);
 
-            tag_bol(4);
+            SetBoldCaption(4);
         }
 
         private void TabBold(int index)
@@ -471,23 +471,23 @@ namespace TelroVex
 
         private void TreeViewGroups_MouseDown(object sender, MouseEventArgs e)
         {
-            tag_bol(0);
+            SetBoldCaption(0);
         }
 
         [Browsable(true)]
         private void ParamsPanel_MouseDown(object sender, MouseEventArgs e)
         {
-            tag_bol(1);
+            SetBoldCaption(1);
         }
 
         private void ListViewPic_MouseDown(object sender, MouseEventArgs e)
         {
-            tag_bol(2);
+            SetBoldCaption(2);
         }
 
         private void Info_data_MouseDown(object sender, MouseEventArgs e)
         {
-            tag_bol(3);
+            SetBoldCaption(3);
         }
 
         /// <summary>
@@ -511,7 +511,7 @@ namespace TelroVex
                 }
             );
 
-            tag_bol(4);
+            SetBoldCaption(4);
         }
 
         private void InsertBLocks_FormClosed(object sender, FormClosedEventArgs e)
