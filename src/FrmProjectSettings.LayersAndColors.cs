@@ -322,20 +322,20 @@ namespace TelroVex
 
       if (dgvLayers.Columns[colindex] is DataGridViewButtonColumn && rowIndex != -1)
       {
-        FrmColorSelect selectctColor = new FrmColorSelect();
+        FrmColorSelect layerColorDialog = new FrmColorSelect();
         // The dialog is modeless, so the result is handled when it closes; the row is read again
         // at that point from CurrentCell, which may have moved by then.
-        selectctColor.FormClosing += new FormClosingEventHandler(SelectctColor_OnFormClosing);
-        Application.ShowModelessDialog(selectctColor);
+        layerColorDialog.FormClosing += new FormClosingEventHandler(LayerColor_OnFormClosing);
+        Application.ShowModelessDialog(layerColorDialog);
       }
     }
-    private void SelectctColor_OnFormClosing(object sender, FormClosingEventArgs e)
+    private void LayerColor_OnFormClosing(object sender, FormClosingEventArgs e)
     {
-      FrmColorSelect selectctColor = sender as FrmColorSelect;
+      FrmColorSelect layerColorDialog = sender as FrmColorSelect;
 
-      if (selectctColor.DialogResult == DialogResult.OK)
+      if (layerColorDialog.DialogResult == DialogResult.OK)
       {
-        byte setColor = selectctColor.SelectedColor;
+        byte setColor = layerColorDialog.SelectedColor;
 
         int rowIndex = dgvLayers.CurrentCell.RowIndex;
         DataGridViewComboBoxCell devCombo = (DataGridViewComboBoxCell)dgvLayers.Rows[rowIndex].Cells["LayerColor"];
@@ -426,22 +426,22 @@ namespace TelroVex
     private void btnUGOColour_Click(object sender, EventArgs e)
     {
 
-      FrmColorSelect setcol = new FrmColorSelect();
+      FrmColorSelect colorDialog = new FrmColorSelect();
       // byLayer lets the dialog offer the "By layer" choice; if it is picked, the colour is stored
       // as 256.
-      setcol.byLayer = true;
-      setcol.FormClosing += new FormClosingEventHandler(SelectColor_OnFormClosing);
-      Application.ShowModelessDialog(setcol);
+      colorDialog.byLayer = true;
+      colorDialog.FormClosing += new FormClosingEventHandler(UgoColor_OnFormClosing);
+      Application.ShowModelessDialog(colorDialog);
 
 
     }
 
     private void btnUGOColour_F_Click(object sender, EventArgs e)
     {
-      FrmColorSelect setcol = new FrmColorSelect();
-      setcol.byLayer = true;
-      setcol.FormClosing += new FormClosingEventHandler(SelectColor_OnFormClosing_F);
-      Application.ShowModelessDialog(setcol);
+      FrmColorSelect colorDialog = new FrmColorSelect();
+      colorDialog.byLayer = true;
+      colorDialog.FormClosing += new FormClosingEventHandler(UgoFillColor_OnFormClosing);
+      Application.ShowModelessDialog(colorDialog);
     }
 
     /// <summary>
@@ -450,18 +450,18 @@ namespace TelroVex
     /// rows, it goes to the rows whose ids are selected. Otherwise it goes to the last chosen
     /// symbol, lastChoosenUgo.
     /// </summary>
-    private void SelectColor_OnFormClosing(object sender, FormClosingEventArgs e)
+    private void UgoColor_OnFormClosing(object sender, FormClosingEventArgs e)
     {
-      FrmColorSelect setcol = sender as FrmColorSelect;
+      FrmColorSelect colorDialog = sender as FrmColorSelect;
 
-      if (setcol.DialogResult == DialogResult.OK)
+      if (colorDialog.DialogResult == DialogResult.OK)
       {
         // In this scope only UgoColor is set; "By layer" is turned into 256 here as it is in
         // the other scopes.
         if (ListDevices.CurrentCell == null && listView_UGO.SelectedItems.Count == 0)
         {
-          byte setColor = setcol.SelectedColor;
-          var isLayer = setcol.isLayer;
+          byte setColor = colorDialog.SelectedColor;
+          var isLayer = colorDialog.isLayer;
 
           StructRGB rgb = UtilsGraphic.ColorByte_To_RGB(setColor);
           string colorName = "#" + rgb.Red.ToString("X") + rgb.Green.ToString("X") + rgb.Blue.ToString("X");
@@ -502,8 +502,8 @@ namespace TelroVex
 
         if (listView_UGO.SelectedItems.Count > 0 && ListDevices.SelectedRows.Count == 0)
         {
-          byte setColor = setcol.SelectedColor;
-          var isLayer = setcol.isLayer;
+          byte setColor = colorDialog.SelectedColor;
+          var isLayer = colorDialog.isLayer;
 
           StructRGB rgb = UtilsGraphic.ColorByte_To_RGB(setColor);
           string colorName = "#" + rgb.Red.ToString("X") + rgb.Green.ToString("X") + rgb.Blue.ToString("X");
@@ -588,8 +588,8 @@ namespace TelroVex
           return;
         }
 
-        byte setColor1 = setcol.SelectedColor;
-        var isLayer1 = setcol.isLayer;
+        byte setColor1 = colorDialog.SelectedColor;
+        var isLayer1 = colorDialog.isLayer;
 
         if (isLayer1)
         {
@@ -635,19 +635,19 @@ namespace TelroVex
       }
     }
     /// <summary>
-    /// Same three scopes as SelectColor_OnFormClosing, but it sets the fill colour, UgoColorF, and
+    /// Same three scopes as UgoColor_OnFormClosing, but it sets the fill colour, UgoColorF, and
     /// updates btnUGOColour_F.
     /// </summary>
-    private void SelectColor_OnFormClosing_F(object sender, FormClosingEventArgs e)
+    private void UgoFillColor_OnFormClosing(object sender, FormClosingEventArgs e)
     {
-      FrmColorSelect setcol = sender as FrmColorSelect;
+      FrmColorSelect colorDialog = sender as FrmColorSelect;
 
-      if (setcol.DialogResult == DialogResult.OK)
+      if (colorDialog.DialogResult == DialogResult.OK)
       {
         if (ListDevices.CurrentCell == null && listView_UGO.SelectedItems.Count == 0)
         {
-          byte setColor = setcol.SelectedColor;
-          var isLayer = setcol.isLayer;
+          byte setColor = colorDialog.SelectedColor;
+          var isLayer = colorDialog.isLayer;
 
           StructRGB rgb = UtilsGraphic.ColorByte_To_RGB(setColor);
           string colorName = "#" + rgb.Red.ToString("X") + rgb.Green.ToString("X") + rgb.Blue.ToString("X");
@@ -688,8 +688,8 @@ namespace TelroVex
 
         if (listView_UGO.SelectedItems.Count > 0 && ListDevices.SelectedRows.Count == 0)
         {
-          byte setColor = setcol.SelectedColor;
-          var isLayer = setcol.isLayer;
+          byte setColor = colorDialog.SelectedColor;
+          var isLayer = colorDialog.isLayer;
 
           StructRGB rgb = UtilsGraphic.ColorByte_To_RGB(setColor);
           string colorName = "#" + rgb.Red.ToString("X") + rgb.Green.ToString("X") + rgb.Blue.ToString("X");
@@ -775,8 +775,8 @@ namespace TelroVex
           return;
         }
 
-        byte setColor1 = setcol.SelectedColor;
-        var isLayer1 = setcol.isLayer;
+        byte setColor1 = colorDialog.SelectedColor;
+        var isLayer1 = colorDialog.isLayer;
 
         if (isLayer1)
         {
