@@ -140,7 +140,7 @@ namespace TelroVex
                     else if (ID.ObjectClass == classBref)
                     {
                         string KeysPort = "";
-                        string abc = "";
+                        string masterTypes = "";
                         if (exdic.Contains(Globals.KeyUGO))
                         {
                             ResultBuffer xrec = BaseUtils.GetXrecordByObject(tr, obj, Globals.KeyUGO);
@@ -151,7 +151,7 @@ namespace TelroVex
                                 xmlDoc.LoadXml(XmlContent);
                                 XmlNode xu = xmlDoc.DocumentElement;
                                 strLine = XmlUtils.GetAttributValue(xu, "position_name");
-                                abc = BaseUtils.Find_Master_Types(xu);
+                                masterTypes = BaseUtils.Find_Master_Types(xu);
                                 // The in-memory device record is matched by the decimal text of
                                 // the object's handle.
                                 UgoRecord ugo = Globals.UgoList.Find(item => item.Handle == obj.Handle.Value.ToString());
@@ -294,27 +294,27 @@ namespace TelroVex
                                 // radio link.
                                 UgoUtils.DeleteUgoByID(ID);
                             }
-                            // abc holds the device's master types, separated by ';'. Only ports
+                            // masterTypes holds the device's master types, separated by ';'. Only ports
                             // whose supported_types share a type with it lead to line cleanup.
-                            if (abc != "")
+                            if (masterTypes != "")
                             {
-                                XmlNodeList xmlSPORTA = xmlDoc.SelectNodes("//port");
-                                foreach (XmlNode xNodePort in xmlSPORTA)
+                                XmlNodeList portNodes = xmlDoc.SelectNodes("//port");
+                                foreach (XmlNode xNodePort in portNodes)
                                 {
-                                    string typesss = XmlUtils.GetAttributValue(xNodePort, "supported_types");
-                                    string[] PPORT = typesss.Split(';');
+                                    string supportedTypes = XmlUtils.GetAttributValue(xNodePort, "supported_types");
+                                    string[] portTypes = supportedTypes.Split(';');
                                     // The same string is split again on every port.
-                                    string[] ABC = abc.Split(';');
-                                    foreach (string pp in PPORT)
+                                    string[] masterTypeList = masterTypes.Split(';');
+                                    foreach (string portType in portTypes)
                                     {
-                                        foreach (string ppp in ABC)
+                                        foreach (string masterType in masterTypeList)
                                         {
-                                            if (pp == ppp)
+                                            if (portType == masterType)
                                             {
 
                                                 {
 
-                                                    NameLine = XmlUtils.GetAcronymByLineType(ppp) + LineUtils.GetUniqueLineNumber(ppp);
+                                                    NameLine = XmlUtils.GetAcronymByLineType(masterType) + LineUtils.GetUniqueLineNumber(masterType);
                                                     strLine = XmlUtils.GetAttributValue(xNodePort, "line_name");
 
                                                     List<string> FoundLineNames = new List<string>();
@@ -338,7 +338,7 @@ namespace TelroVex
                                                         // The line is cleaned from the device's insertion
                                                         // point for the matching type, using the mark built
                                                         // above.
-                                                        DeleteMainUgo(doc, tr, obj.Handle.Value.ToString(), (obj as BlockReference).Position, ppp, st, NameLine);
+                                                        DeleteMainUgo(doc, tr, obj.Handle.Value.ToString(), (obj as BlockReference).Position, masterType, st, NameLine);
                                                         TelroVex.Helpers.HelperLeader.RefreshLeadersOnLineWithCrossPolygon(doc, tr, NameLine);
                                                     }
                                                 }

@@ -565,28 +565,28 @@ namespace TelroVex
                             // type has no remaining port capacity is dropped, and partial matches
                             // against combined type strings use the first key that contains the
                             // type.
-                            foreach (StructCabel struncabel in attachedLines)
+                            foreach (StructCabel attachedLine in attachedLines)
                             {
-                                bool needMove = CanChangeUgo(rec.Handle, struncabel.Type, struncabel.lsname);
+                                bool needMove = CanChangeUgo(rec.Handle, attachedLine.Type, attachedLine.lsname);
 
                                 if (needMove)
                                 {
-                                    if (tp.ContainsKey(struncabel.Type))
+                                    if (tp.ContainsKey(attachedLine.Type))
                                     {
-                                        Res_attachedLines.Add(struncabel);
-                                        tp[struncabel.Type] -= 1;
-                                        if (tp[struncabel.Type] < 1)
+                                        Res_attachedLines.Add(attachedLine);
+                                        tp[attachedLine.Type] -= 1;
+                                        if (tp[attachedLine.Type] < 1)
                                         {
-                                            tp.Remove(struncabel.Type);
+                                            tp.Remove(attachedLine.Type);
                                         }
                                     }
                                     else
                                     {
                                         foreach (string str in tp.Keys)
                                         {
-                                            if (str.Contains(struncabel.Type))
+                                            if (str.Contains(attachedLine.Type))
                                             {
-                                                Res_attachedLines.Add(struncabel);
+                                                Res_attachedLines.Add(attachedLine);
                                                 tp[str] -= 1;
                                                 if (tp[str] < 1)
                                                 {
@@ -602,13 +602,13 @@ namespace TelroVex
                             // Pulling: the device is moved to the closest point on the first
                             // accepted Line whose ends do not meet it. This happens at most once,
                             // and only when PullLine is set.
-                            foreach (StructCabel struncabel in Res_attachedLines)
+                            foreach (StructCabel attachedLine in Res_attachedLines)
                             {
-                                if (struncabel.StartPoint != rec.Position && struncabel.EndPoint != rec.Position)
+                                if (attachedLine.StartPoint != rec.Position && attachedLine.EndPoint != rec.Position)
                                 {
-                                    if (struncabel.StartPoint == null || struncabel.EndPoint == null) continue;
+                                    if (attachedLine.StartPoint == null || attachedLine.EndPoint == null) continue;
 
-                                    DBObject line = tr.GetObject(struncabel.ID, OpenMode.ForRead);
+                                    DBObject line = tr.GetObject(attachedLine.ID, OpenMode.ForRead);
                                     // A non-Line entity ends the pull step, because the
                                     // closest-point projection needs a Line.
                                     if (!(line.Id != ObjectId.Null && line is Line)) break;
@@ -639,16 +639,16 @@ namespace TelroVex
 
                             // A line that passes by without an end at the device is split at the
                             // device position, so it gets an end there.
-                            foreach (StructCabel struncabel in Res_attachedLines)
+                            foreach (StructCabel attachedLine in Res_attachedLines)
                             {
-                                if (struncabel.StartPoint != rec.Position && struncabel.EndPoint != rec.Position &&
-                                    struncabel.StartPoint != null && struncabel.EndPoint != null)
+                                if (attachedLine.StartPoint != rec.Position && attachedLine.EndPoint != rec.Position &&
+                                    attachedLine.StartPoint != null && attachedLine.EndPoint != null)
                                 {
                                     StructSelectedLine SelectedLine = new StructSelectedLine();
 
-                                    SelectedLine.ID = struncabel.ID;
-                                    SelectedLine.SelectedLineType = struncabel.Type;
-                                    SelectedLine.SelectedLineName = struncabel.lsname;
+                                    SelectedLine.ID = attachedLine.ID;
+                                    SelectedLine.SelectedLineType = attachedLine.Type;
+                                    SelectedLine.SelectedLineName = attachedLine.lsname;
 
                                     BreakLineAtPoint(doc, tr, rec.Position, SelectedLine);
                                 }
@@ -656,7 +656,7 @@ namespace TelroVex
                                 // Segments joined at the line's start point are gathered. If there
                                 // are none, the line's own two ends are used to search for the
                                 // main device.
-                                List<CabelRecord> Free_cabels = BaseUtils.GetListOfSegments(doc.Name, Globals.SEARCH_ALL, struncabel.StartPoint, struncabel.StartPoint, struncabel.Type, "");
+                                List<CabelRecord> Free_cabels = BaseUtils.GetListOfSegments(doc.Name, Globals.SEARCH_ALL, attachedLine.StartPoint, attachedLine.StartPoint, attachedLine.Type, "");
 
                                 List<StructPoints> all_cabels = new List<StructPoints>();
 
@@ -667,12 +667,12 @@ namespace TelroVex
                                 else
                                 {
                                     StructPoints sp = new StructPoints();
-                                    sp.Position = (Point3d)struncabel.StartPoint;
+                                    sp.Position = (Point3d)attachedLine.StartPoint;
                                     sp.DwgID = BaseUtils.GetDwgID(doc.Name);
                                     all_cabels.Add(sp);
 
                                     sp = new StructPoints();
-                                    sp.Position = (Point3d)struncabel.EndPoint;
+                                    sp.Position = (Point3d)attachedLine.EndPoint;
                                     sp.DwgID = BaseUtils.GetDwgID(doc.Name);
                                     all_cabels.Add(sp);
 
@@ -681,13 +681,13 @@ namespace TelroVex
 
 
                                 List<UgoRecord> list_of_ugo = BaseUtils.GetListUgo(all_cabels, 0);  //УГО в которые упираются start_end
-                                UgoRecord mainUGO = BaseUtils.FindMainUGO_New(struncabel.Type, struncabel.Path, all_cabels, list_of_ugo);
-                                StructMainUGO main_ugo_info = BaseUtils.GetMainUgoInfo(mainUGO, struncabel.Type, struncabel.lsname, struncabel.Cabel_ID);
+                                UgoRecord mainUGO = BaseUtils.FindMainUGO_New(attachedLine.Type, attachedLine.Path, all_cabels, list_of_ugo);
+                                StructMainUGO main_ugo_info = BaseUtils.GetMainUgoInfo(mainUGO, attachedLine.Type, attachedLine.lsname, attachedLine.Cabel_ID);
 
 
 
 
-                                string Nline = struncabel.lsname;
+                                string Nline = attachedLine.lsname;
                                 // The name of the main device's line is preferred when it is a
                                 // main line, so dependent devices follow that numbering.
                                 if (main_ugo_info.Xml_UGO != "" && main_ugo_info.Xml_UGO != null)
@@ -722,7 +722,7 @@ namespace TelroVex
                                     List<UgoRecord> ugoList2 = new List<UgoRecord>();
                                     // A line of one of this device's own master types is skipped
                                     // here.
-                                    if (rec.master_types.Split(';').Contains(struncabel.Type))
+                                    if (rec.master_types.Split(';').Contains(attachedLine.Type))
                                     {
                                         continue;
                                     }
@@ -732,14 +732,14 @@ namespace TelroVex
                                         // For 485 every segment at the main device counts toward
                                         // busy numbers. For other types only this line and local
                                         // lines count.
-                                        if (struncabel.Type == "interface_485")
+                                        if (attachedLine.Type == "interface_485")
                                         {
                                             port_485 = "1";
                                         }
                                         string dwg_ID = BaseUtils.GetDwgID(doc.Name);
                                         StructDwgParam struc_param = XmlUtils.GetDwgParams(dwg_ID);
                                         List<CabelRecord> Cabels = new List<CabelRecord>();
-                                        List<CabelRecord> cabels = BaseUtils.GetListOfSegments(dwg_ID, Globals.SEARCH_ALL, main_ugo_info.Position, main_ugo_info.Position, struncabel.Type, "");
+                                        List<CabelRecord> cabels = BaseUtils.GetListOfSegments(dwg_ID, Globals.SEARCH_ALL, main_ugo_info.Position, main_ugo_info.Position, attachedLine.Type, "");
 
                                         if (port_485 == "1")
                                         {
@@ -757,16 +757,16 @@ namespace TelroVex
                                         }
 
                                         List<UgoRecord> occupied_UGO = UtilsRenumber.GetBusyNumbers(Cabels, main_ugo_info.Handle);
-                                        EditUgoLink(dwg_ID, rec.Position, struncabel.Type, Nline, Nline, way_for_cab, main_ugo_info.Handle, ref occupied_UGO, false, "");
+                                        EditUgoLink(dwg_ID, rec.Position, attachedLine.Type, Nline, Nline, way_for_cab, main_ugo_info.Handle, ref occupied_UGO, false, "");
                                     }
                                 }
                                 else
                                 {
                                     // Without a main device, a line of a type this device does not
                                     // master is simply put on a port.
-                                    if (!rec.master_types.Contains(struncabel.Type))
+                                    if (!rec.master_types.Contains(attachedLine.Type))
                                     {
-                                        UgoSetPortByHandle(rec.Handle, struncabel.Type, struncabel.lsname);
+                                        UgoSetPortByHandle(rec.Handle, attachedLine.Type, attachedLine.lsname);
                                     }
                                     else
                                     {
@@ -777,12 +777,12 @@ namespace TelroVex
                                         // A mastered type gets a new line name built from this
                                         // device's path and number. Connected lines are unified to
                                         // it, and the devices that depend on it are renumbered.
-                                        string newName = LineUtils.GetLineName(rec.Path, rec.PositNumber, XmlUtils.GetAcronymByLineType(struncabel.Type), "1");
+                                        string newName = LineUtils.GetLineName(rec.Path, rec.PositNumber, XmlUtils.GetAcronymByLineType(attachedLine.Type), "1");
                                         linesNames.Add(newName);
-                                        string nameOLD = UnifyLines(doc, Nline, newName, struncabel.Type, rec.Position, rec.Position, list_of_ugo, list_of_ugo2);
-                                        UgoSetPortByHandle(rec.Handle, struncabel.Type, nameOLD);
+                                        string nameOLD = UnifyLines(doc, Nline, newName, attachedLine.Type, rec.Position, rec.Position, list_of_ugo, list_of_ugo2);
+                                        UgoSetPortByHandle(rec.Handle, attachedLine.Type, nameOLD);
 
-                                        UtilsRenumber.RenumberUgoCascade(BaseUtils.GetDwgID(doc.Name), rec.Handle, rec.Position, rec.PositNumber, struncabel.Type, nameOLD, ref SAVE2, true, "");
+                                        UtilsRenumber.RenumberUgoCascade(BaseUtils.GetDwgID(doc.Name), rec.Handle, rec.Position, rec.PositNumber, attachedLine.Type, nameOLD, ref SAVE2, true, "");
                                     }
                                 }
                             }

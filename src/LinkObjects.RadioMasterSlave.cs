@@ -733,16 +733,16 @@ namespace TelroVex
             var xml = new XmlDocument();
             xml.LoadXml(Ugo.XmlContent);
             var rchannel = XmlUtils.GetAttributValue(xml.DocumentElement, "radiochannel", "");
-            var ppp = XmlUtils.GetAttributValue(xml.DocumentElement, "parent_handle", "");
-            if(ppp == Ugo.Handle)
+            var parentHandle = XmlUtils.GetAttributValue(xml.DocumentElement, "parent_handle", "");
+            if(parentHandle == Ugo.Handle)
             {
                 return null;
             }
             xml = null;
             if (rchannel == "master")
                 return Ugo;
-            else if (ppp != "" && i < Globals.UgoList.Count)
-                return FindRadioMaster(ppp, i + 1);
+            else if (parentHandle != "" && i < Globals.UgoList.Count)
+                return FindRadioMaster(parentHandle, i + 1);
             else
                 return null;
         }
