@@ -378,16 +378,16 @@ namespace TelroVex
                                             AddInfoRow("Полезная информация", "", "", "");
                                         }
                                         else flag_forum = true;
-                                        foreach (Souse_List qwer in my_sort_list)
-                                            AddInfoRow(qwer.name, "", qwer.url, qwer.url_name);
+                                        foreach (Souse_List source in my_sort_list)
+                                            AddInfoRow(source.name, "", source.url, source.url_name);
                                     }
 
                                     if (data_nouse_vse_products != null)
                                     {
-                                        XmlNode qqq_node = data_nouse_vse_products.SelectSingleNode("*[@tag='" + tag + "']");
-                                        if (qqq_node != null)
+                                        XmlNode productNode = data_nouse_vse_products.SelectSingleNode("*[@tag='" + tag + "']");
+                                        if (productNode != null)
                                         {
-                                            XmlNode data_forum = qqq_node.SelectSingleNode("forum");
+                                            XmlNode data_forum = productNode.SelectSingleNode("forum");
                                             if (data_forum != null)
                                             {
                                                 if (flag_forum) AddInfoRow("Полезная информация", "", "", "");
@@ -402,7 +402,7 @@ namespace TelroVex
                                                 AddInfoRow("Форум", "", url_name, data_forum.InnerText);
                                             }
 
-                                            XmlNode data_video = qqq_node.SelectSingleNode("video");
+                                            XmlNode data_video = productNode.SelectSingleNode("video");
                                             if (data_video != null)
                                             {
                                                 if (flag_forum) AddInfoRow("Полезная информация", "", "", "");
@@ -411,7 +411,7 @@ namespace TelroVex
                                                 int ff = url_video.IndexOf("#webinars");
                                                 AddInfoRow("Видео", "", url_video, data_video.InnerText);
                                             }
-                                            XmlNode data_articles = qqq_node.SelectSingleNode("articles");
+                                            XmlNode data_articles = productNode.SelectSingleNode("articles");
 
                                             if (data_articles != null && data_articles.ChildNodes.Count > 0)
                                             {
@@ -480,16 +480,16 @@ namespace TelroVex
                                         AddInfoRow("Полезная информация", "", "", "");
                                     }
                                     else flag_forum = true;
-                                    foreach (Souse_List qwer in my_sort_list)
-                                        AddInfoRow(qwer.name, "", qwer.url, qwer.url_name);
+                                    foreach (Souse_List source in my_sort_list)
+                                        AddInfoRow(source.name, "", source.url, source.url_name);
                                 }
 
                                 if (data_nouse_vse_products != null)
                                 {
-                                    XmlNode qqq_node = data_nouse_vse_products.SelectSingleNode("*[@tag='" + tag + "']");
-                                    if (qqq_node != null)
+                                    XmlNode productNode = data_nouse_vse_products.SelectSingleNode("*[@tag='" + tag + "']");
+                                    if (productNode != null)
                                     {
-                                        XmlNode data_forum = qqq_node.SelectSingleNode("forum");
+                                        XmlNode data_forum = productNode.SelectSingleNode("forum");
                                         if (data_forum != null)
                                         {
                                             if (flag_forum) AddInfoRow("Полезная информация", "", "", "");
@@ -501,7 +501,7 @@ namespace TelroVex
                                             AddInfoRow("Форум", "", url_name, data_forum.InnerText);
                                         }
 
-                                        XmlNode data_video = qqq_node.SelectSingleNode("video");
+                                        XmlNode data_video = productNode.SelectSingleNode("video");
                                         if (data_video != null)
                                         {
                                             if (flag_forum) AddInfoRow("Полезная информация", "", "", "");
@@ -510,7 +510,7 @@ namespace TelroVex
                                             int ff = url_video.IndexOf("#webinars");
                                             AddInfoRow("Видео", "", url_video, data_video.InnerText);
                                         }
-                                        XmlNode data_articles = qqq_node.SelectSingleNode("articles");
+                                        XmlNode data_articles = productNode.SelectSingleNode("articles");
 
                                         if (data_articles != null && data_articles.ChildNodes.Count > 0)
                                         {
@@ -596,8 +596,8 @@ namespace TelroVex
                     var xnProps = LastUgoData.SelectSingleNode("props");
 
                     var my_sort_list = my_list.OrderBy(p => p.name).ThenBy(p => p.url_name);
-                    foreach (Souse_List qwer in my_sort_list)
-                        AddInfoRow(qwer.name, "", qwer.url, qwer.url_name);
+                    foreach (Souse_List source in my_sort_list)
+                        AddInfoRow(source.name, "", source.url, source.url_name);
 
                     pic_size(0);
                 }
@@ -703,8 +703,8 @@ namespace TelroVex
                     }
 
                     var my_sort_list = my_list.OrderBy(p => p.name).ThenBy(p => p.url_name);
-                    foreach (Souse_List qwer in my_sort_list)
-                        AddInfoRow(qwer.name, "", qwer.url, qwer.url_name);
+                    foreach (Souse_List source in my_sort_list)
+                        AddInfoRow(source.name, "", source.url, source.url_name);
                     pic_size(0);
                 }
                 catch (Exception error)
