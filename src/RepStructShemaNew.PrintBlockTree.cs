@@ -3546,10 +3546,10 @@ namespace TelroVex
                                                             dict_LineName_Number_Boxes[line_names] = lineNumber++;
                                                         }
 
-                                                        (_, _, int positionOnThePage) = GetInterval(maxPositionY);
-                                                        (_, _, int yiki) = GetInterval(insertionPoint.Y);
+                                                        (_, _, int maxPositionPage) = GetInterval(maxPositionY);
+                                                        (_, _, int insertionPage) = GetInterval(insertionPoint.Y);
 
-                                                        if (positionOnThePage == yiki)
+                                                        if (maxPositionPage == insertionPage)
                                                         {
                                                             if (BC.Current.Radiochannel != "none" && BC.Current.Radiochannel != null)
                                                             {
