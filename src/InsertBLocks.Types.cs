@@ -151,14 +151,14 @@ namespace TelroVex
 
     class Create
     {
-        public static string gu(int len)
+        public static string RandomDigits(int len)
         {
             // Formats the hash of a new Guid, cast to uint, as a decimal string of at most 10
             // digits, which can be shorter. For example, a hash of 12345 gives "12345".
             var ret = Convert.ToString((uint)Guid.NewGuid().GetHashCode());
             // A string shorter than len makes a new draw until one is long enough, so len above 10
             // never returns.
-            if (ret.Length < len) { ret = gu(len); }
+            if (ret.Length < len) { ret = RandomDigits(len); }
             return ret.Substring(0, len);
         }
     }
@@ -191,22 +191,22 @@ namespace TelroVex
 
         public static async Task<string> OutJsAsync(Uri site, string json)
         {
-            var foo = new StringContent(json, encoding: Encoding.UTF8, mediaType: "application/json");
+            var content = new StringContent(json, encoding: Encoding.UTF8, mediaType: "application/json");
             // A new HttpClient is created for each post. The status code is never checked, so an
             // error body goes on to deserialization as if it were a reply.
             var client = new HttpClient();
-            var r = await client.PostAsync(site, foo);
-            string result = await r.Content.ReadAsStringAsync();
+            var response = await client.PostAsync(site, content);
+            string result = await response.Content.ReadAsStringAsync();
             return result;
         }
         public static async Task<JsonIn> CrJsAsync(JsonOut myCollection)
         {
             string myJsonString = JsonConvert.SerializeObject(myCollection);
             Uri site = new Uri("https://services.vendor.example/kp/");
-            var abc = await OutJsAsync(site, myJsonString);
+            var reply = await OutJsAsync(site, myJsonString);
             // An empty or non-JSON reply gives null or throws here. Callers of CrJsAsync must
             // handle both.
-            JsonIn dev = JsonConvert.DeserializeObject<JsonIn>(abc);
+            JsonIn dev = JsonConvert.DeserializeObject<JsonIn>(reply);
             return dev;
         }
     }
