@@ -989,7 +989,7 @@ System.Convert.FromBase64String(""))
         }
 
         [CommandMethod("aaa")]
-        public static void asd()
+        public static void PrintSelectedHandles()
         {
             if (XmlUtils.IsDebugMode())
             {
@@ -1687,7 +1687,7 @@ System.Convert.FromBase64String(""))
         }
 
         [CommandMethod("I")]
-        public static void asdasdasc()
+        public static void ResetUcsToWorld()
         {
             Matrix3d ucs = Matrix3d.AlignCoordinateSystem(
                 Point3d.Origin, Vector3d.XAxis, Vector3d.YAxis, Vector3d.ZAxis,
@@ -1695,7 +1695,7 @@ System.Convert.FromBase64String(""))
             Application.DocumentManager.MdiActiveDocument.Editor.CurrentUserCoordinateSystem = ucs;
         }
 
-        public static void xs()
+        public static void UnloadCui()
         {
             Document doc = Application.DocumentManager.MdiActiveDocument;
             Globals.CuiUnload(doc);
