@@ -181,7 +181,7 @@ namespace TelroVex
                                             // location. The last-added paper space ids are what
                                             // get brought to the front and moved with the jig, and
                                             // sheet_datas feed the optional sheet creation below.
-                                            var (ids_modelspace, ids_paperspace, _ids_last_added_paperspace, sheet_datas) = RepStructShemaNew.my_struct(
+                                            var (ids_modelspace, ids_paperspace, _ids_last_added_paperspace, sheet_datas) = RepStructShemaNew.BuildNewStructShema(
                                                 moveJig.mLocation,
                                                 format,
                                                 IsFull,

@@ -23,7 +23,7 @@ namespace TelroVex
         List<ObjectId> objectIdsBlocks,
         List<ObjectId> objectIdsPlylines,
         List<ObjectId> objectIdsPoints,
-        List<SheetData> listSheetData) my_struct(Point3d pointuser, string format, bool isFull_fromDlg, bool showBreaks_fromDlg, bool showShkaf_fromDlg, bool showList_fromDlg, double MaxX, double MaxY, double paramScale, ObjectId textStyleID, List<ClassValueList> valueList)
+        List<SheetData> listSheetData) BuildNewStructShema(Point3d pointuser, string format, bool isFull_fromDlg, bool showBreaks_fromDlg, bool showShkaf_fromDlg, bool showList_fromDlg, double MaxX, double MaxY, double paramScale, ObjectId textStyleID, List<ClassValueList> valueList)
         {
             var dialog = new SaveFileDialog();
             dialog.Filter = "Текстовые файлы (*.txt)|*.txt|Все файлы(*.*)|*.*";

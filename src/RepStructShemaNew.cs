@@ -652,7 +652,7 @@ namespace TelroVex
 
                     // A drawing that is open but not active has to stay locked while it is read
                     // and changed. Its lock and transaction are stored in the DwgBC and left open,
-                    // because later steps write through dwgDataActive.tr; my_struct commits the
+                    // because later steps write through dwgDataActive.tr; BuildNewStructShema commits the
                     // transaction and then releases the lock.
                     dwgDataActive.docLock = doc.LockDocument();
                     Transaction tr = dbActive.TransactionManager.StartTransaction();
