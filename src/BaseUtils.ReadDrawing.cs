@@ -917,7 +917,7 @@ namespace TelroVex
                     // Globals.DwgVersionTelrovex.
                     if (needSave)
                     {
-                        db.SaveAs(DwgName, (DwgVersion)Globals.DwgVersionTelrovex);// сохраняем в текущей версии DWG\DXF
+                        db.SaveAs(DwgName, Globals.DwgVersionTelrovex);// сохраняем в текущей версии DWG\DXF
                     }
                 }// using db
             }

@@ -183,7 +183,7 @@ namespace TelroVex
             Directory.CreateDirectory(DwgFolder);
             using (Database db = new Database(true, true))
             {
-                db.SaveAs(fullPath, (DwgVersion)Globals.DwgVersionTelrovex);
+                db.SaveAs(fullPath, Globals.DwgVersionTelrovex);
             }
             AddDwgEntry(dwgName, true);
             tbNewDwgName.Text = "";

@@ -36,7 +36,7 @@ namespace TelroVex
                         {
                             acActDb.ReadDwgFile(path, System.IO.FileShare.ReadWrite, true, "");
                             Change(acActDb);
-                            acActDb.SaveAs(path, (DwgVersion)Globals.DwgVersionTelrovex);
+                            acActDb.SaveAs(path, Globals.DwgVersionTelrovex);
                         }
                     }
                 }

@@ -540,7 +540,7 @@ namespace TelroVex
                             StructDwgParam Params = XmlUtils.GetDwgParams(Globals.project_path + "\\Dwg\\" + nameDwg);
                             RedrawRange(acActDb, Params);
                             // Saving overwrites the file in the project's own DWG format.
-                            acActDb.SaveAs(Globals.project_path + "\\Dwg\\" + nameDwg, (DwgVersion)Globals.DwgVersionTelrovex);
+                            acActDb.SaveAs(Globals.project_path + "\\Dwg\\" + nameDwg, Globals.DwgVersionTelrovex);
                         }
                     }
                 }
@@ -667,7 +667,7 @@ namespace TelroVex
                                 continue;
                             acActDb.ReadDwgFile(Globals.project_path + "\\Dwg\\" + nameDwg, System.IO.FileShare.ReadWrite, true, "");
                             RedrawUGO(acActDb);
-                            acActDb.SaveAs(Globals.project_path + "\\Dwg\\" + nameDwg, (DwgVersion)Globals.DwgVersionTelrovex);
+                            acActDb.SaveAs(Globals.project_path + "\\Dwg\\" + nameDwg, Globals.DwgVersionTelrovex);
                         }
                     }
                 }

@@ -695,7 +695,7 @@ namespace TelroVex
                                 tr.Abort();
                         }
 
-                        db.SaveAs(cabel.DwgID, (DwgVersion)Globals.DwgVersionTelrovex);
+                        db.SaveAs(cabel.DwgID, Globals.DwgVersionTelrovex);
                     }
                 }
             }

@@ -2361,7 +2361,7 @@ namespace TelroVex
                 if (item.Value.tr != CURTR)
                 {
                     item.Value.tr.Commit();
-                    item.Value.db.SaveAs(Globals.project_path + "\\Dwg\\" + item.Key, true, (DwgVersion)Globals.DwgVersionTelrovex, item.Value.db.SecurityParameters);
+                    item.Value.db.SaveAs(Globals.project_path + "\\Dwg\\" + item.Key, true, Globals.DwgVersionTelrovex, item.Value.db.SecurityParameters);
                     item.Value.docLock?.Dispose();
                 }
 
