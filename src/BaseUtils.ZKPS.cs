@@ -34,7 +34,7 @@ namespace TelroVex
 					if (!dwg_name.Contains(Globals.project_path + @"\Dwg\"))
 					{
 						doc = FindAcadDocByName(Globals.project_path + @"\Dwg\" + dwg_name);
-						if ((DisposableWrapper)doc == (DisposableWrapper)null)
+						if (doc == null)
 						{
 							// A drawing opened here gets the plugin's event handlers, as any
 							// drawing opened by the user would.
@@ -42,7 +42,7 @@ namespace TelroVex
 							Globals.LinkEventsToDocument(doc, true);
 						}
 						else
-						if ((DisposableWrapper)doc != (DisposableWrapper)null && Application.DocumentManager.MdiActiveDocument.Name != dwg_name)
+						if (doc != null && Application.DocumentManager.MdiActiveDocument.Name != dwg_name)
 						{
 							Application.DocumentManager.MdiActiveDocument = doc;
 						}
@@ -50,13 +50,13 @@ namespace TelroVex
 					else
 					{
 						doc = FindAcadDocByName(dwg_name);
-						if ((DisposableWrapper)doc == (DisposableWrapper)null)
+						if (doc == null)
 						{
 							doc = Application.DocumentManager.Open(dwg_name, false);
 							Globals.LinkEventsToDocument(doc, true);
 						}
 						else
-						if ((DisposableWrapper)doc != (DisposableWrapper)null && Application.DocumentManager.MdiActiveDocument.Name != dwg_name)
+						if (doc != null && Application.DocumentManager.MdiActiveDocument.Name != dwg_name)
 						{
 							Application.DocumentManager.MdiActiveDocument = doc;
 						}
@@ -75,7 +75,7 @@ namespace TelroVex
 								foreach (ObjectId acId in btr)
 								{
 									DBObject obj = acTrans.GetObject(acId, OpenMode.ForRead);
-									if ((DisposableWrapper)obj != (DisposableWrapper)null)
+									if (obj != null)
 									{
 										if (Array.Exists(hndls, h => h.Trim() == obj.Handle.Value.ToString()))
 										{
@@ -86,7 +86,7 @@ namespace TelroVex
 												DBDictionary extDict = (DBDictionary)acTrans.GetObject(_extDictId, OpenMode.ForRead);
 												// Only live block references carrying the symbol key
 												// are processed.
-												if (!acId.IsErased && (DisposableWrapper)acId.ObjectClass == (DisposableWrapper)ConstBlockClass
+												if (!acId.IsErased && acId.ObjectClass == ConstBlockClass
 														&& extDict.Contains(Globals.KeyUGO))
 												{
 													bool delReg = false;
@@ -161,13 +161,13 @@ namespace TelroVex
 					if (!dwg_name.Contains(Globals.project_path + @"\Dwg\"))
 					{
 						doc = FindAcadDocByName(Globals.project_path + @"\Dwg\" + dwg_name);
-						if ((DisposableWrapper)doc == (DisposableWrapper)null)
+						if (doc == null)
 						{
 							doc = Application.DocumentManager.Open(Globals.project_path + @"\Dwg\" + dwg_name, false);
 							Globals.LinkEventsToDocument(doc, true);
 						}
 						else
-						if ((DisposableWrapper)doc != (DisposableWrapper)null && Application.DocumentManager.MdiActiveDocument.Name != dwg_name)
+						if (doc != null && Application.DocumentManager.MdiActiveDocument.Name != dwg_name)
 						{
 							Application.DocumentManager.MdiActiveDocument = doc;
 						}
@@ -175,13 +175,13 @@ namespace TelroVex
 					else
 					{
 						doc = FindAcadDocByName(dwg_name);
-						if ((DisposableWrapper)doc == (DisposableWrapper)null)
+						if (doc == null)
 						{
 							doc = Application.DocumentManager.Open(dwg_name, false);
 							Globals.LinkEventsToDocument(doc, true);
 						}
 						else
-						if ((DisposableWrapper)doc != (DisposableWrapper)null && Application.DocumentManager.MdiActiveDocument.Name != dwg_name)
+						if (doc != null && Application.DocumentManager.MdiActiveDocument.Name != dwg_name)
 						{
 							Application.DocumentManager.MdiActiveDocument = doc;
 						}
@@ -197,7 +197,7 @@ namespace TelroVex
 								foreach (ObjectId acId in btr)
 								{
 									DBObject obj = acTrans.GetObject(acId, OpenMode.ForRead);
-									if ((DisposableWrapper)obj != (DisposableWrapper)null)
+									if (obj != null)
 									{
 										if (Array.Exists(hndls, h => h.Trim() == obj.Handle.Value.ToString()))
 										{
@@ -209,7 +209,7 @@ namespace TelroVex
 												// Only live hatches carrying the zone key qualify. A
 												// hatch whose "zkps" attribute is empty is left in
 												// place.
-												if (!acId.IsErased && (DisposableWrapper)acId.ObjectClass == (DisposableWrapper)RXObject.GetClass(typeof(Hatch))
+												if (!acId.IsErased && acId.ObjectClass == RXObject.GetClass(typeof(Hatch))
 														&& extDict.Contains(Globals.KeyZKPS))
 												{
 													ResultBuffer rb = GetXrecordByObject(acTrans, obj, Globals.KeyZKPS);
@@ -272,13 +272,13 @@ namespace TelroVex
 					if (!dwg_name.Contains(Globals.project_path + @"\Dwg\"))
 					{
 						doc = FindAcadDocByName(Globals.project_path + @"\Dwg\" + dwg_name);
-						if ((DisposableWrapper)doc == (DisposableWrapper)null)
+						if (doc == null)
 						{
 							doc = Application.DocumentManager.Open(Globals.project_path + @"\Dwg\" + dwg_name, false);
 							Globals.LinkEventsToDocument(doc, true);
 						}
 						else
-						if ((DisposableWrapper)doc != (DisposableWrapper)null && Application.DocumentManager.MdiActiveDocument.Name != dwg_name)
+						if (doc != null && Application.DocumentManager.MdiActiveDocument.Name != dwg_name)
 						{
 							Application.DocumentManager.MdiActiveDocument = doc;
 						}
@@ -286,13 +286,13 @@ namespace TelroVex
 					else
 					{
 						doc = FindAcadDocByName(dwg_name);
-						if ((DisposableWrapper)doc == (DisposableWrapper)null)
+						if (doc == null)
 						{
 							doc = Application.DocumentManager.Open(dwg_name, false);
 							Globals.LinkEventsToDocument(doc, true);
 						}
 						else
-						if ((DisposableWrapper)doc != (DisposableWrapper)null && Application.DocumentManager.MdiActiveDocument.Name != dwg_name)
+						if (doc != null && Application.DocumentManager.MdiActiveDocument.Name != dwg_name)
 						{
 							Application.DocumentManager.MdiActiveDocument = doc;
 						}
@@ -346,13 +346,13 @@ namespace TelroVex
 				if (!dwg_name0.Contains(Globals.project_path + @"\Dwg\"))
 				{
 					doc = FindAcadDocByName(Globals.project_path + @"\Dwg\" + dwg_name0);
-					if ((DisposableWrapper)doc == (DisposableWrapper)null)
+					if (doc == null)
 					{
 						doc = Application.DocumentManager.Open(Globals.project_path + @"\Dwg\" + dwg_name0, false);
 						Globals.LinkEventsToDocument(doc, true);
 					}
 					else
-					if ((DisposableWrapper)doc != (DisposableWrapper)null && Application.DocumentManager.MdiActiveDocument.Name != dwg_name0)
+					if (doc != null && Application.DocumentManager.MdiActiveDocument.Name != dwg_name0)
 					{
 						Application.DocumentManager.MdiActiveDocument = doc;
 					}
@@ -360,13 +360,13 @@ namespace TelroVex
 				else
 				{
 					doc = FindAcadDocByName(dwg_name0);
-					if ((DisposableWrapper)doc == (DisposableWrapper)null)
+					if (doc == null)
 					{
 						doc = Application.DocumentManager.Open(dwg_name0, false);
 						Globals.LinkEventsToDocument(doc, true);
 					}
 					else
-					if ((DisposableWrapper)doc != (DisposableWrapper)null && Application.DocumentManager.MdiActiveDocument.Name != dwg_name0)
+					if (doc != null && Application.DocumentManager.MdiActiveDocument.Name != dwg_name0)
 					{
 						Application.DocumentManager.MdiActiveDocument = doc;
 					}
@@ -384,7 +384,7 @@ namespace TelroVex
 							foreach (ObjectId acId in btr)
 							{
 								DBObject obj = acTrans.GetObject(acId, OpenMode.ForRead);
-								if ((DisposableWrapper)obj != (DisposableWrapper)null)
+								if (obj != null)
 								{
 									if (Array.Exists(hndls, h => h.Trim() == obj.Handle.Value.ToString()))
 									{
@@ -397,7 +397,7 @@ namespace TelroVex
 											DBDictionary extDict = (DBDictionary)acTrans.GetObject(_extDictId, OpenMode.ForRead);
 											// The same filter as in the clear pass applies: a live
 											// block reference with the symbol key.
-											if ((DisposableWrapper)acId.ObjectClass == (DisposableWrapper)ConstBlockClass
+											if (acId.ObjectClass == ConstBlockClass
 												&& extDict.Contains(Globals.KeyUGO) && !acId.IsErased)
 											{
 												ResultBuffer rb = GetXrecordByObject(acTrans, obj, Globals.KeyUGO);
