@@ -224,7 +224,7 @@ namespace TelroVex
             ObjectId ObjRezID = ObjectId.Null;
             using (Transaction tr = DB.TransactionManager.StartTransaction())
             {
-                TextStyleTable objTSTable = (TextStyleTable)tr.GetObject(DB.TextStyleTableId, OpenMode.ForRead) as TextStyleTable;
+                TextStyleTable objTSTable = (TextStyleTable)tr.GetObject(DB.TextStyleTableId, OpenMode.ForRead);
 
 
                 if (objTSTable.Has("TelroVex"))
@@ -236,7 +236,7 @@ namespace TelroVex
                     LoadTextStyles(DB);
                     // The table is opened again after LoadTextStyles, which adds the record in its
                     // own transaction.
-                    objTSTable = (TextStyleTable)tr.GetObject(DB.TextStyleTableId, OpenMode.ForRead) as TextStyleTable;
+                    objTSTable = (TextStyleTable)tr.GetObject(DB.TextStyleTableId, OpenMode.ForRead);
                     // When the settings are empty, LoadTextStyles adds nothing, and this lookup
                     // throws instead of returning a null id.
                     ObjRezID = objTSTable["TelroVex"];
@@ -268,13 +268,13 @@ namespace TelroVex
 
             using (Transaction pTrans = DB.TransactionManager.StartTransaction())
             {
-                BlockTable pblTbl = (BlockTable)pTrans.GetObject(DB.BlockTableId, OpenMode.ForRead) as BlockTable;
+                BlockTable pblTbl = (BlockTable)pTrans.GetObject(DB.BlockTableId, OpenMode.ForRead);
                 // Model space is opened for write here but is not changed by this method.
                 BlockTableRecord acBlkTblRec = (BlockTableRecord)pTrans.GetObject(pblTbl[BlockTableRecord.ModelSpace], OpenMode.ForWrite);
 
 
 
-                TextStyleTable textTable = (TextStyleTable)pTrans.GetObject(DB.TextStyleTableId, OpenMode.ForRead) as TextStyleTable;
+                TextStyleTable textTable = (TextStyleTable)pTrans.GetObject(DB.TextStyleTableId, OpenMode.ForRead);
                 if (!textTable.Has(sname))
                 {
 

@@ -923,7 +923,7 @@ System.Convert.FromBase64String(""))
                     {
                         if (id != ObjectId.Null && !id.IsErased)
                         {
-                            var DBO = tr.GetObject(id, OpenMode.ForRead) as DBObject;
+                            var DBO = tr.GetObject(id, OpenMode.ForRead);
                             var idDict = DBO.ExtensionDictionary;
                             var dict = tr.GetObject(idDict, OpenMode.ForRead) as DBDictionary;
 
@@ -960,7 +960,7 @@ System.Convert.FromBase64String(""))
                     {
                         if (id != ObjectId.Null && !id.IsErased)
                         {
-                            var DBO = tr.GetObject(id, OpenMode.ForRead) as DBObject;
+                            var DBO = tr.GetObject(id, OpenMode.ForRead);
                             var idDict = DBO.ExtensionDictionary;
                             var dict = tr.GetObject(idDict, OpenMode.ForRead) as DBDictionary;
 
@@ -1042,7 +1042,7 @@ System.Convert.FromBase64String(""))
                 var id = BaseUtils.GetObjectIDByHandle(DB, Hatch_handle);
                 if (id != ObjectId.Null && !id.IsErased)
                 {
-                    var zn = tr.GetObject(id, OpenMode.ForWrite) as DBObject;
+                    var zn = tr.GetObject(id, OpenMode.ForWrite);
                     if (zn != null)
                     {
                         if (Globals._ids_deleted.IndexOf(id) < 0)
@@ -1080,7 +1080,7 @@ System.Convert.FromBase64String(""))
                         }
                     }
 
-                    var zn2 = tr.GetObject(id, OpenMode.ForWrite) as DBObject;
+                    var zn2 = tr.GetObject(id, OpenMode.ForWrite);
                     if (zn2 != null)
                     {
                         if (Globals._ids_deleted.IndexOf(id) < 0)

@@ -414,7 +414,7 @@ namespace TelroVex
                 {
                     // Find returns only the first record with this name, so only that record's
                     // drawing is rewritten.
-                    var findItem = Globals.AreaList.Find(Item => Item.AreaName == listArea.Items[listArea.SelectedIndex].ToString()) as AreaRecord;
+                    var findItem = Globals.AreaList.Find(Item => Item.AreaName == listArea.Items[listArea.SelectedIndex].ToString());
                     if (findItem != null)
                     {
                         try
@@ -440,7 +440,7 @@ namespace TelroVex
             {
                 if (listArea.GetItemChecked(i))
                 {
-                    var findItem = Globals.AreaList.Find(Item => Item.AreaName == listArea.Items[i].ToString()) as AreaRecord;
+                    var findItem = Globals.AreaList.Find(Item => Item.AreaName == listArea.Items[i].ToString());
                     if (findItem != null)
                     {
                         // Only the first record with this name is removed; other records sharing

@@ -1124,7 +1124,7 @@ namespace TelroVex
                             {
                                 if (item.ID == Ceiling_name)
                                 {
-                                    val2 = item as CItemWithValue;
+                                    val2 = item;
                                     break;
                                 }
                             }
@@ -1423,7 +1423,7 @@ namespace TelroVex
                                 {
                                     if (item.ID == Ceiling_height)
                                     {
-                                        val2 = item as CItemWithValue;
+                                        val2 = item;
                                         break;
                                     }
                                 }
@@ -1808,7 +1808,7 @@ namespace TelroVex
                             {
                                 if (item.ID == ID)
                                 {
-                                    val2 = item as CItemWithValue;
+                                    val2 = item;
                                     break;
                                 }
                             }
@@ -2417,7 +2417,7 @@ namespace TelroVex
                                                                 {
                                                                     if (item.ID == val2)
                                                                     {
-                                                                        val = item as CItemWithValue;
+                                                                        val = item;
                                                                         break;
                                                                     }
                                                                 }
@@ -3021,7 +3021,7 @@ namespace TelroVex
                                     AttributeReference ar = (AttributeReference)acTrans.GetObject(id, OpenMode.ForRead);
                                     if (ar.Tag.Equals("comment", StringComparison.CurrentCultureIgnoreCase))
                                     {
-                                        Result = (ar as DBText).TextString;
+                                        Result = ar.TextString;
                                         break;
                                     }
                                 }
@@ -3064,7 +3064,7 @@ namespace TelroVex
                                     if (ar.Tag.Equals("comment", StringComparison.CurrentCultureIgnoreCase))
                                     {
                                         {
-                                            (ar as DBText).TextString = attValue;
+                                            ar.TextString = attValue;
                                             bFinded = true;
                                         }
                                         break;

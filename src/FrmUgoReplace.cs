@@ -799,7 +799,7 @@ namespace TelroVex
 					XmlDocument xmldoc = new XmlDocument();
 					if (oneitem != null)
 					{
-						Data = (oneitem as ListViewItem).Tag as ItemData;
+						Data = oneitem.Tag as ItemData;
 					}
 
 					int tt = oneitem.ImageIndex;
@@ -967,7 +967,7 @@ namespace TelroVex
 				string xml_new = "";
 				if (oneitem != null)
 				{
-					Data = (oneitem as ListViewItem).Tag as ItemData;
+					Data = oneitem.Tag as ItemData;
 				}
 				if (Data != null)
 				{

@@ -202,7 +202,7 @@ namespace TelroVex
                         if (mDashedID != ObjectId.Null)
                             draw.SubEntityTraits.LineType = mDashedID;
 
-                        Autodesk.AutoCAD.GraphicsInterface.WorldGeometry geo = draw.Geometry as Autodesk.AutoCAD.GraphicsInterface.WorldGeometry;
+                        Autodesk.AutoCAD.GraphicsInterface.WorldGeometry geo = draw.Geometry;
 
                         geo.Polyline(col, Vector3d.ZAxis, IntPtr.Zero);
                     }

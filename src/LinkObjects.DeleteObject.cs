@@ -612,10 +612,10 @@ namespace TelroVex
                     if (ReportName.Contains(Globals.KeyReport))
                     {
                         BlockTable bl = (BlockTable)tr.GetObject(doc.Database.BlockTableId, OpenMode.ForRead);
-                        if ((bl as BlockTable).Has((obj as BlockReference).Name))
+                        if (bl.Has((obj as BlockReference).Name))
                         {
                             // Any failure while erasing the definition is swallowed.
-                            BlockTableRecord tbR = (BlockTableRecord)tr.GetObject((bl as BlockTable)[ReportName], OpenMode.ForWrite, false);
+                            BlockTableRecord tbR = (BlockTableRecord)tr.GetObject(bl[ReportName], OpenMode.ForWrite, false);
                             tbR.Erase();
                             tbR.Dispose();
                         }

@@ -613,7 +613,7 @@ namespace TelroVex
                                     // closest-point projection needs a Line.
                                     if (!(line.Id != ObjectId.Null && line is Line)) break;
 
-                                    Point3d response = ((Line)line as Line).GetClosestPointTo(rec.Position, false);
+                                    Point3d response = ((Line)line).GetClosestPointTo(rec.Position, false);
 
                                     if (rec.Position == response || !Globals.PullLine) break;
 

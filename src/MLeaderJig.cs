@@ -236,7 +236,7 @@ namespace TelroVex {
         }
 
         public Entity GetEntity() {
-            return this.Entity as Entity;
+            return this.Entity;
         }
     }
 }

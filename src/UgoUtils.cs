@@ -168,7 +168,7 @@ namespace TelroVex
                     return result;
                 }
 
-                BlockTable blkTbl = (BlockTable)tran.GetObject(db.BlockTableId, OpenMode.ForRead) as BlockTable;
+                BlockTable blkTbl = (BlockTable)tran.GetObject(db.BlockTableId, OpenMode.ForRead);
                 //дано: таблица блоков
                 //нужно: модель - пространство листов
                 BlockTableRecord mspace = tran.GetObject(blkTbl[BlockTableRecord.ModelSpace], OpenMode.ForRead) as BlockTableRecord;

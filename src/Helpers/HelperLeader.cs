@@ -1154,7 +1154,7 @@ namespace TelroVex.Helpers
             foreach (ObjectId id in btr) 
             {
                 DBObject ob = tr.GetObject(id,
-                                            OpenMode.ForRead) as DBObject;
+                                            OpenMode.ForRead);
                 if (ob != null)
                 {
                     // Direct cast throws for non-Entity objects; model-space contents are expected
