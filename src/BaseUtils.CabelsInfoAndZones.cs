@@ -425,7 +425,7 @@ IEnumerable<IGrouping<string, StructCabel>> groupedByFirstCharLS = GlobCab.Group
 						            {
 							            // The match uses the handle's numeric value as a decimal
 							            // string, so UgoList handles must be stored in that form.
-							            UgoRecord curUgo = Globals.UgoList.Find(delegate(UgoRecord item) { return item.Handle == ((Autodesk.AutoCAD.DatabaseServices.DBObject)selected).Handle.Value.ToString(); });
+							            UgoRecord curUgo = Globals.UgoList.Find(delegate(UgoRecord item) { return item.Handle == selected.Handle.Value.ToString(); });
 							            if (curUgo!=null)
 							            {
 								            XmlDocument UgoXml = new XmlDocument();

@@ -462,7 +462,7 @@ namespace TelroVex
                                 if (doc_code != "")
                                 {
                                     //записываем только если в словаре оборудования найден код виды имя блока совпадают
-                                    UgoReport frep = (UgoReport)UGOList.Find(delegate (UgoReport Item) { return Item.doc_code == doc_code && Item.BlockName == BlockName; });
+                                    UgoReport frep = UGOList.Find(delegate (UgoReport Item) { return Item.doc_code == doc_code && Item.BlockName == BlockName; });
                                     // Duplicates are kept out, so each code and block name pair is
                                     // listed once however many times it is placed.
                                     if (frep == null)

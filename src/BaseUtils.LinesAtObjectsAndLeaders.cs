@@ -610,7 +610,7 @@ namespace TelroVex
                                                 // The leader is reopened through the transaction
                                                 // after AddNewlyCreatedDBObject so that its handle
                                                 // and first vertex can be read.
-                                                Autodesk.AutoCAD.DatabaseServices.MLeader MLNewLeader = tr.GetObject(((Autodesk.AutoCAD.DatabaseServices.DBObject)newMLeader).ObjectId,
+                                                Autodesk.AutoCAD.DatabaseServices.MLeader MLNewLeader = tr.GetObject(newMLeader.ObjectId,
                                                 Autodesk.AutoCAD.DatabaseServices.OpenMode.ForRead) as Autodesk.AutoCAD.DatabaseServices.MLeader;
 
                                                 string ObjectDwgID = Globals.project_path + @"\Dwg\" + Path.GetFileName(doc.Name);

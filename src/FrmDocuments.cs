@@ -590,7 +590,7 @@ namespace TelroVex
             int i;
             for (i = 0; i < myProperties.Count; i++)
             {
-                CustomProperty prop = (CustomProperty)myProperties[i];
+                CustomProperty prop = myProperties[i];
                 if (!prop.ReadOnly && prop.Visible)
                 {
                     if (prop.ID == ID)

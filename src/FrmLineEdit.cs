@@ -61,7 +61,7 @@ namespace TelroVex
             this.dgvCabList.Rows.Clear();
             foreach (ObjectId objId in this.xmlContents.Keys)
             {
-                string xmlContent = (string)this.xmlContents[objId];
+                string xmlContent = this.xmlContents[objId];
 
                 XmlDocument doc = new XmlDocument();
                 doc.LoadXml(xmlContent);

@@ -704,7 +704,7 @@ namespace TelroVex
                                         int y = (n_size - img.Height) / 2;
                                         g.DrawImage(img, x, y, img.Width, img.Height);
                                     }
-                                    img = (Image)bitmap;
+                                    img = bitmap;
                                 }
 
 
@@ -752,7 +752,7 @@ namespace TelroVex
                                     int y = (n_size - img.Height) / 2;
                                     g.DrawImage(img, x, y, img.Width, img.Height);
                                 }
-                                img = (Image)bitmap;
+                                img = bitmap;
                             }
 
 
@@ -820,7 +820,7 @@ namespace TelroVex
                                         int y = (n_size - img.Height) / 2;
                                         g.DrawImage(img, x, y, img.Width, img.Height);
                                     }
-                                    img = (Image)bitmap;
+                                    img = bitmap;
                                 }
 
 
@@ -862,7 +862,7 @@ namespace TelroVex
                                         int y = (n_size - img.Height) / 2;
                                         g.DrawImage(img, x, y, img.Width, img.Height);
                                     }
-                                    img = (Image)bitmap;
+                                    img = bitmap;
                                 }
 
 

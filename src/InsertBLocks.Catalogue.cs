@@ -292,11 +292,11 @@ namespace TelroVex
                     _Type = "UGO";
                 }
 
-                XmlElement nameElem = (XmlElement)Globals.xmlEquipmentTreeView.CreateElement("Name");
+                XmlElement nameElem = Globals.xmlEquipmentTreeView.CreateElement("Name");
                 nameElem.InnerText = _Name;
                 TreeItem.AppendChild(nameElem);
 
-                XmlElement typeElem = (XmlElement)Globals.xmlEquipmentTreeView.CreateElement("Type");
+                XmlElement typeElem = Globals.xmlEquipmentTreeView.CreateElement("Type");
                 typeElem.InnerText = _Type;
                 TreeItem.AppendChild(typeElem);
 
@@ -306,18 +306,18 @@ namespace TelroVex
 
                 if (!"".Equals(_Id))
                 {
-                    XmlElement stringElem = (XmlElement)Globals.xmlEquipmentTreeView.CreateElement("string");
+                    XmlElement stringElem = Globals.xmlEquipmentTreeView.CreateElement("string");
                     stringElem.InnerText = _Id;
                     category.AppendChild(stringElem);
                 }
                 TreeItem.AppendChild(category);
 
                 
-                XmlElement Items = (XmlElement)Globals.xmlEquipmentTreeView.CreateElement("Items");
+                XmlElement Items = Globals.xmlEquipmentTreeView.CreateElement("Items");
                 Items.InnerText = "";
                 TreeItem.AppendChild(Items);
 
-                XmlElement Expanded = (XmlElement)Globals.xmlEquipmentTreeView.CreateElement("IsExpanded");
+                XmlElement Expanded = Globals.xmlEquipmentTreeView.CreateElement("IsExpanded");
                 Expanded.InnerText = "False";
                 TreeItem.AppendChild(Expanded);
 
@@ -337,7 +337,7 @@ namespace TelroVex
                         XmlNode NodeItem = parent.SelectSingleNode("category");
                         if (NodeItem != null)
                         {
-                            XmlElement stringElem = (XmlElement)Globals.xmlEquipmentTreeView.CreateElement("string");
+                            XmlElement stringElem = Globals.xmlEquipmentTreeView.CreateElement("string");
                             stringElem.InnerText = _Id;
                             NodeItem.AppendChild(stringElem);
                         }

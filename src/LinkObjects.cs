@@ -122,7 +122,7 @@ namespace TelroVex
                                         {
                                             // An erased or invalid handle would throw here, and
                                             // the catch below absorbs it.
-                                            DBObject UnitGraph = (DBObject)tr1.GetObject(selectedObjectId, OpenMode.ForRead);
+                                            DBObject UnitGraph = tr1.GetObject(selectedObjectId, OpenMode.ForRead);
                                             if (UnitGraph != null)
                                             {
                                                 ObjectId EXTid = UnitGraph.ExtensionDictionary;

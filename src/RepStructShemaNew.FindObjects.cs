@@ -101,7 +101,7 @@ namespace TelroVex
                         Point3d ugoContourCenter = new Point3d();
                         ugoContourCenter = item.Position;
 
-                        string xmlContent_UGO = (string)item.XmlContent;
+                        string xmlContent_UGO = item.XmlContent;
                         XmlDocument xmlDocument_UGO = new XmlDocument();
                         // LoadXml throws on empty or malformed content, which stops the whole scan
                         // rather than skipping one symbol.
@@ -224,7 +224,7 @@ namespace TelroVex
                         Point3d visioHandle_RR = new Point3d();
                         visioHandle_RR = item.Position;
 
-                        string xmlContent_RR = (string)item.XmlContent;
+                        string xmlContent_RR = item.XmlContent;
                         XmlDocument xmlDocument_RR = new XmlDocument();
                         xmlDocument_RR.LoadXml(xmlContent_RR);
 
@@ -300,7 +300,7 @@ namespace TelroVex
                         Point3d visioHandle_RR = new Point3d();
                         visioHandle_RR = item.Position;
 
-                        string xmlContent_RR = (string)item.XmlContent;
+                        string xmlContent_RR = item.XmlContent;
                         XmlDocument xmlDocument_RR = new XmlDocument();
                         xmlDocument_RR.LoadXml(xmlContent_RR);
 
@@ -376,7 +376,7 @@ namespace TelroVex
                         Point3d visioHandle_RR = new Point3d();
                         visioHandle_RR = item.Position;
 
-                        string xmlContent_RR = (string)item.XmlContent;
+                        string xmlContent_RR = item.XmlContent;
                         XmlDocument xmlDocument_RR = new XmlDocument();
                         xmlDocument_RR.LoadXml(xmlContent_RR);
 

@@ -1983,7 +1983,7 @@ namespace TelroVex
                                             {
                                                 // A neighbour on the same row gets a number only the
                                                 // first time its name appears in the group.
-                                                if (BC.Current.LineName != null && (!(dict_LineName_Number_Boxes.ContainsKey((string)BC.Current.LineName))))
+                                                if (BC.Current.LineName != null && (!(dict_LineName_Number_Boxes.ContainsKey(BC.Current.LineName))))
                                                 {
                                                     AddLeaderAnnotation(db, tr, BC.Current.LineName, temp_Current_Coordinates, scale);
                                                     dict_LineName_Number_Boxes[BC.Current.LineName] = lineNumber++; //ahtung
@@ -2155,7 +2155,7 @@ namespace TelroVex
                                         else if (temp_Prev_Coordinates.Y.Equals(temp_Current_Coordinates.Y)
                                             && Math.Abs(temp_Current_Coordinates.X - temp_Prev_Coordinates.X) == distanceBetweenBlocks_x)
                                         {
-                                            if (BC.Current.LineName != null && (!(dict_LineName_Number_Boxes.ContainsKey((string)BC.Current.LineName))))
+                                            if (BC.Current.LineName != null && (!(dict_LineName_Number_Boxes.ContainsKey(BC.Current.LineName))))
                                             {
                                                 AddLeaderAnnotation(db, tr, BC.Current.LineName, temp_Current_Coordinates, scale);
                                                 dict_LineName_Number_Boxes[BC.Current.LineName] = lineNumber++; //ahtung
@@ -2904,7 +2904,7 @@ namespace TelroVex
                                                             // It drops 10*scale, crosses to just left of the
                                                             // target (half a child width plus 1*scale), and
                                                             // comes down from the top of the target's page.
-                                                            if (line_names != null && (!(dict_LineName_Number_Boxes.ContainsKey((string)line_names))))
+                                                            if (line_names != null && (!(dict_LineName_Number_Boxes.ContainsKey(line_names))))
                                                             {
                                                                 
                                                                 new_Coord1 = new Point3d(prev_Coordinates.X + 10 * scale, prev_Coordinates.Y, 0);
@@ -3230,7 +3230,7 @@ namespace TelroVex
                                                             list_Point2d.Add(new Point2d(xOffset1, current_Coordinates.Y));
 
                                                             if (line_names != null
-                                                                && (!(dict_LineName_Number_Boxes.ContainsKey((string)line_names))))
+                                                                && (!(dict_LineName_Number_Boxes.ContainsKey(line_names))))
                                                             {
                                                                 new_Coord1 = new Point3d(prev_Coordinates.X + 10 * scale, prev_Coordinates.Y, 0);
                                                                 new_Coord = new Point3d(new_Coord1.X + 5 * scale, new_Coord1.Y + 5 * scale, 0);
@@ -3538,7 +3538,7 @@ namespace TelroVex
                                                     {
                                                         list_Point2d.Add(new Point2d(prev_Coordinates.X + 10 * scale, prev_Coordinates.Y));
                                                        
-                                                        if (line_names != null && (!(dict_LineName_Number_Boxes.ContainsKey((string)line_names))))
+                                                        if (line_names != null && (!(dict_LineName_Number_Boxes.ContainsKey(line_names))))
                                                         {
                                                             new_Coord1 = new Point3d(prev_Coordinates.X + 10 * scale, prev_Coordinates.Y, 0);
                                                             new_Coord = new Point3d(new_Coord1.X + 5 * scale, new_Coord1.Y + 5 * scale, 0);
