@@ -845,14 +845,14 @@ System.Convert.FromBase64String(""))
                             TypedValue[] pdata = hatch.GetXDataForApplication("OwnerHandle").AsArray();
                             if (pdata.Length > 1)
                             {
-                                if (br.Handle.ToString() == ((object)pdata[1].Value).ToString())
+                                if (br.Handle.ToString() == pdata[1].Value.ToString())
                                 {
                                     if (pdata.Length > 2)
                                     {
-                                        Hatch_Angle = ((object)pdata[2].Value).ToString();
-                                        Hatch_Scale = ((object)pdata[3].Value).ToString();
-                                        Hatch_Pattern = ((object)pdata[4].Value).ToString();
-                                        Hatch_Layer = ((object)pdata[5].Value).ToString();
+                                        Hatch_Angle = pdata[2].Value.ToString();
+                                        Hatch_Scale = pdata[3].Value.ToString();
+                                        Hatch_Pattern = pdata[4].Value.ToString();
+                                        Hatch_Layer = pdata[5].Value.ToString();
                                     }
                                     if (del_lay == Hatch_Layer || del_lay == "clear")
                                     {
@@ -876,14 +876,14 @@ System.Convert.FromBase64String(""))
                             TypedValue[] ppdata = polyp.GetXDataForApplication("OwnerHandle").AsArray();
                             if (ppdata.Length > 1)
                             {
-                                if (br.Handle.ToString() == ((object)ppdata[1].Value).ToString())
+                                if (br.Handle.ToString() == ppdata[1].Value.ToString())
                                 {
                                     if (ppdata.Length > 2)
                                     {
-                                        Arc_Start = ((object)ppdata[2].Value).ToString();
-                                        Arc_End = ((object)ppdata[3].Value).ToString();
-                                        Arc_Plane = ((object)ppdata[4].Value).ToString();
-                                        Arc_Layer = ((object)ppdata[5].Value).ToString();
+                                        Arc_Start = ppdata[2].Value.ToString();
+                                        Arc_End = ppdata[3].Value.ToString();
+                                        Arc_Plane = ppdata[4].Value.ToString();
+                                        Arc_Layer = ppdata[5].Value.ToString();
                                     }
                                     if (del_lay == Arc_Layer || del_lay == "clear")
                                     {
@@ -1072,10 +1072,10 @@ System.Convert.FromBase64String(""))
                             TypedValue[] pdata = zn.GetXDataForApplication("OwnerHandle").AsArray();
                             if (pdata.Length > 0)
                             {
-                                Arc_Start = ((object)pdata[1].Value).ToString();
-                                Arc_End = ((object)pdata[2].Value).ToString();
-                                Arc_Plane = ((object)pdata[3].Value).ToString();
-                                Arc_Layer = ((object)pdata[4].Value).ToString();
+                                Arc_Start = pdata[1].Value.ToString();
+                                Arc_End = pdata[2].Value.ToString();
+                                Arc_Plane = pdata[3].Value.ToString();
+                                Arc_Layer = pdata[4].Value.ToString();
                             }
                         }
                     }

@@ -352,11 +352,11 @@ namespace TelroVex
                                         Convert.ToString(ind));
 
                                     if (
-                                        listMarking.Find((System.Predicate<CMarkingRecord>)(Item =>
+                                        listMarking.Find(Item =>
                                         {
                                             return (Item.Text == CurrentLineName);
                                         }
-                                        )) == null
+                                        ) == null
                                         &&
                                         (FindBusyLine(CurrentLineName) == false)
                                         )
@@ -430,11 +430,11 @@ namespace TelroVex
                                         CurrentLineName = str;
 
                                         if (
-                                            listMarking.Find((System.Predicate<CMarkingRecord>)(Item =>
+                                            listMarking.Find(Item =>
                                                 {
                                                     return (Item.Text == CurrentLineName);
                                                 }
-                                            )) == null)
+                                            ) == null)
                                         {
                                             StructLineName strctLineName = LineUtils.DecodeLineName(CurrentLineName);
 
@@ -470,11 +470,11 @@ namespace TelroVex
                                     StructLineName strctLineName = LineUtils.DecodeLineName(CurrentLineName);
 
                                     if (
-                                        listMarking.Find((System.Predicate<CMarkingRecord>)(Item =>
+                                        listMarking.Find(Item =>
                                             {
                                                 return (Item.Text == CurrentLineName);
                                             }
-                                            )) == null
+                                            ) == null
                                         )
                                     {
                                         if (FindBusyLine(CurrentLineName) == false)
@@ -511,11 +511,11 @@ namespace TelroVex
                 StructLineName strctLineName = LineUtils.DecodeLineName(CurrentLineName);
 
                 if (
-                    listMarking.Find((System.Predicate<CMarkingRecord>)(Item =>
+                    listMarking.Find(Item =>
                         {
                             return (Item.Text == CurrentLineName);
                         }
-                        )) == null
+                        ) == null
                      &&
                     (FindBusyLine(CurrentLineName) == false)
                     )

@@ -462,7 +462,7 @@ namespace TelroVex
                 foreach (string UgoHandle in UgoHandleList)
                 {
                     // Selected symbols without a matching UgoList record are silently left out.
-                    UgoRecord Record = Globals.UgoList.Find((Predicate<UgoRecord>)((Item) => Item.Handle == UgoHandle));
+                    UgoRecord Record = Globals.UgoList.Find((Item) => Item.Handle == UgoHandle);
                     if (Record != null)
                     {
                         XmlDocument xmlDoc = new XmlDocument();
@@ -516,7 +516,7 @@ namespace TelroVex
                 }
 
                 // Rows are grouped by acronym and then by position name.
-                list = list.OrderBy((Func<ImageItem, string>)(item => item.Acronym)).ThenBy((Func<ImageItem, string>)(item => item.Name)).ToList();
+                list = list.OrderBy(item => item.Acronym).ThenBy(item => item.Name).ToList();
 
                 // Clearing the list fires CollectionChanged. When the list becomes empty, this
                 // resets the status texts and disables Replace.
@@ -762,7 +762,7 @@ namespace TelroVex
 
                         // A device missing from UgoList is skipped entirely, and nothing is
                         // written for it.
-                        UgoRecord OldRecord = Globals.UgoList.Find((Predicate<UgoRecord>)(I => I.Handle == Data.Handle));
+                        UgoRecord OldRecord = Globals.UgoList.Find(I => I.Handle == Data.Handle);
 
                         if (OldRecord != null)
                         {
@@ -1249,7 +1249,7 @@ namespace TelroVex
                                                 // re-point.
                                                 if (IsHasZKPSChanged == true)
                                                 {
-                                                    ZKPSRecord ZKPSRecordOld = Globals.ZKPSList.Find((Predicate<ZKPSRecord>)(item => item.Name == OldZKPS));
+                                                    ZKPSRecord ZKPSRecordOld = Globals.ZKPSList.Find(item => item.Name == OldZKPS);
                                                     if (ZKPSRecordOld != null)
                                                     {
                                                         // The ZKPS record keeps device handles inside one
