@@ -62,7 +62,7 @@ namespace TelroVex
 				// The cell order must match the column order in InitializeComponent. BtnFind_Click
 				// reads the full path from cell 3 and the handle from cell 4, which are hidden
 				// columns.
-				dgvErrorList.Rows.Add((object)Path.GetFileName(item.DwgName), (object)item.PositName, (object)item.ErrorType, (object)item.DwgName, (object)item.Handle);
+				dgvErrorList.Rows.Add(Path.GetFileName(item.DwgName), item.PositName, item.ErrorType, item.DwgName, item.Handle);
 			}
 		}
 

@@ -43,9 +43,9 @@ namespace TelroVex
                 {
                     // Column 2 holds the drawing's full path under the project's Dwg folder; that
                     // path, not the shown name, is what gets checked.
-                    var rowIndex = dgvCabList.Rows.Add((object)false, xProjNode["file_name"].InnerText, Globals.project_path + "\\Dwg\\" + xProjNode["file_name"].InnerText);
+                    var rowIndex = dgvCabList.Rows.Add(false, xProjNode["file_name"].InnerText, Globals.project_path + "\\Dwg\\" + xProjNode["file_name"].InnerText);
                     // Every listed drawing starts out checked.
-                    dgvCabList.Rows[rowIndex].Cells[0].Value = (object)true;
+                    dgvCabList.Rows[rowIndex].Cells[0].Value = true;
                 }
                 // Sorts by drawing name, so rows don't keep the order of the project file.
                 dgvCabList.Sort(dgvCabList.Columns[1], ListSortDirection.Ascending);
@@ -65,7 +65,7 @@ namespace TelroVex
                 // Mono's grid would commit the edit's old state over it: the edit is cancelled first.
                 this.dgvCabList.BeginEdit(true);
                 for (int index = 0; index < this.dgvCabList.RowCount; ++index)
-                    this.dgvCabList[0, index].Value = (object)true;
+                    this.dgvCabList[0, index].Value = true;
                 this.dgvCabList.CancelEdit();
                 this.dgvCabList.EndEdit();
                 this.dgvCabList.CommitEdit(DataGridViewDataErrorContexts.Commit);
@@ -80,7 +80,7 @@ namespace TelroVex
             {
                 this.dgvCabList.BeginEdit(true);
                 for (int index = 0; index < this.dgvCabList.RowCount; ++index)
-                    this.dgvCabList[0, index].Value = (object)false;
+                    this.dgvCabList[0, index].Value = false;
                 this.dgvCabList.CancelEdit();
                 this.dgvCabList.EndEdit();
                 this.dgvCabList.CommitEdit(DataGridViewDataErrorContexts.Commit);

@@ -357,7 +357,7 @@ namespace TelroVex
                 // outside 0..255.
                 byte byte_color = byte.Parse(Line_Color);
                 StructRGB RGB_Color = UtilsGraphic.ColorByte_To_RGB(byte_color);
-                System.Drawing.Color clr = System.Drawing.Color.FromArgb((int)RGB_Color.Red, (int)RGB_Color.Green, (int)RGB_Color.Blue);
+                System.Drawing.Color clr = System.Drawing.Color.FromArgb(RGB_Color.Red, RGB_Color.Green, RGB_Color.Blue);
 
                 // The sample runs from x = 10 to the column width minus 20, at y = 12 in a 16 px
                 // high bitmap. A column 20 px wide or narrower gives a bitmap width of zero or

@@ -3281,7 +3281,7 @@ namespace TelroVex
                                 // before the new one is added under that name.
                                 if (bt.Has(block_name))
                                 {
-                                    BlockTableRecord btrObsolete = (BlockTableRecord)tr.GetObject((ObjectId)bt[block_name], OpenMode.ForWrite);
+                                    BlockTableRecord btrObsolete = (BlockTableRecord)tr.GetObject(bt[block_name], OpenMode.ForWrite);
                                     if (btrObsolete != null && !btrObsolete.IsErased)
                                     {
                                         btrObsolete.Erase();
@@ -3324,8 +3324,8 @@ namespace TelroVex
                                             if (Autodesk.AutoCAD.ApplicationServices.Application.ShowModalDialog(f5) == DialogResult.OK)
                                             {
                                                 ValueList = f5.ValueList;
-                                                MaxX = (int)f5.MaxX;
-                                                MaxY = (int)f5.MaxY;
+                                                MaxX = f5.MaxX;
+                                                MaxY = f5.MaxY;
                                                 format = f5.format;
                                                 if (f5.ReportDirection == 0)
                                                 {
@@ -3338,7 +3338,7 @@ namespace TelroVex
                                                 if (MaxX >= 220)
                                                 {
                                                     IsForm5 = true;
-                                                    wight = (int)MaxX;
+                                                    wight = MaxX;
                                                     break;
                                                 }
                                                 else
@@ -3363,8 +3363,8 @@ namespace TelroVex
                                             if (Autodesk.AutoCAD.ApplicationServices.Application.ShowModalDialog(f3) == DialogResult.OK)
                                             {
                                                 ValueList = f3.ValueList;
-                                                MaxX = (int)f3.MaxX;
-                                                MaxY = (int)f3.MaxY;
+                                                MaxX = f3.MaxX;
+                                                MaxY = f3.MaxY;
                                                 format = f3.format;
                                                 if (f3.ReportDirection == 0)
                                                 {
@@ -3377,7 +3377,7 @@ namespace TelroVex
                                                 if (MaxX >= 220)
                                                 {
                                                     IsForm5 = false;
-                                                    wight = (int)MaxX;
+                                                    wight = MaxX;
                                                     break;
                                                 }
                                                 else
@@ -3401,7 +3401,7 @@ namespace TelroVex
                                         {
                                             return;
                                         }
-                                        BlockTableRecord btrNew = (BlockTableRecord)tr.GetObject((ObjectId)bt[block_name], OpenMode.ForRead);
+                                        BlockTableRecord btrNew = (BlockTableRecord)tr.GetObject(bt[block_name], OpenMode.ForRead);
                                         if (btrNew == null || btrNew.IsErased)
                                         {
                                             return;
@@ -3429,7 +3429,7 @@ namespace TelroVex
                                                 {
                                                     Cabels.Add(cl);
                                                 }
-                                                newbr = DrawReportCabels(space, MoveRotationScaleJig.mLocation, tr, btrRecord, (double)MaxX, (double)MaxY, TextStyleID, ValueList, Cabels);
+                                                newbr = DrawReportCabels(space, MoveRotationScaleJig.mLocation, tr, btrRecord, MaxX, MaxY, TextStyleID, ValueList, Cabels);
                                             }
                                             finally
                                             {

@@ -231,7 +231,7 @@ namespace TelroVex
                                             H = frDlg.MaxY;
                                             format = frDlg.format;
                                             Globals.ReportDirectionRight = frDlg.ReportDirection == 0;
-                                            if (W >= 297) { IsForm5 = true; wight = (int)W; break; }
+                                            if (W >= 297) { IsForm5 = true; wight = W; break; }
                                             else MessageBox.Show("Отчёт не помещается на лист выбранного формата. Выберите другой формат.", "Сообщение", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                                         }
                                         else
@@ -251,7 +251,7 @@ namespace TelroVex
                                             H = frDlg.MaxY;
                                             format = frDlg.format;
                                             Globals.ReportDirectionRight = frDlg.ReportDirection == 0;
-                                            if (W >= 297) { IsForm5 = false; wight = (int)W; break; }
+                                            if (W >= 297) { IsForm5 = false; wight = W; break; }
                                             else MessageBox.Show("Отчёт не помещается на лист выбранного формата. Выберите другой формат.", "Сообщение", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                                         }
                                         else
@@ -309,7 +309,7 @@ namespace TelroVex
                                         space.AppendEntity(MyBlock);
                                         acTrans.AddNewlyCreatedDBObject(MyBlock, true);
 
-                                        Rep_Select.BigFrame_FillAtributes(acDoc.Database, acTrans, MyBlock, TextStyleID, VL, (int)W);
+                                        Rep_Select.BigFrame_FillAtributes(acDoc.Database, acTrans, MyBlock, TextStyleID, VL, W);
 
                                         JigBlockRef.TransformEntities();
                                     }

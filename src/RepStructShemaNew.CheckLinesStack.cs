@@ -73,7 +73,7 @@ namespace TelroVex
                     // The arrow tail sits 3 * scale units back along the line from its end. For
                     // example, a line from (0,0) to (10,0) with scale 1 puts the tail at (7,0).
                     endPoint = currentLineWithDwgBC.Line.EndPoint + direction * 3 * scale;
-                    Color color = Color.FromColorIndex(ColorMethod.ByAci, (short)3);
+                    Color color = Color.FromColorIndex(ColorMethod.ByAci, 3);
                     if (XmlUtils.IsDebugMode())
                         draw_polyline_arrow(currentLineWithDwgBC.DwgBC.db, currentLineWithDwgBC.DwgBC.tr, endPoint, currentLineWithDwgBC.Line.EndPoint, color, "BC-ОТЛАДКА");
 
