@@ -168,14 +168,12 @@ namespace TelroVex
 
         public static string Sbor(JsonOut myCollection)
         {
-            string myJsonString = JsonConvert.SerializeObject(myCollection);
-            return myJsonString;
+            return JsonConvert.SerializeObject(myCollection);
         }
 
         public static string Sbor(JsonIn myCollection)
         {
-            string myJsonString = JsonConvert.SerializeObject(myCollection);
-            return myJsonString;
+            return JsonConvert.SerializeObject(myCollection);
         }
         public static double Price(JsonIn myCollection, string id)
         {
@@ -196,8 +194,7 @@ namespace TelroVex
             // error body goes on to deserialization as if it were a reply.
             var client = new HttpClient();
             var response = await client.PostAsync(site, content);
-            string result = await response.Content.ReadAsStringAsync();
-            return result;
+            return await response.Content.ReadAsStringAsync();
         }
         public static async Task<JsonIn> CrJsAsync(JsonOut myCollection)
         {
@@ -206,8 +203,7 @@ namespace TelroVex
             var reply = await OutJsAsync(site, myJsonString);
             // An empty or non-JSON reply gives null or throws here. Callers of CrJsAsync must
             // handle both.
-            JsonIn dev = JsonConvert.DeserializeObject<JsonIn>(reply);
-            return dev;
+            return JsonConvert.DeserializeObject<JsonIn>(reply);
         }
     }
     class JsRet

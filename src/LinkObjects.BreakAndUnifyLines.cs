@@ -29,9 +29,7 @@ namespace TelroVex
             // ports, not only the children of ports. A port matches when one of its supported_type
             // entries has both the type id and the multiline flag; multiline is compared as the
             // literal text "false" or "true".
-            XmlNodeList L = ports.SelectNodes("//port[descendant::supported_type[@port_type='" + port_type_id + "' and @multiline='" + multiline + "']]");
-
-            return L;
+            return ports.SelectNodes("//port[descendant::supported_type[@port_type='" + port_type_id + "' and @multiline='" + multiline + "']]");
         }
 
         /// <summary>

@@ -159,10 +159,8 @@ namespace TelroVex
                     if (blockDefId.IsNull)
                         return ObjectId.Null;
 
-                    ObjectId newBlockRefId = CreateBlockReference(
+                    return CreateBlockReference(
                         dbDest, trDest, blockDefId, sourceBlock, insertionPointBl, trSource);
-
-                    return newBlockRefId;
                 }
                 catch (Exception ex)
                 {

@@ -450,9 +450,7 @@ namespace TelroVex
          double lineHeight = textHeight * lineSpacing * 2;
 
          // Общая высота = (Высота одной строки * Количество строк)
-         double height = lineHeight * lineCount;
-
-         return height;
+         return lineHeight * lineCount;
       }
       // Метод для расчета реального количества строк
       public static int CalculateRealLineCount(MText mText)

@@ -34,9 +34,7 @@ namespace TelroVex
                 TextStyleTableRecord styleRecord = tr.GetObject(styleId, OpenMode.ForRead) as TextStyleTableRecord;
                 if (styleRecord != null)
                 {
-                    string styleName = styleRecord.Name;
-                   
-                    return styleName;
+                    return styleRecord.Name;
                 }
                 else
                 {
@@ -62,17 +60,13 @@ namespace TelroVex
 
             if (table.Has(styleName))
             {
-                ObjectId res = table[styleName];
-           
-                return res;
+                return table[styleName];
             }
 
             // Стиль не найден — вернуть Standard или текущий
             if (table.Has("Standard"))
             {
-                ObjectId standardId = table["Standard"];
-              
-                return standardId;
+                return table["Standard"];
             }
            
             return db.Textstyle; // fallback - текущий стиль

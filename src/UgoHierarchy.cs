@@ -21,11 +21,10 @@ namespace TelroVex
     public static List<UgoNode> BuildHierarchy(List<UGO> ugos)
     {
       var idMap = new Dictionary<string, UgoNode>();
-      var rootList = new List<UgoNode>();
 
 
 
-      return rootList;
+      return new List<UgoNode>();
     }
   }
 }

@@ -90,8 +90,7 @@ namespace TelroVex
         /// </summary>
         public static string GetContainerName(string Acronym, string IncNumber)// уникальное имя позиции
         {
-            string Name = Acronym + IncNumber;
-            return Name;
+            return Acronym + IncNumber;
         }
 
         /// <summary>
