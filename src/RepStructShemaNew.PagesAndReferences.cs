@@ -412,9 +412,9 @@ namespace TelroVex
             {
                 Point2d pt_r1 = new Point2d(posX + LayoutX - 0.5, -(posY - LayoutY + 5 * scale - 0.5));
                 pl_r.Add(pt_r1);
-                Point2d pt_r2 = new Point2d(posX + LayoutX - 0.5, -(posY - LayoutY + 5 * scale + 55 * scale - 0.5));
+                Point2d pt_r2 = new Point2d(posX + LayoutX - 0.5, -(posY - LayoutY + 5 * scale + Globals.FrameHeightBig_New * scale - 0.5));
                 pl_r.Add(pt_r2);
-                Point2d pt_r3 = new Point2d(posX - 0.5 + LayoutX - 185 * scale - 5 * scale, -(posY - LayoutY + 5 * scale + 55 * scale - 0.5));
+                Point2d pt_r3 = new Point2d(posX - 0.5 + LayoutX - 185 * scale - 5 * scale, -(posY - LayoutY + 5 * scale + Globals.FrameHeightBig_New * scale - 0.5));
                 pl_r.Add(pt_r3);
                 Point2d pt_r4 = new Point2d(posX - 0.5 + LayoutX - 185 * scale - 5 * scale, -(posY - LayoutY + 5 * scale - 0.5));
                 pl_r.Add(pt_r4);
@@ -430,9 +430,9 @@ namespace TelroVex
             {
                 Point2d pt_r1 = new Point2d(posX + LayoutX - 0.5, -(posY - LayoutY + 5 * scale - 0.5));
                 pl_r.Add(pt_r1);
-                Point2d pt_r2 = new Point2d(posX + LayoutX - 0.5, -(posY - LayoutY + 5 * scale + 15 * scale - 0.5));
+                Point2d pt_r2 = new Point2d(posX + LayoutX - 0.5, -(posY - LayoutY + 5 * scale + Globals.FrameHeightLittle * scale - 0.5));
                 pl_r.Add(pt_r2);
-                Point2d pt_r3 = new Point2d(posX - 0.5 + LayoutX - 185 * scale - 5 * scale, -(posY - LayoutY + 5 * scale + 15 * scale - 0.5));
+                Point2d pt_r3 = new Point2d(posX - 0.5 + LayoutX - 185 * scale - 5 * scale, -(posY - LayoutY + 5 * scale + Globals.FrameHeightLittle * scale - 0.5));
                 pl_r.Add(pt_r3);
                 Point2d pt_r4 = new Point2d(posX - 0.5 + LayoutX - 185 * scale - 5 * scale, -(posY - LayoutY + 5 * scale - 0.5));
                 pl_r.Add(pt_r4);
@@ -469,9 +469,9 @@ namespace TelroVex
             {
                 Point2d pt1 = new Point2d(posX + LayoutX - 0.5, -(posY - LayoutY + 5 * scale - 0.5));
                 pl.Add(pt1);
-                Point2d pt2 = new Point2d(posX + LayoutX - 0.5, -(posY - LayoutY + 5 * scale + 55 * scale - 0.5));
+                Point2d pt2 = new Point2d(posX + LayoutX - 0.5, -(posY - LayoutY + 5 * scale + Globals.FrameHeightBig_New * scale - 0.5));
                 pl.Add(pt2);
-                Point2d pt3 = new Point2d(posX - 0.5 + LayoutX - 185 * scale - 5 * scale, -(posY - LayoutY + 5 * scale + 55 * scale - 0.5));
+                Point2d pt3 = new Point2d(posX - 0.5 + LayoutX - 185 * scale - 5 * scale, -(posY - LayoutY + 5 * scale + Globals.FrameHeightBig_New * scale - 0.5));
                 pl.Add(pt3);
                 Point2d pt4 = new Point2d(posX - 0.5 + LayoutX - 185 * scale - 5 * scale, -(posY - LayoutY + 5 * scale - 0.5));
                 pl.Add(pt4);
@@ -487,9 +487,9 @@ namespace TelroVex
             {
                 Point2d pt1 = new Point2d(posX + LayoutX - 0.5, -(posY - LayoutY + 5 * scale - 0.5));
                 pl.Add(pt1);
-                Point2d pt2 = new Point2d(posX + LayoutX - 0.5, -(posY - LayoutY + 5 * scale + 15 * scale - 0.5));
+                Point2d pt2 = new Point2d(posX + LayoutX - 0.5, -(posY - LayoutY + 5 * scale + Globals.FrameHeightLittle * scale - 0.5));
                 pl.Add(pt2);
-                Point2d pt3 = new Point2d(posX - 0.5 + LayoutX - 185 * scale - 5 * scale, -(posY - LayoutY + 5 * scale + 15 * scale - 0.5));
+                Point2d pt3 = new Point2d(posX - 0.5 + LayoutX - 185 * scale - 5 * scale, -(posY - LayoutY + 5 * scale + Globals.FrameHeightLittle * scale - 0.5));
                 pl.Add(pt3);
                 Point2d pt4 = new Point2d(posX - 0.5 + LayoutX - 185 * scale - 5 * scale, -(posY - LayoutY + 5 * scale - 0.5));
                 pl.Add(pt4);
@@ -575,21 +575,21 @@ namespace TelroVex
                     //x1 child
                     if (child_intervalIndex == 1 && childPosX > (child_intervalStart + LayoutX - 185 * scale))
                     {
-                        childPosY_arrow = 55 * scale;
+                        childPosY_arrow = Globals.FrameHeightBig_New * scale;
                     }
                     else if (child_intervalIndex > 1 && childPosX > (child_intervalStart + LayoutX - 185 * scale))
                     {
-                        childPosY_arrow = 15 * scale;
+                        childPosY_arrow = Globals.FrameHeightLittle * scale;
                     }
                     //
                     //x 1 parent
                     if (parent_intervalIndex == 1 && parentPosX > (parent_intervalStart + LayoutX - 185 * scale))
                     {
-                        parentPosY_arrow = 55 * scale;
+                        parentPosY_arrow = Globals.FrameHeightBig_New * scale;
                     }
                     else if (parent_intervalIndex > 1 && parentPosX > (parent_intervalStart + LayoutX - 185 * scale))
                     {
-                        parentPosY_arrow = 15 * scale;
+                        parentPosY_arrow = Globals.FrameHeightLittle * scale;
                     }
                     #endregion
                 }
@@ -610,20 +610,20 @@ namespace TelroVex
                     //x1 child
                     if (child_intervalIndex == 1 && childPosX > (pointUser.X + LayoutX - 185 * scale))
                     {
-                        childPosY_arrow = 55 * scale;
+                        childPosY_arrow = Globals.FrameHeightBig_New * scale;
                     }
                     else if (child_intervalIndex > 1 && childPosX > (pointUser.X + LayoutX - 185 * scale))
                     {
-                        childPosY_arrow = 15 * scale;
+                        childPosY_arrow = Globals.FrameHeightLittle * scale;
                     }
                     //x 1 parent
                     if (parent_intervalIndex == 1 && parentPosX > (pointUser.X + LayoutX - 185 * scale))
                     {
-                        parentPosY_arrow = 55 * scale;
+                        parentPosY_arrow = Globals.FrameHeightBig_New * scale;
                     }
                     else if (parent_intervalIndex > 1 && parentPosX > (pointUser.X + LayoutX - 185 * scale))
                     {
-                        parentPosY_arrow = 15 * scale;
+                        parentPosY_arrow = Globals.FrameHeightLittle * scale;
                     }
                     #endregion
                 }
