@@ -621,7 +621,7 @@ namespace TelroVex
                                                 {
                                                     xrecordKey = Globals.KeyLeaderNumCable;
                                                     SetXrecordByID(tr, newMLeader.Id, Globals.KeyLeaderNumCable, new ResultBuffer(
-                                                        new TypedValue((int)DxfCode.Text, "LeaderNumCable"),
+                                                        new TypedValue((int)DxfCode.Text, Globals.KeyLeaderNumCable),
                                                         new TypedValue((int)DxfCode.AttributeTag, leaderJig.Contents),
                                                         new TypedValue((int)DxfCode.AttributePrompt, keyvalue)));
                                                 }
@@ -629,7 +629,7 @@ namespace TelroVex
                                                 {
                                                     xrecordKey = Globals.KeyLeaderBrandCable;
                                                     SetXrecordByID(tr, newMLeader.Id, Globals.KeyLeaderBrandCable, new ResultBuffer(
-                                                        new TypedValue((int)DxfCode.Text, "LeaderBrandCable"),
+                                                        new TypedValue((int)DxfCode.Text, Globals.KeyLeaderBrandCable),
                                                         new TypedValue((int)DxfCode.AttributeTag, leaderJig.Contents),
                                                         new TypedValue((int)DxfCode.AttributePrompt, keyvalue)));
                                                 }

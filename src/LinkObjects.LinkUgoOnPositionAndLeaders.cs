@@ -581,7 +581,7 @@ namespace TelroVex
                         if (Cabels.Count > 0 && typeOfLeader != null && typeOfLeader != string.Empty)
                         {
                             // The conditional expression is the same as plain Equals.
-                            if (typeOfLeader.Equals("LeaderNumCable") ? true : false)
+                            if (typeOfLeader.Equals(Globals.KeyLeaderNumCable) ? true : false)
                             {
                                 foreach (var cabel in Cabels)
                                 {

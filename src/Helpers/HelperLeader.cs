@@ -113,7 +113,7 @@ namespace TelroVex.Helpers
                                     {
                                         // The label shows the cable's lsname for "LeaderNumCable"
                                         // leaders and the Brand for all other types.
-                                        bool LeaderTypes = L.LeaderType.Equals("LeaderNumCable") ? true : false;
+                                        bool LeaderTypes = L.LeaderType.Equals(Globals.KeyLeaderNumCable) ? true : false;
                                         string newText = string.Empty;
                                         string newText2 = string.Empty;
 
@@ -853,7 +853,7 @@ namespace TelroVex.Helpers
                     if (Lcabs.Count > 0 && Leader.LeaderType != null)
                     {
 
-                        bool LeaderTypes = Leader.LeaderType.Equals("LeaderNumCable") ? true : false;
+                        bool LeaderTypes = Leader.LeaderType.Equals(Globals.KeyLeaderNumCable) ? true : false;
                         string newText = string.Empty;
                         string newText2 = string.Empty;
                         foreach (StructCabel cab1 in Lcabs)
@@ -1015,7 +1015,7 @@ namespace TelroVex.Helpers
                             List<StructCabel> Lcabs = BaseUtils.GetCabelsInfo(tr, objids);
                             if (Lcabs.Count > 0 && Leader.LeaderType != null)
                             {
-                                bool LeaderTypes = Leader.LeaderType.Equals("LeaderNumCable") ? true : false;
+                                bool LeaderTypes = Leader.LeaderType.Equals(Globals.KeyLeaderNumCable) ? true : false;
                                 string newText = string.Empty;
                                 string newText2 = string.Empty;
 
@@ -1320,7 +1320,7 @@ namespace TelroVex.Helpers
                 string newText2 = "";
                 if (attachedCables.Count > 0 && leader.LeaderType != null)
                 {
-                    bool leaderNumCable = leader.LeaderType == "LeaderNumCable";
+                    bool leaderNumCable = leader.LeaderType == Globals.KeyLeaderNumCable;
                     foreach (var cab in attachedCables)
                     {
                         string textValue = leaderNumCable ? cab.lsname : cab.Brand;
