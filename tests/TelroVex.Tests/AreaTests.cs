@@ -11,7 +11,7 @@ using static TelroVex.Tests.ProgramHost;
 
 namespace TelroVex.Tests
 {
-    // J27–J30: areas, floors and detector zones, through the program's own forms and commands.
+    // Areas, floors and detector zones, through the program's own forms and commands.
     public class AreaTests : IDisposable
     {
         private readonly DrawingSnapshot snapshot = new DrawingSnapshot();

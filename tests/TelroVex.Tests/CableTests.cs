@@ -10,7 +10,7 @@ using static TelroVex.Tests.ProgramHost;
 
 namespace TelroVex.Tests
 {
-    // J22–J26: communication lines drawn by the program's own forms and commands.
+    // Communication lines drawn by the program's own forms and commands.
     public class CableTests : IDisposable
     {
         private readonly DrawingSnapshot snapshot = new DrawingSnapshot();

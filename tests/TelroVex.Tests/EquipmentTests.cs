@@ -12,7 +12,7 @@ using static TelroVex.Tests.ProgramHost;
 
 namespace TelroVex.Tests
 {
-    // J12–J21: equipment symbols (UGO) placed, edited, linked, replaced, found and numbered by the
+    // Equipment symbols (UGO) placed, edited, linked, replaced, found and numbered by the
     // program's own forms and commands. Each test places its own devices through the insert form,
     // far from the demo drawing and the other tests (x >= 20000).
     public class EquipmentTests

@@ -14,7 +14,7 @@ using AcadApp = Autodesk.AutoCAD.ApplicationServices.Core.Application;
 
 namespace TelroVex.Tests
 {
-    // J2-J4, J6-J9, J11, CEP, J33, J37 and the view/debug commands: the project's life and the
+    // The project's life, the sign-in window, the menu and the view/debug commands, and the
     // reactions that keep the project's lists in line with its drawings.
     public class ProjectTests
     {
@@ -128,7 +128,7 @@ namespace TelroVex.Tests
             BaseUtils.SaveDocument(ProgramHost.Document);
         }
 
-        // ---------------------------------------------------------------- J2
+        // ---------------------------------------------------------------- start and stop
 
         [Fact]
         public void Terminate_StopsTheProjectAndUnhooksTheDocumentEvents()
@@ -159,7 +159,7 @@ namespace TelroVex.Tests
             Assert.True(Globals.aTimer.Enabled);
         }
 
-        // ---------------------------------------------------------------- J3
+        // ---------------------------------------------------------------- reading drawings
 
         [Fact]
         public void ProjectDrawingClosedUnsaved_IsReadAgainFromItsFile()
@@ -229,7 +229,7 @@ namespace TelroVex.Tests
             }
         }
 
-        // ---------------------------------------------------------------- J4
+        // ---------------------------------------------------------------- drawing events
 
         [Fact]
         public void ErasingADeviceBlock_RemovesItsRecord()
@@ -299,7 +299,7 @@ namespace TelroVex.Tests
             Assert.DoesNotContain(Globals.UgoList, u => u.Handle == handle);
         }
 
-        // ---------------------------------------------------------------- J7
+        // ---------------------------------------------------------------- open, create, edit and delete
 
         [Fact]
         public void ProjectOpen_OpensTheListedProject()
@@ -494,7 +494,7 @@ namespace TelroVex.Tests
             }
         }
 
-        // ---------------------------------------------------------------- J9
+        // ---------------------------------------------------------------- close
 
         [Fact]
         public void ProjectClose_ClosesTheDrawingsAndTheProject()
@@ -551,7 +551,7 @@ namespace TelroVex.Tests
             }
         }
 
-        // ---------------------------------------------------------------- J6, J8
+        // ---------------------------------------------------------------- save and backup
 
         [Fact]
         public void ProjectSave_WritesTheChangedDrawing()
@@ -604,7 +604,7 @@ namespace TelroVex.Tests
             }
         }
 
-        // ---------------------------------------------------------------- J11
+        // ---------------------------------------------------------------- project check
 
         [Fact]
         public void ProjectCheck_ListsADeviceWithoutALine()
@@ -674,7 +674,7 @@ namespace TelroVex.Tests
             }
         }
 
-        // ---------------------------------------------------------------- CEP
+        // ---------------------------------------------------------------- project drawings only
 
         [Fact]
         public void CommandsNeedingAProjectDrawing_RefuseAnotherDrawing()
@@ -704,7 +704,7 @@ namespace TelroVex.Tests
             }
         }
 
-        // ---------------------------------------------------------------- J33
+        // ---------------------------------------------------------------- sign-in
 
         [Fact]
         public void Login_OpensTheSignInWindowWithoutCallingTheServer()
@@ -728,7 +728,7 @@ namespace TelroVex.Tests
             }
         }
 
-        // ---------------------------------------------------------------- J37
+        // ---------------------------------------------------------------- menu and view
 
         [Fact]
         public void Cui_LoadsTheMenuAndReloadsItOnAColourThemeChange()

@@ -11,7 +11,7 @@ using static TelroVex.Tests.ProgramHost;
 
 namespace TelroVex.Tests
 {
-    // J1, J5, J33 and the commercial offer: the maker's services, answered by stubs/VendorServices
+    // Sign-in, update, catalogue and the commercial offer: the maker's services, answered by stubs/VendorServices
     // (its services.xml), which the harness starts as the program's proxy.
     public class ServiceTests
     {

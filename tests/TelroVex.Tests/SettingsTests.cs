@@ -9,7 +9,7 @@ using AcadApp = Autodesk.AutoCAD.ApplicationServices.Core.Application;
 
 namespace TelroVex.Tests
 {
-    // J10 and the settings file: what the options window and the sign-in keep in Settings.xml.
+    // The settings file: what the options window and the sign-in keep in Settings.xml.
     public class SettingsTests
     {
         public SettingsTests()

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace TelroVex.Tests
 {
-    // J1/J2: the plug-in starts from its host and opens the project that GlobalBC names.
+    // The plug-in starts from its host and opens the project that GlobalBC names.
     public class StartTests
     {
         [Fact]
