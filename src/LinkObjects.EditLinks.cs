@@ -919,5 +919,10 @@ namespace TelroVex
             }
             return string.Join(";", parts);
         }
+
+        private static string RemoveListEntry(string list, string entry)
+        {
+            return string.Join(";", Array.FindAll(list.Split(';'), part => part != entry));
+        }
     }
 }

@@ -220,7 +220,7 @@ namespace TelroVex
                     string radioSlave = XmlUtils.GetAttributValue(root, "RadioSlave", "");
                     foreach (string handle in missingHandles)
                     {
-                        radioSlave = string.Join(";", radioSlave.Split(';').Where(s => s != handle));
+                        radioSlave = RemoveListEntry(radioSlave, handle);
                     }
                     // Doubled separators already stored, for example "a;;c", become "a;c".
                     radioSlave = radioSlave.Replace(";;", ";");

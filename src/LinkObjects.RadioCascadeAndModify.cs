@@ -175,7 +175,7 @@ namespace TelroVex
                         {
                             // Only entries equal to the handle are removed, so a longer handle
                             // that contains it is kept.
-                            RadioSlaveValue = string.Join(";", Array.FindAll(RadioSlaveValue.Split(';'), s => s != handle_invalid));
+                            RadioSlaveValue = RemoveListEntry(RadioSlaveValue, handle_invalid);
                         }
                         // Doubled separators already stored, for example "a;;c", collapse to "a;c".
                         RadioSlaveValue = RadioSlaveValue.Replace(";;", ";");
@@ -291,7 +291,7 @@ namespace TelroVex
                     var RadioSlaveValue = XmlUtils.GetAttributValue(XmlRoot, "RadioSlave");
                     foreach (string handle_invalid in ListHandleInvalid)
                     {
-                        RadioSlaveValue = string.Join(";", Array.FindAll(RadioSlaveValue.Split(';'), s => s != handle_invalid));
+                        RadioSlaveValue = RemoveListEntry(RadioSlaveValue, handle_invalid);
                     }
                     // This collapses doubled separators already stored, for example "a;;c"
                     // becomes "a;c".

@@ -421,7 +421,7 @@ namespace TelroVex
                 var radiochannel = XmlUtils.GetAttributValue(root_parent, "radiochannel", "");
                 // Entries equal to the handle are removed, so "A;B;C" without B becomes
                 // "A;C". A list that ends up as ";" is stored as empty.
-                list_slaves = string.Join(";", list_slaves.Split(';').Where(s => s != SlaveUgoHandle));
+                list_slaves = RemoveListEntry(list_slaves, SlaveUgoHandle);
                 list_slaves = list_slaves.Replace(";;", ";");
                 if(list_slaves == ";")
                     list_slaves = "";

@@ -35,7 +35,7 @@ namespace TelroVex
                 if (old_line_name.Length > 0)
                 {
                     // Only whole entries of the joined names that equal the old name are replaced.
-                    lsNames = string.Join(";", lsNames.Split(';').Select(n => n == old_line_name ? new_line_name : n));
+                    lsNames = ReplaceLineName(lsNames, old_line_name, new_line_name);
                 }
                 if (bc.LineNames != lsNames)
                 {
