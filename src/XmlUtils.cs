@@ -526,10 +526,10 @@ namespace TelroVex
                 settings.ceilingHeight = param.Attributes["default_value"].Value.ToString();
             param = paramsNode.SelectSingleNode("*[@name='mountingHeight']");
             if (param != null)
-                settings.ceilingHeight = param.Attributes["default_value"].Value.ToString();
+                settings.mountingHeight = param.Attributes["default_value"].Value.ToString();
             param = paramsNode.SelectSingleNode("*[@name='cabling_height']");
             if (param != null)
-                settings.ceilingHeight = param.Attributes["default_value"].Value.ToString();
+                settings.cablingHeight = param.Attributes["default_value"].Value.ToString();
             return settings;
         }
 
