@@ -54,7 +54,7 @@ namespace TelroVex {
             ml.TextAlignmentType = TextAlignmentType.LeftAlignment;
             ml.TextAttachmentType = TextAttachmentType.AttachmentBottomOfTop;
             ml.EnableDogleg = true;
-            ml.EnableFrameText = true;
+            ml.EnableFrameText = IsFrame;
             ml.EnableLanding = true;
             ml.LandingGap = 1d;
             ml.ArrowSize = m_TextHeight;

@@ -258,6 +258,7 @@ namespace TelroVex.Tests
             Assert.NotNull(XrecordText(leader.LeaderHandleValue, Globals.KeyLeaderNumCable));
             using (Transaction tr = ProgramHost.Document.Database.TransactionManager.StartTransaction())
                 Assert.Equal(BaseUtils.LayerName(Globals.Const_Leads), ((Entity)tr.GetObject(BaseUtils.GetObjectIDByHandle(ProgramHost.Document.Database, leader.LeaderHandleValue), OpenMode.ForRead)).Layer);
+            Assert.True(LeaderOf(leader).EnableFrameText);
         }
 
         [Fact]
@@ -272,6 +273,8 @@ namespace TelroVex.Tests
             Assert.Equal(Globals.xmlEquipment.SelectSingleNode("//cable[@id='2200000001']/@code").Value, leader.LeaderText.Trim());
             Assert.Contains(line.Handle, leader.LinesHandlesValues);
             Assert.NotNull(XrecordText(leader.LeaderHandleValue, Globals.KeyLeaderBrandCable));
+            // only the line-name leader has its text in a frame
+            Assert.False(LeaderOf(leader).EnableFrameText);
         }
 
         /// <summary>Block references of this name in model space, by position.</summary>
@@ -305,12 +308,14 @@ namespace TelroVex.Tests
             Assert.Equal(was, Globals.IsIntersections);
         }
 
-        private static string LeaderContents(LeaderRecord leader)
+        private static MLeader LeaderOf(LeaderRecord leader)
         {
             Database db = ProgramHost.Document.Database;
             using (Transaction tr = db.TransactionManager.StartTransaction())
-                return ((MLeader)tr.GetObject(BaseUtils.GetObjectIDByHandle(db, leader.LeaderHandleValue), OpenMode.ForRead)).MText.Contents.Trim();
+                return (MLeader)tr.GetObject(BaseUtils.GetObjectIDByHandle(db, leader.LeaderHandleValue), OpenMode.ForRead);
         }
+
+        private static string LeaderContents(LeaderRecord leader) => LeaderOf(leader).MText.Contents.Trim();
 
         [Fact]
         public void Regen_RunsToItsEndAndRefreshesALeaderAfterTheCableChanged()
