@@ -41,7 +41,7 @@ namespace TelroVex
 
                     // The UGO modes work on the device favourites and the other modes on the cable
                     // favourites. Both lists share the one favourites grid.
-                    if (Form_type == "UGO" || Form_type == "UGO_Replace")
+                    if (Form_type == "UGO" || Form_type == "UGO_Replace" || Form_type == "UGO_Add")
                     {
                         // добавляем устройство в избранное
                         Globals.Product_Iz_list.Add(new Items_list_with_image(ListDevices[0, e.RowIndex].Value.ToString(),
@@ -105,7 +105,7 @@ namespace TelroVex
                     ListDevices[e.ColumnIndex, e.RowIndex].Value = TelroVex.Properties.Resources.fav_unlike;
                     ListDevices[e.ColumnIndex, e.RowIndex].Tag = "unlike";
 
-                    if (Form_type == "UGO" || Form_type == "UGO_Replace")
+                    if (Form_type == "UGO" || Form_type == "UGO_Replace" || Form_type == "UGO_Add")
                     {
                         // удаляем устр-во из избранного
                         Globals.Product_Iz_list.RemoveAt(IzIndexList(ListDevices[0, e.RowIndex].Value.ToString(), Globals.Product_Iz_list));
@@ -134,7 +134,7 @@ namespace TelroVex
                     ListFavoriteDevices[e.ColumnIndex, e.RowIndex].Value = TelroVex.Properties.Resources.fav_unlike;
                     ListFavoriteDevices[e.ColumnIndex, e.RowIndex].Tag = "unlike";
 
-                    if (Form_type == "UGO" || Form_type == "UGO_Replace")
+                    if (Form_type == "UGO" || Form_type == "UGO_Replace" || Form_type == "UGO_Add")
                     {
                         // удаляем устр-во из избранного
                         Globals.Product_Iz_list.RemoveAt(IzIndexList(ListFavoriteDevices[0, e.RowIndex].Value.ToString(), Globals.Product_Iz_list));
