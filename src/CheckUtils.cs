@@ -103,6 +103,7 @@ namespace TelroVex
                                     // password-protected drawing fails here and ends up in the
                                     // catch below.
                                     db1.ReadDwgFile(stringDwg, System.IO.FileShare.Read, true, "");
+                                    db1.CloseInput(true);
 
                                     //считывание данных из чертежа
                                     GetCabelsErrors( stringDwg, db1, tr,ref CabelsErrorList);
@@ -122,6 +123,9 @@ namespace TelroVex
                                 if (comitRet)
                                 {
                                     tr.Commit();
+                                    // A drawing that is not open keeps its repairs only when
+                                    // written back.
+                                    db1.SaveAs(stringDwg, Globals.DwgVersionTelrovex);
                                 }
                                 else
                                 {

@@ -641,17 +641,33 @@ namespace TelroVex.Tests
         }
 
         [Fact]
-        public void ProjectCheck_ListsAnUnreadableDrawing_AndFindOnItDoesNothing()
+        public void ProjectCheck_ListsAnUnreadableDrawing_AndFindOnItDoesNothing_AndSavesARepairInADrawingNotOpen()
         {
             string bcadPath = ProgramHost.ProjectPath + "\\BCP.bcad";
             string bcadText = File.ReadAllText(bcadPath);
             string broken = Path.Combine(ProgramHost.Root, "Broken.dwg");
             File.WriteAllText(broken, "not a drawing");
+            // a drawing that is not open, with a cable segment of no length, which the check erases
+            string shortLine = Path.Combine(ProgramHost.Root, "Short.dwg"), handle;
+            using (Database db = new Database(true, true))
+            {
+                using (Transaction tr = db.TransactionManager.StartTransaction())
+                {
+                    Line line = new Line(new Point3d(10, 10, 0), new Point3d(10, 10, 0));
+                    ((BlockTableRecord)tr.GetObject(SymbolUtilityServices.GetBlockModelSpaceId(db), OpenMode.ForWrite)).AppendEntity(line);
+                    tr.AddNewlyCreatedDBObject(line, true);
+                    BaseUtils.SetXrecordByObject(tr, line, Globals.KeyCabel, new ResultBuffer(new TypedValue(1, "<cable line_name=\"ШС9\" type=\"alarm_loop\" id=\"0\" />")));
+                    handle = line.Handle.Value.ToString();
+                    tr.Commit();
+                }
+                db.SaveAs(shortLine, Globals.DwgVersionTelrovex);
+            }
             try
             {
                 var manager = new FrmProjectManager();
                 ProgramHost.WithDialogsClosed(() => manager.Show());
                 Answering(d => ChooseFile(d, broken), () => Field<ToolStripButton>(manager, "btnAddDwg").PerformClick());
+                Answering(d => ChooseFile(d, shortLine), () => Field<ToolStripButton>(manager, "btnAddDwg").PerformClick());
                 ProgramHost.CloseForms();
                 ProgramHost.Run("tordezo-project-check");
                 ProgramHost.WithDialogsClosed(() => Field<Button>(ProgramHost.Form<FrmProjectCheck>(), "btnVerify").PerformClick());
@@ -663,13 +679,22 @@ namespace TelroVex.Tests
                 row.Selected = true;
                 Field<Button>(list, "btnFind").PerformClick();
                 Assert.Equal(ProgramHost.DrawingPath, ProgramHost.Document.Name);
+                using (Database db = new Database(false, true))
+                {
+                    db.ReadDwgFile(ProgramHost.ProjectPath + "\\Dwg\\Short.dwg", FileShare.Read, true, "");
+                    ObjectId id = BaseUtils.GetObjectIDByHandle(db, handle);
+                    Assert.True(id.IsNull || id.IsErased);
+                }
             }
             finally
             {
                 ProgramHost.CloseForms();
                 File.WriteAllText(bcadPath, bcadText);
                 File.Delete(ProgramHost.ProjectPath + "\\Dwg\\Broken.dwg");
+                BaseUtils.ClearGlobalList(ProgramHost.ProjectPath + "\\Dwg\\Short.dwg");
+                File.Delete(ProgramHost.ProjectPath + "\\Dwg\\Short.dwg");
                 Globals.DwgList.Remove("Broken.dwg");
+                Globals.DwgList.Remove("Short.dwg");
                 RestoreDemo();
             }
         }
