@@ -1474,37 +1474,35 @@ System.Convert.FromBase64String(""))
                         try
                         {
                             BlockReference br = null;
+                            // The block reference is read while its transaction is open.
                             using (Transaction tr = adoc.TransactionManager.StartTransaction())
                             {
                                 Entity ent = (Entity)tr.GetObject(selobj.ObjectId, OpenMode.ForRead);
                                 br = ent as BlockReference;
-                            }
-                            if (br != null)
-                            {
-                                var ugo_block = Globals.UgoList.Find(Item => Item.Handle == br.Handle.Value.ToString());
-                                if (ugo_block == null)
+                                if (br != null)
                                 {
-                                    continue;
-                                }
-                                XmlDocument docBlock = new XmlDocument();
-                                docBlock.LoadXml(ugo_block.XmlContent);
-                                XmlNode blockXmlElem = docBlock.DocumentElement;
-
-                                if (XmlUtils.GetAttributValue(blockXmlElem, "Circle_Handle", "") == "")
-                                {
-                                    if (Range_len(br) == "false")
+                                    var ugo_block = Globals.UgoList.Find(Item => Item.Handle == br.Handle.Value.ToString());
+                                    if (ugo_block == null)
                                     {
-                                        NotVariantBlock = NotVariantBlock + ugo_block.PositName + ", ";
+                                        continue;
                                     }
-                                }
-                                else
-                                {
-                                    using (Transaction tr = adoc.TransactionManager.StartTransaction())
+                                    XmlDocument docBlock = new XmlDocument();
+                                    docBlock.LoadXml(ugo_block.XmlContent);
+                                    XmlNode blockXmlElem = docBlock.DocumentElement;
+
+                                    if (XmlUtils.GetAttributValue(blockXmlElem, "Circle_Handle", "") == "")
+                                    {
+                                        if (Range_len(br) == "false")
+                                        {
+                                            NotVariantBlock = NotVariantBlock + ugo_block.PositName + ", ";
+                                        }
+                                    }
+                                    else
                                     {
                                         Erase_range(br, tr, adoc.Database, true, "clear");
-                                        tr.Commit();
                                     }
                                 }
+                                tr.Commit();
                             }
                         }
                         catch (Exception)
