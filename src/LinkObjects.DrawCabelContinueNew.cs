@@ -153,6 +153,9 @@ namespace TelroVex
                                 // Selected lines are processed in name order so repeated runs link
                                 // ports in a stable sequence.
                                 var SelectedLines = LinesList1.OrderBy(p => (p.SelectedLineName));
+                                // The end searches below run before the per-line loop and filter
+                                // by the first selected line's type.
+                                SelectedLineType1 = SelectedLines.First().SelectedLineType;
 
                                 string RiserHandle = "";
                                 string BreakHandle = "";
@@ -183,10 +186,9 @@ namespace TelroVex
                                             {
                                                 startBlock_info.IsChanged = true;
                                                 startBlock_info.Position = startBlock.Position;
-                                                // SelectedLineType1 still holds the type from the
-                                                // previous segment's last selected line here (empty
-                                                // on the first pass), because it is only reassigned
-                                                // inside the per-line loop further down.
+                                                // SelectedLineType1 holds the first selected line's
+                                                // type here; the per-line loop further down sets
+                                                // each line's own.
                                                 bool type2_has_master = IsMasterType(startBlock_info.master_types, SelectedLineType1);
                                                 if (type2_has_master)
                                                 {
